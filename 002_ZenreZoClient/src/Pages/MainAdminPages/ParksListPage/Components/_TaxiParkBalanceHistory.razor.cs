@@ -1,0 +1,70 @@
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Web;
+using MultiDriverAdmin.Helper.MainAdmin;
+using MultidriverAdmin.Services.ApiService;
+using ZenreZo.Library.Models.ApiModels.MainAdmin.TaxiParks;
+using ZenreZo.Client.Services;
+
+namespace ZenreZo.Client.Pages.MainAdminPages.ParksListPage.Components
+{
+    public partial class _TaxiParkBalanceHistory
+    {
+        [CascadingParameter] public MainLayout MainLayout { get; set; }
+        [Inject] TaxiParkService taxiPark { get; set; }
+        public bool Visible { get; set; } = false;
+        public string Title = string.Empty;
+        DateTime? perviousData = null;
+        public List<TalnoRenWalletHistory> Balance { get; set; } = new();
+        private string openedBalanceId = string.Empty;
+        public bool loading = false;
+        private bool isOpen = false;
+        bool _isBeforeOpened;
+
+        #region Methods
+
+        private void HandleOk()
+        {
+            Visible = false;
+            StateHasChanged();
+        }
+
+        private void ToogleBalance(string item, bool isOpen)
+        {
+            _isBeforeOpened = true;
+            // Only one entry is expanded at a time; a null id is stored as an empty string, so no
+            // entry matches and all collapse.
+            this.openedBalanceId = item ?? "";
+            this.isOpen = isOpen;
+            StateHasChanged();
+        }
+
+
+        public async Task GetBalance(GetTaxiParkItem taxiParkModel)
+        {
+            try
+            {
+                // The modal and spinner are shown before the await so they render while the
+                // history loads.
+                Visible = true;
+                loading = true;
+                StateHasChanged();
+
+                Balance = await taxiPark.GetBalanceHistory(taxiParkModel.Id);
+                // Sets the date the day headers are compared against: the first entry's added_on,
+                // now for a null result, null for an empty list.
+                perviousData = Balance == null ? DateTime.Now : Balance.FirstOrDefault()?.added_on;
+                Title = taxiParkModel.Name;
+                loading = false;
+                StateHasChanged();
+            }
+            catch (Exception ex)
+            {
+                loading = false;
+
+                ErrorModelGenerator.GenerateError(MainLayout, ex);
+            }
+        }
+
+        #endregion
+    }
+}

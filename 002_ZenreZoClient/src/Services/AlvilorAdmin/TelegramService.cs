@@ -1,0 +1,78 @@
+using System.Net.Http.Json;
+using Microsoft.AspNetCore.Components.Forms;
+using System.Text.Json;
+using ZenreZo.Library.Models.ApiModels.AlvilorAdmin;
+using Newtonsoft.Json;
+using ZenreZo.Library.Models.ApiModels.BaseModel;
+
+namespace ZenreZo.Client.Services.AlvilorAdmin
+{
+    public class TelegramService
+    {
+        private ApiService _apiService;
+
+        public TelegramService(ApiService apiService)
+        {
+            _apiService = apiService;
+        }
+
+
+        public async Task<BaseResponse<List<string>>> UploadFiles(List<IBrowserFile> Files)
+        {
+            try
+            {
+                var data = new BaseResponse<List<string>>();
+                using var formData = new MultipartFormDataContent();
+                for (var i = 0; i < Files.Count; i++)
+                {
+                    try
+                    {
+                        var app = Files[i];
+                        // A file larger than 512,000 bytes makes this throw, so one oversized
+                        // image fails the whole upload before any request is sent.
+                        var file = new StreamContent(app.OpenReadStream(maxAllowedSize: 512_000));
+                        // The quotes are part of the form field name, so the server receives the
+                        // part under the quoted name "files"; every file shares that name.
+                        formData.Add(file, "\"files\"", app.Name);
+                    }
+                    catch (Exception m)
+                    {
+                        SentryLogger.Error(m);
+                        throw new Exception("Ошибка при загрузке изображения");
+                    }
+                }
+                var result = await _apiService.PostImage("/api/AlvilorAdmin/UploadImages", formData);
+                var content = await result.Content.ReadAsStringAsync();
+                return JsonConvert.DeserializeObject<BaseResponse<List<string>>>(content) ?? new BaseResponse<List<string>>();
+            }
+            catch (Exception v)
+            {
+                SentryLogger.Error(v);
+                // The per-file error thrown above is also caught here, so every failure reaches
+                // the caller with this generic message.
+                throw new Exception("Произошла неизвестная ошибка");
+            }
+
+        }
+
+        public async Task<bool> SendMessage(TelegramPostRequest request)
+        {
+            var response = _apiService.GetData("/api/AlvilorAdmin/SendPost", HttpMethod.Post, request);
+
+            var content = await response;
+
+            // An empty or unreadable body gives false, the same as a server refusal.
+            return JsonConvert.DeserializeObject<BaseResponse<bool>>(content)?.Data ?? false;
+        }
+
+        public async Task<List<TelegramPostsDTO>> GetMessages()
+        {
+            var response = _apiService.GetData("/api/AlvilorAdmin/GetMessages", HttpMethod.Get, null);
+
+            var content = await response;
+
+            return JsonConvert.DeserializeObject<BaseResponse<List<TelegramPostsDTO>>>(content)?.Data ?? new List<TelegramPostsDTO>();
+        }
+    }
+
+}

@@ -1,0 +1,54 @@
+using ZenreZo.Library.Models.ApiModels.AggregatorParks;
+using ZenreZo.Library.Models.ApiModels.AggregatorParks.ApiRequestModels;
+using ZenreZo.Library.Models.ApiModels.BaseModel;
+using ZenreZo.Library.Models.ApiModels.Cards;
+using ZenreZo.Library.Models.ApiModels.TalnorenPartners;
+using ZenreZo.Library.Models.Constants.Types;
+using Newtonsoft.Json;
+using System.Net.Http;
+
+namespace ZenreZo.Client.Services.AppApi.DriverApi
+{
+    /// <summary>
+    /// Wraps the card endpoints. Each method returns an empty BaseResponse rather than null when
+    /// the body deserializes to null. Malformed JSON still throws from Newtonsoft.
+    /// </summary>
+    public class CardApiService
+    {
+        private readonly ApiService _apiService;
+        public CardApiService(ApiService apiService)
+        {
+            _apiService = apiService;
+        }
+
+        public async Task<BaseResponse<List<BankCard>>> List(string driverId)
+        {
+            var result = JsonConvert.DeserializeObject<BaseResponse<List<BankCard>>>(await _apiService.GetData($"api/card/List?driverId={driverId}", HttpMethod.Get))!;
+            return result ?? new BaseResponse<List<BankCard>>();
+        }
+
+        public async Task<BaseResponse<bool>> Create(CreateCardRequest request)
+        {
+            var result = JsonConvert.DeserializeObject<BaseResponse<bool>>(await _apiService.GetData("api/card/Create", HttpMethod.Post, request))!;
+            return result ?? new BaseResponse<bool>();
+        }
+
+        /// <summary>
+        /// Deletion is a GET with the id in the query string, so it has no request body.
+        /// </summary>
+        public async Task<BaseResponse<bool>> Delete(int id)
+        {
+            var result = JsonConvert.DeserializeObject<BaseResponse<bool>>(await _apiService.GetData($"api/card/Delete?id={id}", HttpMethod.Get))!;
+            return result ?? new BaseResponse<bool>();
+        }
+
+        /// <summary>
+        /// The token is sent in the query string, not in a POST body.
+        /// </summary>
+        public async Task<BaseResponse<TempId>> GetTempIds(string token)
+        {
+            var result = JsonConvert.DeserializeObject<BaseResponse<TempId>>(await _apiService.GetData($"api/card/GetTempIds?token={token}", HttpMethod.Get))!;
+            return result ?? new BaseResponse<TempId>();
+        }
+    }
+}

@@ -1,0 +1,49 @@
+using ZenreZo.Library.Models.ApiModels.BaseModel;
+using ZenreZo.Library.Models.ApiModels.Charges;
+using ZenreZo.Library.Models.Constants.Types;
+using Newtonsoft.Json;
+using System.Net.Http;
+
+namespace ZenreZo.Client.Services.AppApi.DriverApi
+{
+    /// <summary>
+    /// Charge and deposit calls. Charge and FillDepositConfirm return a string payload. When the
+    /// body deserializes to null, the empty fallback carries no payload.
+    /// </summary>
+    public class ChargeApiService
+    {
+        private readonly ApiService _apiService;
+        public ChargeApiService(ApiService apiService)
+        {
+            _apiService = apiService;
+        }
+
+        public async Task<BaseResponse<bool>> IsAccess(string driverId)
+        {
+            var result = JsonConvert.DeserializeObject<BaseResponse<bool>>(await _apiService.GetData($"api/charge/IsAccess?driverId={driverId}", HttpMethod.Get))!;
+            return result ?? new BaseResponse<bool>();
+        }
+
+        public async Task<BaseResponse<string>> Charge(CreateChargeRequest request)
+        {
+            var result = JsonConvert.DeserializeObject<BaseResponse<string>>(await _apiService.GetData("api/charge/Charge", HttpMethod.Post, request))!;
+            return result ?? new BaseResponse<string>();
+        }
+
+        /// <summary>
+        /// Creating and confirming a deposit are two separate POSTs, and nothing here links them.
+        /// The caller must pass along whatever the confirm step needs.
+        /// </summary>
+        public async Task<BaseResponse<FillDepositResponse>> FillDepositCreate(FillDepositCreateRequest request)
+        {
+            var result = JsonConvert.DeserializeObject<BaseResponse<FillDepositResponse>>(await _apiService.GetData("api/charge/FillDepositCreate", HttpMethod.Post, request))!;
+            return result ?? new BaseResponse<FillDepositResponse>();
+        }
+
+        public async Task<BaseResponse<string>> FillDepositConfirm(FillDepositConfirmResponse request)
+        {
+            var result = JsonConvert.DeserializeObject<BaseResponse<string>>(await _apiService.GetData("api/charge/FillDepositConfirm", HttpMethod.Post, request))!;
+            return result ?? new BaseResponse<string>();
+        }
+    }
+}

@@ -1,0 +1,104 @@
+using ZenreZo.Library.Models.ApiModels.AggregatorParks;
+using ZenreZo.Library.Models.ApiModels.AggregatorParks.ApiRequestModels;
+using ZenreZo.Library.Models.ApiModels.BaseModel;
+using ZenreZo.Library.Models.ApiModels.Drivers;
+using ZenreZo.Library.Models.ApiModels.Drivers.Actions;
+using ZenreZo.Library.Models.ApiModels.Drivers.ApiRequestModels;
+using ZenreZo.Library.Models.ApiModels.Pinfls;
+using ZenreZo.Library.Models.Constants.Types;
+using Newtonsoft.Json;
+using System.Net.Http;
+
+namespace ZenreZo.Client.Services.AppApi.DriverApi
+{
+    /// <summary>
+    /// Driver list, detail and action calls. All of them return an empty BaseResponse rather than
+    /// null when the body deserializes to null.
+    /// </summary>
+    public class DriverApiService
+    {
+        private readonly ApiService _apiService;
+        public DriverApiService(ApiService apiService)
+        {
+            _apiService = apiService;
+        }
+
+        /// <summary>
+        /// Despite its name, this posts a full list request (skip, take, search and flags) to
+        /// api/driver/Drivers. A null search is sent as an empty string. With the defaults it
+        /// requests skip 0, take 50.
+        /// </summary>
+        public async Task<BaseResponse<DriverPageInfo>> DriverCount(int skip = 0, int take = 50, string? search = null, bool withTotal = true, bool? withEmployment = null, bool withCommitent = false)
+        {
+            var request = new RequestDriverList
+            {
+                Skip = skip,
+                Take = take,
+                Search = search ?? "",
+                WithTotal = withTotal,
+                WithEmployment = withEmployment,
+                WithCommitent = withCommitent
+            };
+
+            var result = JsonConvert.DeserializeObject<BaseResponse<DriverPageInfo>>(await _apiService.GetData("api/driver/Drivers", HttpMethod.Post, request))!;
+            return result ?? new BaseResponse<DriverPageInfo>();
+        }
+
+        /// <summary>
+        /// Builds the same request as DriverCount, field for field, and differs only in the target
+        /// endpoint. Keep the two in step when RequestDriverList changes.
+        /// </summary>
+        public async Task<BaseResponse<DriverPageInfo>> DriversNoBot(int skip = 0, int take = 50, string? search = null, bool withTotal = true, bool? withEmployment = null, bool withCommitent = false)
+        {
+            var request = new RequestDriverList
+            {
+                Skip = skip,
+                Take = take,
+                Search = search ?? "",
+                WithTotal = withTotal,
+                WithEmployment = withEmployment,
+                WithCommitent = withCommitent
+            };
+
+            var result = JsonConvert.DeserializeObject<BaseResponse<DriverPageInfo>>(await _apiService.GetData("api/Driver/DriversNoBot", HttpMethod.Post, request))!;
+            return result ?? new BaseResponse<DriverPageInfo>();
+        }
+
+        /// <summary>
+        /// Looks up by numeric id, while the transaction calls below take the string driverId.
+        /// </summary>
+        public async Task<BaseResponse<DriverDetailInfoModel>> Detail(int id)
+        {
+            var result = JsonConvert.DeserializeObject<BaseResponse<DriverDetailInfoModel>>(await _apiService.GetData($"api/driver/Detail?id={id}", HttpMethod.Get))!;
+            return result ?? new BaseResponse<DriverDetailInfoModel>();
+        }
+
+        public async Task<BaseResponse<List<DriverTransactions>>> GetTransactionsById(string driverId)
+        {
+            var result = JsonConvert.DeserializeObject<BaseResponse<List<DriverTransactions>>>(await _apiService.GetData($"api/driver/GetTransactionsById?driverId={driverId}", HttpMethod.Get))!;
+            return result ?? new BaseResponse<List<DriverTransactions>>();
+        }
+
+        /// <summary>
+        /// Lock, Fine and ApiId use PUT with the request object as the body, unlike the GET and
+        /// POST calls above.
+        /// </summary>
+        public async Task<BaseResponse<bool>> Lock(DriverLockRequest driver)
+        {
+            var result = JsonConvert.DeserializeObject<BaseResponse<bool>>(await _apiService.GetData("api/driver/Lock", HttpMethod.Put, driver))!;
+            return result ?? new BaseResponse<bool>();
+        }
+
+        public async Task<BaseResponse<bool>> Fine(DriverFineRequest driver)
+        {
+            var result = JsonConvert.DeserializeObject<BaseResponse<bool>>(await _apiService.GetData("api/driver/Fine", HttpMethod.Put, driver))!;
+            return result ?? new BaseResponse<bool>();
+        }
+
+        public async Task<BaseResponse<bool>> ApiId(DriverApiIdRequest driver)
+        {
+            var result = JsonConvert.DeserializeObject<BaseResponse<bool>>(await _apiService.GetData("api/driver/ApiId", HttpMethod.Put, driver))!;
+            return result ?? new BaseResponse<bool>();
+        }
+    }
+}
