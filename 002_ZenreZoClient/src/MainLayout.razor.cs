@@ -5,8 +5,6 @@ using Microsoft.AspNetCore.Components.Authorization;
 using System.Security.Claims;
 using ZenreZo.Client.Authentication;
 using ZenreZo.Client.Components;
-using ZenreZo.Client.Pages.DashboardPage;
-using ZenreZo.Client.Pages.DriverPage;
 using ZenreZo.Client.Pages.LoginLogout;
 using ZenreZo.Client.Pages.TermsConditions;
 using ZenreZo.Client.Resources;
@@ -22,7 +20,6 @@ using ZenreZo.Library.Models.ApiModels;
 using ZenreZo.Library.Models.ApiModels.MainAdmin.AuthModels;
 using ZenreZo.Library.Models.ApiModels.MainAdmin.Base;
 using ZenreZo.Library.Models.ApiModels.Transactions;
-using ZenreZo.Library.Models.ApiModels.UserModels;
 
 namespace ZenreZo.Client
 {
@@ -143,7 +140,7 @@ namespace ZenreZo.Client
             if (getSubDomain() != "offer")
                 return false;
 
-            var url = NavManager.Uri.ToString().Replace("https://offer.driver-portal.example/", "");
+            var url = NavManager.ToBaseRelativePath(NavManager.Uri);
 
             if (!url.Contains("/")) return false;
 

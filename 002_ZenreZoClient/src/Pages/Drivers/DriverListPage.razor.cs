@@ -52,7 +52,7 @@ namespace ZenreZo.Client.Pages.Drivers
         InActiveDriversListPage inActiveDriversListPage;
         protected override void BuildRenderTree(RenderTreeBuilder __builder)
         {
-            __builder.OpenComponent<global::ZenreZo.Client.Pages.Drivers.RoleDirector>(0);
+            __builder.OpenComponent<RoleDirector>(0);
             __builder.AddAttribute(1, "Role", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::ZenreZo.Library.Enums.RoleEnums>(RoleEnums.driver));
             __builder.AddAttribute(2, "Page", (global::Microsoft.AspNetCore.Components.RenderFragment)((__builder2) => {
                 // Nothing inside the role wrapper renders until userData is available, because the

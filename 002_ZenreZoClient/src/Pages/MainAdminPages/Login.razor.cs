@@ -11,7 +11,6 @@ using ZenreZo.Library.Enums;
 using ZenreZo.Library.Models.ApiModels.MainAdmin.AuthModels;
 using ZenreZo.Client.Authentication;
 using ZenreZo.Library.Models.ApiModels.MainAdmin;
-using ZenreZo.Client.Services.IdentityAccountsServices;
 
 namespace ZenreZo.Client.Pages.MainAdminPages
 {

@@ -1,4 +1,3 @@
-using ZenreZo.Library.Models.ApiModels.Authentication;
 
 namespace ZenreZo.Client.Resources.StaticKeys;
 

@@ -6,7 +6,7 @@ using Keys = ZenreZo.Client.Resources.StaticKeys.Keys;
 using ZenreZo.Library.Models.ApiModels.MainAdmin.AuthModels;
 using ZenreZo.Library.Models.ApiModels.MainAdmin.TaxiParks;
 using Newtonsoft.Json;
-using AlviLorAdmin.Helper.MainAdmin;
+using ZenreZo.Client.Utils.MainAdmin;
 
 namespace ZenreZo.Client.Services.MainAdminServices
 {

@@ -1,17 +1,15 @@
 using Microsoft.AspNetCore.Components;
-using AlviLorAdmin.Services.Exceptions;
+using ZenreZo.Client.Utils.MainAdmin;
 using Newtonsoft.Json;
 using System;
 using System.Threading.Tasks;
 using ZenreZo.Client.Services.MainAdminServices.ApiServices;
-using ZenreZo.Client.Utils.MainAdmin;
 using ZenreZo.Library.Models.ApiModels.BaseModel;
 using ZenreZo.Library.Models.ApiModels.MainAdmin.Base;
 using ZenreZo.Library.Models.ApiModels.MainAdmin.TaxiParks;
 using ZenreZo.Library.Models.ApiModels.MainAdmin.TaxiParks.NewFolder;
 using ZenreZo.Library.Models.ApiModels.TalnorenPartners;
 using ZenreZo.Library.Models.ApiModels.Transactions;
-using AlviLorAdmin.Helper.MainAdmin;
 
 namespace ZenreZo.Client.Services.TalnorenApi
 {

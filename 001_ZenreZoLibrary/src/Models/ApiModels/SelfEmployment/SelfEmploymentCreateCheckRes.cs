@@ -38,5 +38,8 @@ namespace ZenreZo.Library.Models.ApiModels.SelfEmployment
         cancelled,
         cancelling,
         cancelFailed,
+        Pending,
+        Registered,
+        Disconnected,
     }
 }

@@ -1,5 +1,4 @@
 using ZenreZo.Library.Enums;
-using ZenreZo.Library.Utils.NameParsers;
 
 namespace ZenreZo.Library.Models.ApiModels.TalnorenPartners
 {

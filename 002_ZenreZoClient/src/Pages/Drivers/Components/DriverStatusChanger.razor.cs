@@ -1,12 +1,10 @@
 using AntDesign;
 using Microsoft.AspNetCore.Components;
-using ZenreZo.Client.Services.AppApi.AuthAPI;
 using ZenreZo.Client.Services.AppApi.DriverApi;
 using ZenreZo.Client.Utils;
 using ZenreZo.Library.Enums;
 using ZenreZo.Library.Helpers;
 using ZenreZo.Library.Models.ApiModels.Drivers;
-using ZenreZo.Library.Models.ApiModels.User;
 using InActiveDriverModel = ZenreZo.Library.Models.ApiModels.Drivers.InActiveDriverModel;
 
 namespace ZenreZo.Client.Pages.Drivers.Components

@@ -6,7 +6,7 @@ using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
-using MultiDriverAdmin.Helper.MainAdmin;
+using ZenreZo.Client.Utils.MainAdmin;
 using OneOf;
 using ZenreZo.Client.Components;
 using ZenreZo.Client.Components.Icons;

@@ -6,9 +6,9 @@ using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
-using MultiDriverAdmin.Helper.MainAdmin;
-using MultidriverAdmin.Services.ApiService;
-using MultiDriverAdmin.UI.Shared;
+using ZenreZo.Client.Utils.MainAdmin;
+using ZenreZo.Client.Services.MainAdminServices.ApiServices;
+using ZenreZo.Client.Shared;
 using ZenreZo.Client.Components;
 using ZenreZo.Client.Components.Tab;
 using ZenreZo.Client.Pages.BasePage;
@@ -17,7 +17,6 @@ using ZenreZo.Client.Utils.StaticDatas;
 using ZenreZo.Client.Utils.Tools;
 using ZenreZo.Library.Models.ApiModels.MainAdmin.AuthModels;
 using ZenreZo.Library.Models.ApiModels.MainAdmin.TaxiParks;
-using ZenreZo.Library.StaticDatas;
 
 namespace ZenreZo.Client.Pages.MainAdminPages.ParksListPage;
 

@@ -7,7 +7,6 @@ using ZenreZo.Client.Resources.Words;
 using ZenreZo.Client.Services.TalnorenApi;
 using ZenreZo.Client.Services.SelfEmploymentApi;
 using ZenreZo.Client.Utils;
-using ZenreZo.Library.Extensions;
 using ZenreZo.Library.Models.ApiModels.BaseModel;
 using ZenreZo.Library.Models.ApiModels.Drivers.SelfDriverModels;
 using ZenreZo.Library.Models.ApiModels.Fleets;

@@ -2,7 +2,6 @@ using Microsoft.AspNetCore.Components;
 using ZenreZo.Client.Services;
 using ZenreZo.Library.Models.ApiModels.Cards;
 using ZenreZo.Library.Models.ApiModels.Fleets;
-using ZenreZo.Library.Service.Fleet;
 
 namespace ZenreZo.Client.Pages.Setting.Companents;
 

@@ -1,7 +1,5 @@
 using ZenreZo.Library.Models.ApiModels.BaseModel;
-using ZenreZo.Library.Models.ApiModels.Surrenders;
 using ZenreZo.Library.Models.ApiModels.Transactions;
-using ZenreZo.Library.Models.Constants.Types;
 using Newtonsoft.Json;
 using System.Net.Http;
 

@@ -1,9 +1,6 @@
-using ZenreZo.Library.Models.ApiModels.AggregatorParks;
-using ZenreZo.Library.Models.ApiModels.AggregatorParks.ApiRequestModels;
 using ZenreZo.Library.Models.ApiModels.BaseModel;
 using ZenreZo.Library.Models.ApiModels.Cards;
 using ZenreZo.Library.Models.ApiModels.TalnorenPartners;
-using ZenreZo.Library.Models.Constants.Types;
 using Newtonsoft.Json;
 using System.Net.Http;
 

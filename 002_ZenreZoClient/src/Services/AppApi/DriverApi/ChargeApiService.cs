@@ -1,6 +1,5 @@
 using ZenreZo.Library.Models.ApiModels.BaseModel;
 using ZenreZo.Library.Models.ApiModels.Charges;
-using ZenreZo.Library.Models.Constants.Types;
 using Newtonsoft.Json;
 using System.Net.Http;
 

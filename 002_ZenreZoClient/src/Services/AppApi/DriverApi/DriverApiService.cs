@@ -1,11 +1,7 @@
-using ZenreZo.Library.Models.ApiModels.AggregatorParks;
-using ZenreZo.Library.Models.ApiModels.AggregatorParks.ApiRequestModels;
 using ZenreZo.Library.Models.ApiModels.BaseModel;
 using ZenreZo.Library.Models.ApiModels.Drivers;
-using ZenreZo.Library.Models.ApiModels.Drivers.Actions;
 using ZenreZo.Library.Models.ApiModels.Drivers.ApiRequestModels;
 using ZenreZo.Library.Models.ApiModels.Pinfls;
-using ZenreZo.Library.Models.Constants.Types;
 using Newtonsoft.Json;
 using System.Net.Http;
 

@@ -1,6 +1,5 @@
 using ZenreZo.Library.Models.ApiModels.BaseModel;
 using ZenreZo.Library.Models.ApiModels.Drivers.ExceptionalDrivers;
-using ZenreZo.Library.Models.Constants.Types;
 using Newtonsoft.Json;
 using System.Net.Http;
 

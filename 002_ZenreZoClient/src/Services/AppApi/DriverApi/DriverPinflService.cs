@@ -2,7 +2,6 @@ using ZenreZo.Library.Models.ApiModels.BaseModel;
 using ZenreZo.Library.Models.ApiModels.Drivers;
 using ZenreZo.Library.Models.ApiModels.Drivers.SelfDriverModels;
 using ZenreZo.Library.Models.ApiModels.Pinfls;
-using ZenreZo.Library.Models.Constants.Types;
 using Newtonsoft.Json;
 using System.Net.Http;
 

@@ -1,7 +1,6 @@
 using ZenreZo.Library.Models.ApiModels.BaseModel;
 using ZenreZo.Library.Models.ApiModels.Drivers;
 using ZenreZo.Library.Models.ApiModels.Drivers.InActiveDriverModel;
-using ZenreZo.Library.Models.Constants.Types;
 using Newtonsoft.Json;
 using System.Net.Http;
 

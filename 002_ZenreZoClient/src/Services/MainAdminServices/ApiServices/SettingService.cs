@@ -1,13 +1,12 @@
 using Microsoft.AspNetCore.Components;
-using AlviLorAdmin.Helper.MainAdmin;
+using ZenreZo.Client.Utils.MainAdmin;
 using Newtonsoft.Json;
 using System;
 using System.Net.Http;
 using System.Threading.Tasks;
-using Messages.WEB.Services;
+using ZenreZo.Client.Services;
 
 
-using ZenreZo.Client.Utils.MainAdmin;
 using ZenreZo.Library.Models.ApiModels.MainAdmin.Base;
 using ZenreZo.Library.Models.ApiModels.MainAdmin.Settings;
 using ZenreZo.Library.Models.ApiModels.MainAdmin.TaxiParks.NewFolder;

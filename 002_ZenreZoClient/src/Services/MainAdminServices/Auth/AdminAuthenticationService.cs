@@ -8,7 +8,7 @@ using ZenreZo.Client.Authentication;
 using Keys = ZenreZo.Client.Resources.StaticKeys.Keys;
 using ZenreZo.Client.Utils.MainAdmin;
 using ZenreZo.Library.Models.ApiModels.MainAdmin.AuthModels;
-using Messages.WEB.Services;
+using ZenreZo.Client.Services;
 using Newtonsoft.Json;
 
 namespace ZenreZo.Client.Services.MainAdminServices.Auth

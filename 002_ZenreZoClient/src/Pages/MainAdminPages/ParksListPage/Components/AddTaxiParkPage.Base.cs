@@ -1,6 +1,6 @@
 using Microsoft.AspNetCore.Components;
 using Microsoft.JSInterop;
-using MultidriverAdmin.Services.ApiService;
+using ZenreZo.Client.Services.MainAdminServices.ApiServices;
 using ZenreZo.Library.Models.ApiModels.MainAdmin.TaxiParks;
 
 namespace ZenreZo.Client.Pages.MainAdminPages.ParksListPage.Components;

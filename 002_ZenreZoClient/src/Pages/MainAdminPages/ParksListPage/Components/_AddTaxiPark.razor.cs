@@ -1,13 +1,13 @@
 using AntDesign;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.AspNetCore.Components;
-using MultidriverAdmin.Services.ApiService;
+using ZenreZo.Client.Services.MainAdminServices.ApiServices;
 using ZenreZo.Library.Models.ApiModels.Config;
 using ZenreZo.Library.Models.ApiModels.MainAdmin.Base;
 using ZenreZo.Library.Models.ApiModels.MainAdmin.TaxiParks;
 using Microsoft.AspNetCore.Components.Forms;
-using MultiDriverAdmin.Helper.MainAdmin;
-using MultiDriverAdmin.Helper.Base;
+using ZenreZo.Client.Utils.MainAdmin;
+using ZenreZo.Client.Pages.BasePage;
 using ZenreZo.Client.Services;
 namespace ZenreZo.Client.Pages.MainAdminPages.ParksListPage.Components;
 

@@ -1,7 +1,7 @@
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
-using MultiDriverAdmin.Helper.MainAdmin;
-using MultidriverAdmin.Services.ApiService;
+using ZenreZo.Client.Utils.MainAdmin;
+using ZenreZo.Client.Services.MainAdminServices.ApiServices;
 using ZenreZo.Library.Models.ApiModels.MainAdmin.TaxiParks;
 using ZenreZo.Client.Services;
 

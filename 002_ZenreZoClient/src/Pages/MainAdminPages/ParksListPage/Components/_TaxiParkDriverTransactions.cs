@@ -2,8 +2,8 @@ using AntDesign;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.JSInterop;
-using MultiDriverAdmin.Helper.MainAdmin;
-using MultidriverAdmin.Services.ApiService;
+using ZenreZo.Client.Utils.MainAdmin;
+using ZenreZo.Client.Services.MainAdminServices.ApiServices;
 using ZenreZo.Library.Models.ApiModels.MainAdmin.TaxiParks;
 
 namespace ZenreZo.Client.Pages.MainAdminPages.ParksListPage.Components

@@ -8,7 +8,6 @@ using ZenreZo.Client.Utils.StaticDatas;
 using ZenreZo.Library.Models.ApiModels.MainAdmin.Settings;
 using ZenreZo.Client.Services.MainAdminServices.ApiServices;
 using ZenreZo.Library.Models.ApiModels.MainAdmin.AuthModels;
-using AlvilorAdmin.Services.ApiService;
 namespace ZenreZo.Client.Pages.MainAdminPages.ParksListPage.Components.AddNewPark.Steps
 {
     public partial class FinishAddPark

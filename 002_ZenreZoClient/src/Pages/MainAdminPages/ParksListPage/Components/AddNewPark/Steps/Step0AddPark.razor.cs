@@ -6,8 +6,7 @@ using ZenreZo.Client.Components.Tab;
 using ZenreZo.Library.Models.ApiModels.MainAdmin.TaxiParks;
 using ZenreZo.Client.Services.MainAdminServices.ApiServices;
 using ZenreZo.Client.Utils;
-using AlviLorAdmin.Helper.MainAdmin;
-using AlvilorAdmin.Services.ApiService;
+using ZenreZo.Client.Utils.MainAdmin;
 
 namespace ZenreZo.Client.Pages.MainAdminPages.ParksListPage.Components.AddNewPark.Steps
 {

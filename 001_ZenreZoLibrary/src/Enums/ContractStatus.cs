@@ -1,0 +1,12 @@
+namespace ZenreZo.Library.Enums
+{
+    /// <summary>
+    /// State of a contract signing key.
+    /// </summary>
+    public enum ContractStatus
+    {
+        New,
+        Signed,
+        Expired
+    }
+}

@@ -1,0 +1,10 @@
+namespace ZenreZo.Library.Models.ApiModels.Charges
+{
+    /// <summary>
+    /// Invoice id of a started top-up.
+    /// </summary>
+    public class FillDepositResponse
+    {
+        public string Id { get; set; } = "";
+    }
+}

@@ -1,0 +1,10 @@
+namespace ZenreZo.Library.Models.ApiModels.Config
+{
+    /// <summary>
+    /// Settings of a park application.
+    /// </summary>
+    public class ApplicationSettingModel
+    {
+        public YandexConfig YandexConfig { get; set; } = new YandexConfig();
+    }
+}

@@ -1,0 +1,13 @@
+namespace ZenreZo.Library.Models.ApiModels.MainAdmin.TaxiParks
+{
+    /// <summary>
+    /// How far the setup of a park has got.
+    /// </summary>
+    public enum TaxiParkConfigStep
+    {
+        Normal,
+        SettingDb,
+        SettingService,
+        Success
+    }
+}

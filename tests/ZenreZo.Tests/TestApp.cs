@@ -1,0 +1,92 @@
+using System.Text.Json;
+using Bunit;
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Mvc.Testing;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.JSInterop;
+using ZenreZo.Client;
+using ZenreZo.StubServer;
+
+namespace ZenreZo.Tests;
+
+/// <summary>
+/// The client as Program.cs wires it, in bUnit, with its HttpClient pointed at a fresh stand-in
+/// server running in the test process, and a browser whose local storage and cookies are kept in
+/// memory.
+/// </summary>
+public sealed class TestApp : BunitContext
+{
+    public WebApplicationFactory<Store> Server { get; } = new();
+    public FakeBrowser Browser { get; } = new();
+    public Store Store => Server.Services.GetRequiredService<Store>();
+
+    public TestApp(string host = "park1.localhost")
+    {
+        var baseUri = $"http://{host}/";
+        foreach (var placeholder in Services.Where(d => d.ImplementationType?.Name.StartsWith("Placeholder") == true).ToList())
+            Services.Remove(placeholder);
+        Services.AddClientServices();
+        var http = Server.CreateDefaultClient(new Uri(baseUri));
+        Services.AddScoped(_ => http);
+        Services.AddSingleton<IJSRuntime>(Browser);
+        Services.AddSingleton<NavigationManager>(new TestNavigation(baseUri));
+    }
+
+    public NavigationManager Navigation => Services.GetRequiredService<NavigationManager>();
+
+    /// <summary>Signs in through the first commit's AuthenticationService, as the login page does.</summary>
+    public async Task SignIn(string login = "director", string password = "director123")
+    {
+        var auth = Services.GetRequiredService<Client.Authentication.IAuthenticationService>();
+        var result = await auth.Login(new Library.Models.Authentication.AuthenticationUserModel { Login = login, Password = password, Domain = new Uri(Navigation.BaseUri).Host.Split('.')[0] });
+        Assert.False(string.IsNullOrEmpty(result?.token));
+    }
+
+    protected override void Dispose(bool disposing)
+    {
+        base.Dispose(disposing);
+        if (disposing) Server.Dispose();
+    }
+}
+
+public class TestNavigation : NavigationManager
+{
+    public TestNavigation(string baseUri) => Initialize(baseUri, baseUri);
+
+    protected override void NavigateToCore(string uri, NavigationOptions options)
+    {
+        Uri = ToAbsoluteUri(uri).ToString();
+        NotifyLocationChanged(false);
+    }
+}
+
+/// <summary>
+/// Answers the page's JS calls: local storage and the cookie functions of index.html; every other
+/// call (AntDesign's) gets a default value.
+/// </summary>
+public class FakeBrowser : IJSRuntime
+{
+    public Dictionary<string, string> LocalStorage { get; } = new();
+    public Dictionary<string, string> Cookies { get; } = new();
+    public List<(string Name, object?[] Args)> Calls { get; } = new();
+
+    public ValueTask<TValue> InvokeAsync<TValue>(string identifier, object?[]? args) => InvokeAsync<TValue>(identifier, CancellationToken.None, args);
+
+    public ValueTask<TValue> InvokeAsync<TValue>(string identifier, CancellationToken cancellationToken, object?[]? args)
+    {
+        args ??= Array.Empty<object?>();
+        Calls.Add((identifier, args));
+        object? result = identifier switch
+        {
+            "localStorage.getItem" => LocalStorage.GetValueOrDefault((string)args[0]!),
+            "localStorage.setItem" => LocalStorage[(string)args[0]!] = (string)args[1]!,
+            "localStorage.removeItem" => LocalStorage.Remove((string)args[0]!),
+            "localStorage.hasOwnProperty" => LocalStorage.ContainsKey((string)args[0]!),
+            "getCookie" => Cookies.GetValueOrDefault((string)args[0]!) ?? "",
+            "setCookie" or "setCookieWithExpirationDateTime" => Cookies[(string)args[0]!] = (string)args[1]!,
+            "deleteCookie" => Cookies.Remove((string)args[0]!),
+            _ => null
+        };
+        return new ValueTask<TValue>(result is TValue value ? value : default!);
+    }
+}
