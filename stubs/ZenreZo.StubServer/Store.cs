@@ -3,6 +3,7 @@ using System.Security.Claims;
 using System.Text;
 using System.Text.Json;
 using Microsoft.IdentityModel.Tokens;
+using ZenreZo.Library.Enums;
 using ZenreZo.Library.Models.ApiModels;
 using ZenreZo.Library.Models.ApiModels.BaseModel;
 using ZenreZo.Library.Models.ApiModels.MainAdmin.TaxiParks;
@@ -143,4 +144,50 @@ public partial class Park
     public UserData.TalnorenTransactionCategories TransactionCategories { get; set; } = new();
     public List<ParkUser> Users { get; set; } = new();
     public List<WalletModel> Wallets { get; set; } = new();
+    public List<DriverRow> Drivers { get; set; } = new();
+    public List<TransactionRow> Transactions { get; set; } = new();
+}
+
+/// <summary>
+/// A driver of the park's fleet; <see cref="InBot"/> tells whether the driver uses the park's bot.
+/// </summary>
+public class DriverRow
+{
+    public int Id { get; set; }
+    public string DriverId { get; set; } = "";
+    public string ApiId { get; set; } = "";
+    public string Name { get; set; } = "";
+    public string Phone { get; set; } = "";
+    public string CarNumber { get; set; } = "";
+    public string CarModel { get; set; } = "";
+    public string CarColor { get; set; } = "";
+    public string Pinfl { get; set; } = "";
+    public decimal Balance { get; set; }
+    public int FinePercent { get; set; }
+    public bool IsChargeLocked { get; set; }
+    public bool InBot { get; set; }
+    public SelfEmploymentStep SelfEmployment { get; set; }
+    public bool IsCommitent { get; set; }
+    public DateTime? LastActivity { get; set; }
+    public YandexDriverStatus Status { get; set; }
+    public string Comment { get; set; } = "";
+}
+
+/// <summary>
+/// A money movement of a driver; the fleet's view of it is (Date, Category, YandexAmount, Description).
+/// </summary>
+public class TransactionRow
+{
+    public int Id { get; set; }
+    public DateTime Date { get; set; }
+    public string DriverId { get; set; } = "";
+    public TransactionType Type { get; set; }
+    public TransactionStatus Status { get; set; }
+    public decimal YandexAmount { get; set; }
+    public decimal TalnorenAmount { get; set; }
+    public decimal Commission { get; set; }
+    public string CommissionType { get; set; } = "";
+    public string InvoiceId { get; set; } = "";
+    public string Category { get; set; } = "";
+    public string Description { get; set; } = "";
 }
