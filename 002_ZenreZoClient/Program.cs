@@ -17,6 +17,7 @@ using ZenreZo.Client.Services.FleetApi;
 using ZenreZo.Client.Services.MainAdminServices;
 using ZenreZo.Client.Services.MainAdminServices.ApiServices;
 using ZenreZo.Client.Services.MainAdminServices.Auth;
+using ZenreZo.Client.Services.SelfEmploymentApi;
 using ZenreZo.Client.Services.TalnorenApi;
 using ZenreZo.Client.Utils;
 
@@ -68,6 +69,7 @@ namespace ZenreZo.Client
             services.AddScoped<DriverSelfService>();
             services.AddScoped<InactiveDriverService>();
             services.AddScoped<SalaryApiService>();
+            services.AddScoped<SelfEmploymentApiService>();
             services.AddScoped<TelegramService>();
             services.AddScoped<SettingService>();
             services.AddScoped<NoticeHelper>();

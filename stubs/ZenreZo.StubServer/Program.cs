@@ -5,7 +5,6 @@
 using System.Text.Json;
 using System.Text.Json.Serialization;
 using ZenreZo.StubServer;
-using ZenreZo.StubServer.Endpoints;
 
 var builder = WebApplication.CreateBuilder(args);
 builder.Services.ConfigureHttpJsonOptions(o =>
@@ -23,6 +22,7 @@ if (app.Environment.IsDevelopment())
     app.UseWebAssemblyDebugging();
 
 app.MapCoreEndpoints();
+app.MapSharedEndpoints();
 
 app.MapStaticAssets();
 app.MapFallbackToFile("index.html");

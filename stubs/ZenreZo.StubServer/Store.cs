@@ -14,7 +14,7 @@ namespace ZenreZo.StubServer;
 /// <summary>
 /// Everything the stand-in knows, loaded from the seed file and kept in memory.
 /// </summary>
-public class Store
+public partial class Store
 {
     public const string ParkClaim = "park";
     public const string UserIdClaim = "uid";

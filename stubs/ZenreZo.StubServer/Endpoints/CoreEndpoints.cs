@@ -5,7 +5,7 @@ using ZenreZo.Library.Models.ApiModels.TalnorenPartners;
 using ZenreZo.Library.Models.Authentication;
 using static ZenreZo.StubServer.Store;
 
-namespace ZenreZo.StubServer.Endpoints;
+namespace ZenreZo.StubServer;
 
 /// <summary>
 /// Sign-in of park users and of the main admin, the current user and the park's deposit.
