@@ -140,6 +140,11 @@ public partial class Park
     public long Balance { get; set; }
     public long Overdraft { get; set; }
     public bool ForEats { get; set; }
+    /// <summary>True once the park has signed the terms of use.</summary>
+    public bool TermsAccepted { get; set; }
+    /// <summary>The monthly unit prices of a self-employed and of a commitent driver.</summary>
+    public int SelfEmploymentPrice { get; set; }
+    public int CommitentPrice { get; set; }
     public UserData.SettingData Setting { get; set; } = new();
     public UserData.TalnorenTransactionCategories TransactionCategories { get; set; } = new();
     public List<ParkUser> Users { get; set; } = new();
