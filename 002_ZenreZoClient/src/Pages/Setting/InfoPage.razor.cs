@@ -1332,7 +1332,7 @@ public class InfoPage : BaseRazorComponent
                     builder.AddAttribute(620, "class", "btn-add");
                     builder.AddAttribute(621, "style", "width:fit-content; padding:6px 20px;");
                     builder.OpenElement(623, "a");
-                    builder.AddAttribute(624, "href", "https://api.partner-portal.example/api/Terms/Download");
+                    builder.AddAttribute(624, "href", "api/Terms/Download");
                     builder.AddAttribute(625, "style", "color:black");
                     builder.AddContent(627, "Скачать оферту");
                     builder.CloseElement();

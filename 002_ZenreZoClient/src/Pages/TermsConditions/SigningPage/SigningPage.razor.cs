@@ -4,8 +4,11 @@ namespace ZenreZo.Client.Pages.TermsConditions.SigningPage;
 
 [Route("/sign")]
 [Route("/sign/{code}")]
-public class SigningPage : ComponentBase
+public partial class SigningPage : ComponentBase
 {
+    [Inject]
+    private NavigationManager NavManager { get; set; } = null!;
+
     [Parameter]
     public string? code { get; set; }
 
@@ -22,6 +25,9 @@ public class SigningPage : ComponentBase
                 return Guid.Empty;
         }
     }
+
+    /// <summary>The first label of the host: the park the signed-in user works in.</summary>
+    private string domain => new Uri(NavManager.BaseUri).Host.Split('.')[0];
 
     protected override Task OnInitializedAsync()
     {
