@@ -256,13 +256,14 @@ namespace ZenreZo.Client.Pages.ChargePages
                     chargeState = ChargeState.Waiting;
                     await _message.Success("Деньги успешно попали");
                     await updatePartnerData();
+                    await UpdateUserData();
 
                     // Resets the form so the next top-up starts from the create step.
                     invoiceId = "";
                     chargeState = ChargeState.None;
                     smsCodeConfirm = "";
                     Cardnumber = "";
-                    ValidateDate = null;
+                    _validateDate = null;
                     isSendForConfirm = false;
                     Amount = 0;
 

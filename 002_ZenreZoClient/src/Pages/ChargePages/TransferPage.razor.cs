@@ -333,6 +333,17 @@ namespace ZenreZo.Client.Pages.ChargePages
 			LoadData();
 		}
 
+		// Reloads the found drivers after a charge, so the selected driver shows the new balance.
+		protected override async void LoadData()
+		{
+			if (selectedProfile == null)
+				return;
+			var data = await fleetApi.Drivers(searchText);
+			driver_profiles = data.Data ?? new List<DriverInfo>();
+			selectedProfile = driver_profiles.FirstOrDefault(d => d.DriverId == selectedProfile.DriverId) ?? selectedProfile;
+			await InvokeAsync(this.StateHasChanged);
+		}
+
 		protected override void BuildRenderTree(RenderTreeBuilder builder)
 		{
 			// The page is rendered inside RoleDirector with the same role the Authorize attribute

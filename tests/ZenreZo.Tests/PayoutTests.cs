@@ -1,0 +1,184 @@
+using Bunit;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.JSInterop;
+using ZenreZo.Client;
+using ZenreZo.Library.Enums;
+
+namespace ZenreZo.Tests;
+
+/// <summary>
+/// Payouts through their pages: a transfer from a driver's balance to a card, the deposit top-up
+/// confirmed by an SMS code, and the bank refund of a period.
+/// </summary>
+public class PayoutTests
+{
+    private static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
+
+    private static async Task<(TestApp app, IRenderedComponent<App> cut)> Open(string path, Action<StubServer.Park>? change = null)
+    {
+        var app = new TestApp();
+        app.Services.AddSingleton<IJSRuntime>(new LayoutBrowser(app.Browser));
+        change?.Invoke(app.Store.Parks[0]);
+        await app.SignIn();
+        app.Navigation.NavigateTo(path);
+        var cut = app.Render<App>();
+        return (app, cut);
+    }
+
+    /// <summary>Types into an AntDesign input, which takes the typed text on change or blur.</summary>
+    private static void Type(IRenderedComponent<App> cut, string selector, string text, int index = 0)
+    {
+        cut.FindAll(selector)[index].Input(text);
+        cut.FindAll(selector)[index].Change(text);
+        cut.FindAll(selector)[index].Blur();
+    }
+
+    /// <summary>Searches a driver on /transfer, picks it and opens the withdrawal modal.</summary>
+    private static void OpenTransfer(IRenderedComponent<App> cut, string search)
+    {
+        cut.WaitForElement(".ant-input-search input", Wait);
+        Type(cut, ".ant-input-search input", search);
+        cut.Find(".ant-input-search-button").Click();
+        cut.WaitForElement(".pc-visible tr.ant-table-row", Wait).Click();
+        cut.WaitForAssertion(() => Assert.False(cut.Find("button.btn-add").HasAttribute("disabled")), Wait);
+        cut.Find("button.btn-add").Click();
+    }
+
+    [Fact]
+    public async Task Transfer_charges_the_driver_to_the_saved_card()
+    {
+        var (app, cut) = await Open("/transfer");
+        using var _ = app;
+        var park = app.Store.Parks[0];
+        var driver = park.Drivers.Single(d => d.DriverId == "d10001");
+        var deposit = park.Balance;
+
+        OpenTransfer(cut, "Каримов");
+        // The single saved card is preselected and its holder comes from the card check.
+        cut.WaitForAssertion(() => Assert.Contains("ALISHER KARIMOV", cut.Find(".ant-modal").TextContent), Wait);
+        Type(cut, ".ant-modal .ant-input-number-input", "50000");
+        cut.Find(".ant-modal button.ant-btn-primary").Click();
+
+        cut.WaitForAssertion(() => Assert.Contains(100000m.ToString("#,##0") + " сум", cut.Markup), Wait);
+        Assert.Equal(100000m, driver.Balance);
+        Assert.Equal(deposit - 50000, park.Balance);
+        var row = park.Transactions.Last();
+        Assert.Equal((TransactionType.Charge, "d10001", 50000m), (row.Type, row.DriverId, row.YandexAmount));
+    }
+
+    [Fact]
+    public async Task Transfer_refuses_an_amount_above_the_balance_and_an_unknown_card()
+    {
+        var (app, cut) = await Open("/transfer");
+        using var _ = app;
+        var park = app.Store.Parks[0];
+        var driver = park.Drivers.Single(d => d.DriverId == "d10003");
+        var count = park.Transactions.Count;
+
+        OpenTransfer(cut, "Рахимов");
+        cut.WaitForAssertion(() => Assert.Contains("ULUGBEK RAKHIMOV", cut.Find(".ant-modal").TextContent), Wait);
+        Type(cut, ".ant-modal .ant-input-number-input", "300000");
+        // The balance went down since the page loaded it.
+        lock (app.Store) driver.Balance = 200000;
+        cut.Find(".ant-modal button.ant-btn-primary").Click();
+        cut.WaitForAssertion(() => Assert.Contains("Сумма должна быть от 1 000 до", cut.Markup), Wait);
+
+        Type(cut, ".ant-modal input.ant-input", "8600 9999 9999 9999");
+        cut.Find(".ant-modal button.ant-btn-primary").Click();
+        cut.WaitForAssertion(() => Assert.Contains("Карта не найдена", cut.Markup), Wait);
+
+        Assert.Equal(200000m, driver.Balance);
+        Assert.Equal(count, park.Transactions.Count);
+    }
+
+    [Fact]
+    public async Task Deposit_top_up_is_confirmed_by_the_sms_code_and_raises_the_top_bar_deposit()
+    {
+        var (app, cut) = await Open("/payment_deposit");
+        using var _ = app;
+        var park = app.Store.Parks[0];
+        var deposit = park.Balance;
+
+        cut.WaitForElements("article input.ant-input", Wait);
+        Type(cut, "article input.ant-input", "8600 1234 5678 1234");
+        Type(cut, "article input.ant-input", "05/28", 1);
+        Type(cut, "article .ant-input-number-input", "2000000");
+        cut.Find("article button.btn-add").Click();
+        cut.WaitForAssertion(() => Assert.Contains("***4567", cut.Markup), Wait);
+        var fill = park.PendingFills.Single();
+
+        Type(cut, "article input.ant-input", "000000", 2);
+        cut.Find("article button.btn-add").Click();
+        cut.WaitForAssertion(() => Assert.Contains("Неверный код подтверждения", cut.Markup), Wait);
+        Assert.Equal(deposit, park.Balance);
+
+        Type(cut, "article input.ant-input", fill.Code, 2);
+        cut.Find("article button.btn-add").Click();
+        cut.WaitForAssertion(() => Assert.Contains("Депозит: " + (deposit + 2000000).ToString("#,##0"), string.Concat(cut.Nodes.Select(n => n.TextContent))), Wait);
+        Assert.Equal(deposit + 2000000, park.Balance);
+        Assert.Equal(2000000m, park.Wallets.Last().AmountValue);
+        Assert.Empty(park.PendingFills);
+    }
+
+    [Fact]
+    public async Task Bank_refund_shows_the_period_transactions_and_sends_the_amount()
+    {
+        var (app, cut) = await Open("/bank");
+        using var _ = app;
+        var park = app.Store.Parks[0];
+        var deposit = park.Balance;
+
+        cut.WaitForAssertion(() => Assert.Equal(10, cut.FindAll("article tr.ant-table-row").Count), Wait);
+        var period = park.BankPeriods.OrderByDescending(p => p.DateFrom).ElementAt(1);
+        var row = cut.FindAll("article tr.ant-table-row")[1];
+        row.QuerySelectorAll("button").Single(b => b.TextContent.Contains("Транзакции")).Click();
+        var inPeriod = park.Transactions.First(t => t.Date >= period.DateFrom && t.Date <= period.DateTo);
+        cut.WaitForAssertion(() => Assert.Contains(inPeriod.Description, cut.Markup), Wait);
+
+        cut.FindAll("article tr.ant-table-row")[1].QuerySelectorAll("button").Single(b => b.TextContent.Contains("Перевод")).Click();
+        cut.WaitForAssertion(() => Assert.Contains("Подтвердить и перечислить", cut.Markup), Wait);
+        cut.FindAll("button").Single(b => b.TextContent.Contains("Подтвердить и перечислить")).Click();
+
+        cut.WaitForAssertion(() => Assert.Equal(BankTransactionStatus.Processing, period.Status), Wait);
+        Assert.Equal(period.Amount, period.Payed);
+        Assert.Equal(deposit - (long)Math.Ceiling(period.Amount * 1.008m), park.Balance);
+        // The reloaded list shows the send date of the period.
+        cut.WaitForAssertion(() => Assert.Contains(period.SendDate!.Value.ToString("dd.MM.yyyy"), cut.FindAll("article tr.ant-table-row")[1].TextContent), Wait);
+        Assert.Contains("В обработке", cut.FindAll("article tr.ant-table-row")[1].TextContent);
+        cut.Find(".ant-pagination-item-2").Click();
+        var oldest = park.BankPeriods.OrderBy(p => p.DateFrom).First();
+        cut.WaitForAssertion(() => Assert.Contains(oldest.DateFrom.ToString("dd MMM yyyy"), cut.Markup), Wait);
+    }
+
+    [Fact]
+    public async Task Bank_refund_is_not_sent_without_the_company_requisites()
+    {
+        var (app, cut) = await Open("/bank", p => p.Partner.BankData.CompanyUuid = "");
+        using var _ = app;
+        var park = app.Store.Parks[0];
+
+        cut.WaitForAssertion(() => Assert.Equal(10, cut.FindAll("article tr.ant-table-row").Count), Wait);
+        cut.FindAll("article tr.ant-table-row")[1].QuerySelectorAll("button").Single(b => b.TextContent.Contains("Перевод")).Click();
+        cut.WaitForAssertion(() => Assert.Contains("Подтвердить и перечислить", cut.Markup), Wait);
+        cut.FindAll("button").Single(b => b.TextContent.Contains("Подтвердить и перечислить")).Click();
+
+        cut.WaitForAssertion(() => Assert.Contains("Реквизиты не настроен", cut.Markup), Wait);
+        Assert.All(park.BankPeriods.Where(p => p.Id > 9), p => Assert.Equal(BankTransactionStatus.New, p.Status));
+    }
+}
+
+/// <summary>
+/// The in-memory browser, answering AntDesign's layout queries with an empty object instead of
+/// null: the payouts submenu is active on these pages and measures itself.
+/// </summary>
+public class LayoutBrowser(FakeBrowser browser) : IJSRuntime
+{
+    public ValueTask<TValue> InvokeAsync<TValue>(string identifier, object?[]? args) => InvokeAsync<TValue>(identifier, CancellationToken.None, args);
+
+    public async ValueTask<TValue> InvokeAsync<TValue>(string identifier, CancellationToken cancellationToken, object?[]? args)
+    {
+        var value = await browser.InvokeAsync<TValue>(identifier, cancellationToken, args);
+        return value is null && typeof(TValue) != typeof(string) && typeof(TValue).GetConstructor(Type.EmptyTypes) != null
+            ? Activator.CreateInstance<TValue>() : value;
+    }
+}
