@@ -23,6 +23,7 @@ if (app.Environment.IsDevelopment())
 
 app.MapCoreEndpoints();
 app.MapTelegramTermsEndpoints();
+app.MapPayoutEndpoints();
 app.MapSharedEndpoints();
 
 app.MapStaticAssets();
