@@ -99,7 +99,10 @@ public enum StatsTab
     Month,
 
     [Description("Ежемесячно")]
-    Monthly
+    Monthly,
+
+    [Description("Водители и цены")]
+    ParkDriverPriceStats
 }
 
 /// <summary>

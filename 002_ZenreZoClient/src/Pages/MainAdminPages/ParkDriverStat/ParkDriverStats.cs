@@ -92,7 +92,7 @@ namespace ZenreZo.Client.Pages.MainAdminPages.ParkDriverStat
         /// <summary>
         /// The selected date in ddMMyy form is appended to this.
         /// </summary>
-        private const string ExportUrl = "https://reports.example/api/Stats/Download?date=";
+        private const string ExportUrl = "api/Stats/Download?date=";
 
         /// <summary>
         /// Order matters. The spinner is cleared before Load, so the toolbar and table render first
@@ -118,7 +118,7 @@ namespace ZenreZo.Client.Pages.MainAdminPages.ParkDriverStat
 
         /// <summary>
         /// The stats branch ignores skip and take and loads the whole month. The monthly branch
-        /// passes skip, but always asks for 5 parks per page.
+        /// passes skip and take.
         /// </summary>
         private async Task Load(int skip = 0, int take = 10)
         {
@@ -144,7 +144,7 @@ namespace ZenreZo.Client.Pages.MainAdminPages.ParkDriverStat
                     // One request object is reused, and every field is overwritten on each load.
                     monthlyReportReq.query = searchTextValue;
                     monthlyReportReq.skip = skip;
-                    monthlyReportReq.take = 5;
+                    monthlyReportReq.take = take;
                     monthlyReportReq.start = dateRange[0];
                     monthlyReportReq.end = dateRange[1];
 
@@ -224,10 +224,11 @@ namespace ZenreZo.Client.Pages.MainAdminPages.ParkDriverStat
         /// An empty end falls back to one month ago for the start and today for the end, matching
         /// the initial range.
         /// </summary>
-        async Task OnTimeRangeChange(DateRangeChangedEventArgs<DateTime?[]> args)
+        async Task OnTimeRangeChange(DateRangeChangedEventArgs args)
         {
             dateRange[0] = args.Dates[0] ?? DateTime.Today.AddMonths(-1);
             dateRange[1] = args.Dates[1] ?? DateTime.Today;
+            _pageIndex = 1;
             await Load();
         }
 
@@ -276,6 +277,7 @@ namespace ZenreZo.Client.Pages.MainAdminPages.ParkDriverStat
 
                 }
             }
+            _pageIndex = 1;
             await Load();
             StateHasChanged();
         }
@@ -342,6 +344,10 @@ namespace ZenreZo.Client.Pages.MainAdminPages.ParkDriverStat
             builder.AddContent(107, _total);
             builder.CloseElement();
 
+            builder.OpenRegion(108);
+            AddStatsTab(builder);
+            builder.CloseRegion();
+
             if (activeFilter == StatsTab.ParkDriverPriceStats)
             {
                 builder.OpenElement(110, "div");
@@ -403,7 +409,7 @@ namespace ZenreZo.Client.Pages.MainAdminPages.ParkDriverStat
                 builder.AddAttribute(152, ScopeId);
 
                 builder.OpenComponent<RangePicker<DateTime?[]>>(153);
-                builder.AddAttribute(154, "OnChange", EventCallback.Factory.Create<DateRangeChangedEventArgs<DateTime?[]>>(this, OnTimeRangeChange));
+                builder.AddAttribute(154, "OnChange", EventCallback.Factory.Create<DateRangeChangedEventArgs>(this, OnTimeRangeChange));
                 builder.AddAttribute(155, "Picker", "month");
                 builder.AddAttribute(156, "DefaultValue", new DateTime?[] { DateTime.Today.AddMonths(-1), DateTime.Today.AddDays(1) });
                 builder.AddAttribute(157, "AllowClear", false);
@@ -415,6 +421,24 @@ namespace ZenreZo.Client.Pages.MainAdminPages.ParkDriverStat
             }
 
             builder.CloseElement();
+        }
+
+        private void AddStatsTab(RenderTreeBuilder builder)
+        {
+            builder.OpenComponent<MyTab>(0);
+            builder.AddAttribute(1, "ActiveTab", (object)activeFilter);
+            builder.AddAttribute(2, "ChangeTab", EventCallback.Factory.Create<object>(this, ActiveteTab));
+            builder.AddAttribute(3, "Rectangular", true);
+            builder.AddAttribute(4, "MyTabItemm", (RenderFragment)(tabs =>
+            {
+                tabs.OpenComponent<MyTabItem>(0);
+                tabs.AddAttribute(1, "Tab", (object)StatsTab.Month);
+                tabs.CloseComponent();
+                tabs.OpenComponent<MyTabItem>(2);
+                tabs.AddAttribute(3, "Tab", (object)StatsTab.ParkDriverPriceStats);
+                tabs.CloseComponent();
+            }));
+            builder.CloseComponent();
         }
 
         /// <summary>
@@ -498,16 +522,16 @@ namespace ZenreZo.Client.Pages.MainAdminPages.ParkDriverStat
             AddPropertyColumn(builder, 20, (DriversStats c) => c.CommitentCount, null, commitentTitle,
                 b => AddCommitentCounts(b, context), sortable: true);
 
-            AddPropertyColumn(builder, 30, (DriversStats c) => c.SelfEmployedCount, "Зарегистрировано самозанятых",
+            AddPropertyColumn(builder, 30, (DriversStats c) => c.Prices.SelfCount, "Зарегистрировано самозанятых",
                 content: b => AddCountAndSum(b, context.Prices.SelfCount, context.Prices.SelfSum, context.Prices.ErrorMessage), sortable: true);
 
-            AddPropertyColumn(builder, 40, (DriversStats c) => c.SelfEmployedCount, "Активные водители",
+            AddPropertyColumn(builder, 40, (DriversStats c) => c.Prices.CommitentCount, "Активные водители",
                 content: b => AddCountAndSum(b, context.Prices.CommitentCount, context.Prices.CommitentSum, context.Prices.ErrorMessage), sortable: true);
 
             AddPropertyColumn(builder, 50, (DriversStats c) => c.Total, "Общий",
                 content: b => b.AddContent(0, context.TotalDis), sortable: true);
 
-            AddPropertyColumn(builder, 60, (DriversStats c) => c.SelfEmployedCount, "Общая сумма",
+            AddPropertyColumn(builder, 60, (DriversStats c) => c.Prices.totalSum, "Общая сумма",
                 content: b =>
                 {
                     // A row with an error message shows the message instead of any sum.
@@ -798,9 +822,9 @@ namespace ZenreZo.Client.Pages.MainAdminPages.ParkDriverStat
             builder.AddAttribute(sequence + 1, "RowSpan", 2);
             builder.AddAttribute(sequence + 2, "ColSpan", 1);
             builder.AddAttribute(sequence + 3, "Sortable", true);
-            builder.AddAttribute(sequence + 4, "Value", value);
-            builder.AddAttribute(sequence + 5, "ValueChanged", EventCallback.Factory.Create<TValue>(this, setValue));
-            builder.AddAttribute(sequence + 6, "ValueExpression", valueExpression);
+            builder.AddAttribute(sequence + 4, "Field", value);
+            builder.AddAttribute(sequence + 5, "FieldChanged", EventCallback.Factory.Create<TValue>(this, setValue));
+            builder.AddAttribute(sequence + 6, "FieldExpression", valueExpression);
             builder.CloseComponent();
         }
 
@@ -817,9 +841,9 @@ namespace ZenreZo.Client.Pages.MainAdminPages.ParkDriverStat
             builder.OpenComponent<TableRow>(0);
             builder.AddAttribute(1, "ChildContent", (RenderFragment)(b =>
             {
-                // Name, Tin and Total must span every nested month row plus the row itself. For
-                // example, 3 monthly entries give a span of 4.
-                var rowSpan = report.monthlyReports.Count() + 1;
+                // The month rows are nested inside the middle cell, not siblings of this row, so
+                // Name, Tin and Total span this row only.
+                var rowSpan = 1;
 
                 AddCell(b, 0, rowSpan, 1, report.Name);
                 AddCell(b, 10, rowSpan, 1, report.Tin);

@@ -1,0 +1,156 @@
+using AntDesign;
+using Bunit;
+using ClosedXML.Excel;
+using Microsoft.Extensions.DependencyInjection;
+using ZenreZo.Client;
+using ZenreZo.Client.Services.MainAdminServices.Auth;
+using ZenreZo.Library.Models.ApiModels.MainAdmin.AuthModels;
+using ZenreZo.StubServer;
+
+namespace ZenreZo.Tests;
+
+/// <summary>The main admin's driver statistics page (/driverStats) against the stand-in.</summary>
+public class StatsTests
+{
+    private static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
+
+    /// <summary>Signs in on the admin host, moves the seeded December 2026 activity into the current month and opens /driverStats.</summary>
+    private static async Task<(TestApp App, IRenderedComponent<App> Cut)> Open(string user = "admin", string password = "admin123")
+    {
+        var app = new TestApp("admin.localhost");
+        foreach (var driver in app.Store.Parks.SelectMany(p => p.Drivers).Where(d => d.LastActivity is { Year: 2026, Month: 12 }))
+            driver.LastActivity = DateTime.Now;
+        await app.Services.GetRequiredService<AdminAuthenticationService>().GetToken(new LoginRequest { UserName = user, Password = password });
+        app.Navigation.NavigateTo("/driverStats");
+        return (app, app.Render<App>());
+    }
+
+    private static async Task<(TestApp App, IRenderedComponent<App> Cut)> OpenPriceStats()
+    {
+        var (app, cut) = await Open();
+        Switch(cut, "Водители и цены");
+        return (app, cut);
+    }
+
+    /// <summary>Waits for the first load (either view lists the parks), then picks a view in the tab.</summary>
+    private static void Switch(IRenderedComponent<App> cut, string tab)
+    {
+        cut.WaitForAssertion(() => Assert.Contains("Delivery Park", cut.Markup), Wait);
+        cut.FindAll(".my-tab-item").First(e => e.TextContent.Contains(tab)).Click();
+        cut.WaitForAssertion(() => Assert.Equal(tab == "Месячно", cut.FindAll(".ant-picker-range").Any()), Wait);
+        cut.WaitForAssertion(() => Assert.Contains("Delivery Park", cut.Markup), Wait);
+    }
+
+    private static string Row(IRenderedComponent<App> cut, string park) =>
+        cut.FindAll("tr.ant-table-row").Single(r => r.TextContent.Contains(park)).TextContent;
+
+    [Fact]
+    public async Task The_month_table_sums_the_parks_drivers_at_their_prices()
+    {
+        var (app, cut) = await OpenPriceStats();
+        using var _ = app;
+
+        // Park One this month: 4 self-employed at 15 000, 2 active commitent at 25 000; 6/14 self-employed, 4/14 commitent.
+        cut.WaitForAssertion(() =>
+        {
+            var row = Row(cut, "Park One");
+            Assert.Contains("60,000 UZS", row);
+            Assert.Contains("50,000 UZS", row);
+            Assert.Contains("110,000 UZS", row);
+            Assert.Contains("4/10", row);
+        }, Wait);
+        Assert.Contains("12,000 UZS", Row(cut, "Unique Taxi"));
+        var summary = cut.Find(".ant-table-summary").TextContent;
+        Assert.Contains("Всего: 3", summary);
+        Assert.Contains("72,000 UZS", summary);
+        Assert.Contains("122,000 UZS", summary);
+
+        // The self-employed-only switch keeps the self-employed drivers alone: one active commitent is left.
+        cut.FindAll("span").First(e => e.TextContent == "Только самозанятость").ParentElement!.Click();
+        cut.WaitForAssertion(() => Assert.Contains("85,000 UZS", Row(cut, "Park One")), Wait);
+
+        // A search lists the matching park only.
+        var search = cut.FindComponent<ZenreZo.Client.Components.SearchControl>();
+        await cut.InvokeAsync(() => search.Instance.OnSearch!("unique"));
+        cut.WaitForAssertion(() => Assert.Single(cut.FindAll("tr.ant-table-row")), Wait);
+    }
+
+    [Fact]
+    public async Task The_sum_columns_sort_by_their_own_values()
+    {
+        var (app, cut) = await Open();
+        using var _ = app;
+        app.Store.Parks.Single(p => p.Domain == "unique").SelfEmploymentPrice = 1_000_000;
+        Switch(cut, "Водители и цены");
+
+        // Unique Taxi has fewer self-employed drivers than Park One but the larger sum.
+        cut.FindAll("th").First(t => t.TextContent.Contains("Общая сумма")).QuerySelector(".ant-table-column-sorters")!.Click();
+        cut.WaitForAssertion(() => Assert.Equal(new[] { "Delivery Park", "Park One", "Unique Taxi" },
+            cut.FindAll("tr.ant-table-row").Select(r => r.QuerySelector("td")!.TextContent.Trim())), Wait);
+    }
+
+    [Fact]
+    public async Task Another_month_counts_that_months_activity_and_moves_the_export_link()
+    {
+        var (app, cut) = await OpenPriceStats();
+        using var _ = app;
+
+        var picker = cut.FindComponent<DatePicker<DateTime?>>();
+        await cut.InvokeAsync(() => picker.Instance.ValueChanged.InvokeAsync(new DateTime(2026, 11, 5)));
+
+        // November 2026: Park One 2 × 15 000 + 2 × 25 000, Unique Taxi 12 000 + 20 000.
+        cut.WaitForAssertion(() => Assert.Contains("80,000 UZS", Row(cut, "Park One")), Wait);
+        Assert.Contains("112,000 UZS", cut.Find(".ant-table-summary").TextContent);
+        Assert.Equal("api/Stats/Download?date=051126", cut.Find("a[download]").GetAttribute("href"));
+    }
+
+    [Fact]
+    public async Task The_export_link_downloads_the_months_xlsx_with_the_login_cookie_only()
+    {
+        var (app, cut) = await OpenPriceStats();
+        using var _ = app;
+        var href = cut.Find("a[download]").GetAttribute("href")!;
+        var http = app.Server.CreateClient();
+
+        Assert.Equal(401, (int)(await http.GetAsync(href)).StatusCode);
+
+        var request = new HttpRequestMessage(HttpMethod.Get, href);
+        request.Headers.Add("Cookie", "loginData=" + Uri.EscapeDataString(app.Browser.Cookies["loginData"]));
+        var response = await http.SendAsync(request);
+        Assert.True(response.IsSuccessStatusCode);
+        using var book = new XLWorkbook(await response.Content.ReadAsStreamAsync());
+        var row = book.Worksheet(1).RowsUsed().Single(r => r.Cell(1).GetString() == "Park One");
+        Assert.Equal(14, row.Cell(3).GetValue<int>());
+        Assert.Equal(60000, row.Cell(8).GetValue<int>());
+        Assert.Equal(110000, row.Cell(11).GetValue<int>());
+    }
+
+    [Fact]
+    public async Task The_monthly_report_fetches_a_whole_page_of_parks()
+    {
+        var (app, cut) = await Open();
+        using var _ = app;
+        for (var i = 1; i <= 9; i++)
+            app.Store.Parks.Add(new Park { Name = $"Extra {i:00}", Domain = $"extra{i}" });
+        Switch(cut, "Водители и цены");
+        Switch(cut, "Месячно");
+
+        // 12 parks by name: page 1 holds 10 of them, page 2 the last two.
+        cut.WaitForAssertion(() => Assert.Contains("Extra 09", cut.Markup), Wait);
+        Assert.DoesNotContain("Park One", cut.Markup);
+        cut.Find(".ant-pagination-item-2").Click();
+        cut.WaitForAssertion(() => Assert.Contains("Unique Taxi", cut.Markup), Wait);
+        Assert.Contains("Park One", cut.Markup);
+        Assert.DoesNotContain("Extra 09", cut.Markup);
+    }
+
+    [Fact]
+    public async Task A_modifier_sees_no_access()
+    {
+        var (app, cut) = await Open("modifier", "modifier123");
+        using var _ = app;
+
+        cut.WaitForAssertion(() => Assert.Contains("Нет доступа", cut.Markup), Wait);
+        Assert.Empty(cut.FindAll(".ant-table"));
+    }
+}
