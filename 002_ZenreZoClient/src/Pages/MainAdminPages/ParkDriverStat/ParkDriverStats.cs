@@ -411,7 +411,7 @@ namespace ZenreZo.Client.Pages.MainAdminPages.ParkDriverStat
                 builder.OpenComponent<RangePicker<DateTime?[]>>(153);
                 builder.AddAttribute(154, "OnChange", EventCallback.Factory.Create<DateRangeChangedEventArgs>(this, OnTimeRangeChange));
                 builder.AddAttribute(155, "Picker", "month");
-                builder.AddAttribute(156, "DefaultValue", new DateTime?[] { DateTime.Today.AddMonths(-1), DateTime.Today.AddDays(1) });
+                builder.AddAttribute(156, "DefaultValue", new DateTime?[] { dateRange[0], dateRange[1] });
                 builder.AddAttribute(157, "AllowClear", false);
                 builder.CloseComponent();
 
