@@ -24,6 +24,7 @@ if (app.Environment.IsDevelopment())
 app.MapCoreEndpoints();
 app.MapTelegramTermsEndpoints();
 app.MapPayoutEndpoints();
+app.MapStatsEndpoints();
 app.MapSharedEndpoints();
 
 app.MapStaticAssets();
