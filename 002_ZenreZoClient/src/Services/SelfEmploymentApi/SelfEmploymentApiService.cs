@@ -2,6 +2,7 @@ using Newtonsoft.Json;
 using ZenreZo.Library.Models.ApiModels.BaseModel;
 using ZenreZo.Library.Models.ApiModels.SelfEmployment;
 using ZenreZo.Library.Models.ApiModels.SelfEmployment.Addresses;
+using ZenreZo.Library.ServiceModels.CreateSelfEmployment;
 using ZenreZo.Library.ServiceModels.SelfEmploymentCommitent;
 
 namespace ZenreZo.Client.Services.SelfEmploymentApi;
@@ -52,5 +53,11 @@ public class SelfEmploymentApiService
     {
         var content = await _apiService.GetData($"api/SelfEmployment/DownloadCertificate?sourceId={sourceId}", HttpMethod.Get);
         return JsonConvert.DeserializeObject<BaseResponse<string>>(content) ?? new BaseResponse<string>();
+    }
+
+    public async Task<BaseResponse<SelfEmploymentSettings>> GetSettings()
+    {
+        var content = await _apiService.GetData("api/SelfEmployment/GetSettings", HttpMethod.Get);
+        return JsonConvert.DeserializeObject<BaseResponse<SelfEmploymentSettings>>(content) ?? new BaseResponse<SelfEmploymentSettings>();
     }
 }

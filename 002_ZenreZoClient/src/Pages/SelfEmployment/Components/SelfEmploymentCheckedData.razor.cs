@@ -86,7 +86,7 @@ public class SelfEmploymentCheckedData : ComponentBase
 			builder.OpenElement(25, "a");
 			builder.AddAttribute(26, "style", "padding:6px;");
 			builder.AddAttribute(27, "class", "btn-add");
-			builder.AddAttribute(28, "href", "https://selfempapi.example/api/employment/GetCertificate?sourceId=" + selfEmploymentCommitent.SelfEmploymentDoc);
+			builder.AddAttribute(28, "href", "api/employment/GetCertificate?sourceId=" + selfEmploymentCommitent.SelfEmploymentDoc);
 			builder.AddMarkupContent(29, "\r\n            Скачать документ о самозанятости\r\n        ");
 			builder.CloseElement();
 		}

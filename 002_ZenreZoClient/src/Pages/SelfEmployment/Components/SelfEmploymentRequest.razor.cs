@@ -171,8 +171,8 @@ namespace ZenreZo.Client.Pages.SelfEmployment.Components
             builder.CloseElement();
             builder.OpenComponent<Select<int, SelfEmploymentRegions>>(62);
             builder.AddAttribute(63, "DataSource", regionList);
-            builder.AddAttribute(64, "ItemValue", (Func<SelfEmploymentRegions, int>)(c => c.id));
-            builder.AddAttribute(65, "ItemLabel", (Func<SelfEmploymentRegions, string>)(c => c.nameRu));
+            builder.AddAttribute(64, "ValueName", "id");
+            builder.AddAttribute(65, "LabelName", "nameRu");
             builder.AddAttribute(66, "Value", regionId);
             builder.AddAttribute(67, "ValueChanged", EventCallback.Factory.Create<int>(this, value => regionId = value));
             builder.AddAttribute(68, "ValueExpression", (Expression<Func<int>>)(() => regionId));
@@ -191,8 +191,8 @@ namespace ZenreZo.Client.Pages.SelfEmployment.Components
             // The district select stays disabled until a region is chosen (non-zero). The village
             // select at 202 follows the same rule for the district.
             builder.AddAttribute(77, "Disabled", EmploymentCreateRequest.regionId == 0);
-            builder.AddAttribute(78, "ItemValue", (Func<SelfEmploymentDistricts, int>)(c => c.id));
-            builder.AddAttribute(79, "ItemLabel", (Func<SelfEmploymentDistricts, string>)(c => c.nameRu));
+            builder.AddAttribute(78, "ValueName", "id");
+            builder.AddAttribute(79, "LabelName", "nameRu");
             builder.AddAttribute(80, "Value", districtId);
             builder.AddAttribute(81, "ValueChanged", EventCallback.Factory.Create<int>(this, value => districtId = value));
             builder.AddAttribute(82, "ValueExpression", (Expression<Func<int>>)(() => districtId));
@@ -209,8 +209,8 @@ namespace ZenreZo.Client.Pages.SelfEmployment.Components
             builder.OpenComponent<Select<int, SelfEmploymentVillages>>(89);
             builder.AddAttribute(90, "DataSource", villageList);
             builder.AddAttribute(91, "Disabled", EmploymentCreateRequest.districtId == 0);
-            builder.AddAttribute(92, "ItemValue", (Func<SelfEmploymentVillages, int>)(c => c.id));
-            builder.AddAttribute(93, "ItemLabel", (Func<SelfEmploymentVillages, string>)(c => c.nameRu));
+            builder.AddAttribute(92, "ValueName", "id");
+            builder.AddAttribute(93, "LabelName", "nameRu");
             builder.AddAttribute(94, "Value", EmploymentCreateRequest.villageId);
             builder.AddAttribute(95, "ValueChanged", EventCallback.Factory.Create<int>(this, value => EmploymentCreateRequest.villageId = value));
             builder.AddAttribute(96, "ValueExpression", (Expression<Func<int>>)(() => EmploymentCreateRequest.villageId));
