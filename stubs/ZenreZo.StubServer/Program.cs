@@ -25,6 +25,7 @@ app.MapCoreEndpoints();
 app.MapTelegramTermsEndpoints();
 app.MapPayoutEndpoints();
 app.MapStatsEndpoints();
+app.MapSelfEmploymentEndpoints();
 app.MapSharedEndpoints();
 
 app.MapStaticAssets();

@@ -45,6 +45,8 @@ public static class SharedEndpoints
         app.MapGet("api/talnoren/GetBankData", (string tin, HttpContext ctx, Store store) => store.Partner(ctx, s =>
         {
             var row = store.Registry.FirstOrDefault(r => r.tin == tin || r.personalNum == tin);
+            // An unknown person (14-digit PINFL) comes back as a row with no name; an unknown company fails.
+            if (row == null && tin.Length == 14) row = new BankTinData { name = "" };
             return Results.Json(row == null ? Fail<BankTinData>("Организация с таким ИНН не найдена") : Ok(row));
         }));
     }
