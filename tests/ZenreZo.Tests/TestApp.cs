@@ -20,6 +20,8 @@ public sealed class TestApp : BunitContext
     public FakeBrowser Browser { get; } = new();
     public Store Store => Server.Services.GetRequiredService<Store>();
 
+    static TestApp() => DefaultWaitTimeout = TimeSpan.FromSeconds(15);
+
     public TestApp(string host = "park1.localhost")
     {
         var baseUri = $"http://{host}/";
@@ -40,6 +42,13 @@ public sealed class TestApp : BunitContext
         var auth = Services.GetRequiredService<Client.Authentication.IAuthenticationService>();
         var result = await auth.Login(new Library.Models.Authentication.AuthenticationUserModel { Login = login, Password = password, Domain = new Uri(Navigation.BaseUri).Host.Split('.')[0] });
         Assert.False(string.IsNullOrEmpty(result?.token));
+    }
+
+    /// <summary>Types into an input as a user does: AntDesign inputs take the value on input, then change.</summary>
+    public static void Type<T>(IRenderedComponent<T> cut, string selector, string value) where T : IComponent
+    {
+        cut.Find(selector).Input(value);
+        cut.Find(selector).Change(value);
     }
 
     protected override void Dispose(bool disposing)
@@ -87,6 +96,9 @@ public class FakeBrowser : IJSRuntime
             "deleteCookie" => Cookies.Remove((string)args[0]!),
             _ => null
         };
-        return new ValueTask<TValue>(result is TValue value ? value : default!);
+        if (result is TValue value) return new ValueTask<TValue>(value);
+        // AntDesign reads objects (element sizes and the like) back from its own calls.
+        object? fallback = typeof(TValue) == typeof(string) ? "" : typeof(TValue).IsClass && typeof(TValue).GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance<TValue>() : default(TValue);
+        return new ValueTask<TValue>((TValue)fallback!);
     }
 }

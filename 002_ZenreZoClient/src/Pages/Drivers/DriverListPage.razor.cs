@@ -526,7 +526,7 @@ namespace ZenreZo.Client.Pages.Drivers
             }
             else if (!string.IsNullOrEmpty(Name))
             {
-                StaticDatas.StaticDatas.SetPark(Name ?? "");
+                Utils.StaticDatas.StaticDatas.SetPark(Name ?? "");
             }
 
             ChangeStates();
@@ -645,6 +645,8 @@ namespace ZenreZo.Client.Pages.Drivers
             }
             else
             {
+                // A refused change puts the rows back to the state the server kept.
+                this.items.Where(w => w.DriverId == model.DriverId).ToList().ForEach(f => f.IsChargeLocked = !data.IsChargeLocked);
                 Notice.Error(new Exception(result.Message));
             }
 

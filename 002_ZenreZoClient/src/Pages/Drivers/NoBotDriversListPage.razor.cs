@@ -10,6 +10,7 @@ using ZenreZo.Client.Pages.BasePage;
 using ZenreZo.Client.Resources.Words;
 using ZenreZo.Library.Models.ApiModels.Drivers;
 using ZenreZo.Client.Services.AppApi.DriverApi;
+using InActiveDriverModel = ZenreZo.Library.Models.ApiModels.Drivers.InActiveDriverModel;
 
 namespace ZenreZo.Client.Pages.Drivers;
 
@@ -320,7 +321,7 @@ public class NoBotDriversListPage : BaseRazorComponent
 
     private RenderFragment BuildFleetLinkCell(DriverInfoModel driver) => builder =>
     {
-        string url = "https://fleet.yandex.ru/drivers/" + driver.ApiId + "/details?park_id=" + userData.ParkId;
+        string url = "https://fleet.yandex.ru/drivers/" + driver.DriverId + "/details?park_id=" + userData.ParkId;
         builder.OpenElement(127, "a");
         builder.AddAttribute(128, "href", url);
         builder.AddAttribute(129, "target", "_blank");

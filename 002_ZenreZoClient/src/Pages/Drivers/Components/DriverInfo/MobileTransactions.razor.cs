@@ -37,7 +37,7 @@ public class MobileTransactions : ComponentBase
 
     private BalanceInfo selectedBalanceModel;
 
-    private TransactionsTabs filter = Transactions;
+    private TransactionsTabs filter = TransactionsTabs.Transactions;
 
     private void filterChanged(TransactionsTabs filter)
     {
