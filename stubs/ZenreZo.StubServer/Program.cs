@@ -26,6 +26,7 @@ app.MapTelegramTermsEndpoints();
 app.MapPayoutEndpoints();
 app.MapStatsEndpoints();
 app.MapSelfEmploymentEndpoints();
+app.MapDriverEndpoints();
 app.MapSharedEndpoints();
 
 app.MapStaticAssets();
