@@ -269,7 +269,7 @@ public class ClientTopNavBar : BaseRazorComponent
             }
         }
 
-        if (isHasRole("chargeFromDriverDeposit") || isHasRole("fill_deposite") || isHasRole("refund_delivery") || isHasRole("salary"))
+        if (isHasRole("chargeFromDriverDeposit") || isHasRole("fill_deposite") || isHasRole("refund_delivery") || isHasRole("salary") || isHasRole("debit_history"))
         {
             builder.OpenComponent<SubMenu>(9);
             builder.AddAttribute(10, "TitleTemplate", transactionMenu);

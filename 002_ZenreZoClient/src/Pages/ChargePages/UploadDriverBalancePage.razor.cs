@@ -51,6 +51,7 @@ namespace ZenreZo.Client.Pages.ChargePages
             {
                 // Any value other than "History" falls back to the import view.
                 viewType = ViewType.History.ToString() == value ? ViewType.History : ViewType.ImportExcel;
+                LoadData();
             }
         }
 
@@ -115,6 +116,7 @@ namespace ZenreZo.Client.Pages.ChargePages
         protected override void OnInitialized()
         {
             fillSelectorInfos();
+            base.OnInitialized();
         }
 
         protected override async void LoadData()

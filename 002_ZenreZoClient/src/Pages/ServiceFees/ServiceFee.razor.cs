@@ -103,6 +103,7 @@ public partial class ServiceFee : BaseRazorComponent
     private void DateChanged(DateTime date)
     {
         selectedDate = date;
+        ClearAndLoadData();
     }
 
     private void ActiveteTab(object tab)
@@ -163,7 +164,9 @@ public partial class ServiceFee : BaseRazorComponent
             var toDate = selectedDate;
             var response = await talnorenApi.GetDebitList(fromDate, toDate);
             // A null Data becomes an empty list, so the table and the count below never get null.
-            debitList = response.Data ?? new List<Library.Models.ApiModels.MainAdmin.TaxiParks.TalnoRenWalletHistory>();
+            allDebits = response.Data ?? new List<Library.Models.ApiModels.MainAdmin.TaxiParks.TalnoRenWalletHistory>();
+            // A tab other than All keeps the debits whose type is the tab's name.
+            debitList = activeFilter == ServiceFeeTabs.All ? allDebits : allDebits.Where(d => d.type == activeFilter.ToString()).ToList();
 
             // The pager takes its page count from _total.
             _total = debitList.Count();
@@ -172,7 +175,18 @@ public partial class ServiceFee : BaseRazorComponent
         }
         catch (Exception ex)
         {
+            _loading = false;
             Notice.Error(ex);
         }
     }
+
+    private List<Library.Models.ApiModels.MainAdmin.TaxiParks.TalnoRenWalletHistory> allDebits = new();
+
+    /// <summary>
+    /// The debits of the chosen month with one of the given tabs' types, in sums (amounts come in
+    /// hundredths).
+    /// </summary>
+    private decimal MonthSum(params ServiceFeeTabs[] tabs) =>
+        allDebits.Where(d => d.added_on?.Year == selectedDate.Year && d.added_on?.Month == selectedDate.Month && tabs.Any(t => t.ToString() == d.type))
+            .Sum(d => d.amount ?? 0) / 100;
 }
