@@ -27,6 +27,7 @@ app.MapPayoutEndpoints();
 app.MapStatsEndpoints();
 app.MapSelfEmploymentEndpoints();
 app.MapDriverEndpoints();
+app.MapMoneyEndpoints();
 app.MapSharedEndpoints();
 
 app.MapStaticAssets();
