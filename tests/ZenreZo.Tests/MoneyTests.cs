@@ -30,7 +30,6 @@ public class MoneyTests
         where TPage : IComponent
     {
         var app = new TestApp();
-        app.Services.AddSingleton<IJSRuntime>(new AntBrowser(app.Browser));
         await app.SignIn(login, password);
         var layout = new MainLayout { userData = (await app.Services.GetRequiredService<AppApiService>().GetMe()).Data };
         var notices = app.Render<AntContainer>();
@@ -247,24 +246,3 @@ public class MoneyTests
     }
 }
 
-/// <summary>
-/// The test browser, answering AntDesign's measuring calls (element and window sizes) with empty
-/// objects instead of null, as a browser answers them with zero sizes.
-/// </summary>
-public sealed class AntBrowser : IJSRuntime
-{
-    private readonly FakeBrowser _browser;
-
-    public AntBrowser(FakeBrowser browser) => _browser = browser;
-
-    public ValueTask<TValue> InvokeAsync<TValue>(string identifier, object?[]? args) => InvokeAsync<TValue>(identifier, CancellationToken.None, args);
-
-    public async ValueTask<TValue> InvokeAsync<TValue>(string identifier, CancellationToken cancellationToken, object?[]? args)
-    {
-        var value = await _browser.InvokeAsync<TValue>(identifier, cancellationToken, args);
-        var type = typeof(TValue);
-        if (value == null && type.IsClass && type != typeof(string) && type != typeof(object) && type.GetConstructor(Type.EmptyTypes) != null)
-            return (TValue)Activator.CreateInstance(type)!;
-        return value;
-    }
-}

@@ -17,7 +17,6 @@ public class PayoutTests
     private static async Task<(TestApp app, IRenderedComponent<App> cut)> Open(string path, Action<StubServer.Park>? change = null)
     {
         var app = new TestApp();
-        app.Services.AddSingleton<IJSRuntime>(new LayoutBrowser(app.Browser));
         change?.Invoke(app.Store.Parks[0]);
         await app.SignIn();
         app.Navigation.NavigateTo(path);
@@ -167,18 +166,3 @@ public class PayoutTests
     }
 }
 
-/// <summary>
-/// The in-memory browser, answering AntDesign's layout queries with an empty object instead of
-/// null: the payouts submenu is active on these pages and measures itself.
-/// </summary>
-public class LayoutBrowser(FakeBrowser browser) : IJSRuntime
-{
-    public ValueTask<TValue> InvokeAsync<TValue>(string identifier, object?[]? args) => InvokeAsync<TValue>(identifier, CancellationToken.None, args);
-
-    public async ValueTask<TValue> InvokeAsync<TValue>(string identifier, CancellationToken cancellationToken, object?[]? args)
-    {
-        var value = await browser.InvokeAsync<TValue>(identifier, cancellationToken, args);
-        return value is null && typeof(TValue) != typeof(string) && typeof(TValue).GetConstructor(Type.EmptyTypes) != null
-            ? Activator.CreateInstance<TValue>() : value;
-    }
-}

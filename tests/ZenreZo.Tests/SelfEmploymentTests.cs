@@ -17,7 +17,6 @@ public class SelfEmploymentTests
     private static async Task<(TestApp App, IRenderedComponent<IComponent> Cut)> Open(TestApp? app = null)
     {
         app ??= new TestApp();
-        app.Services.AddSingleton<IJSRuntime>(new MeasuringBrowser(app.Browser));
         await app.SignIn();
         // The page with the container of AntDesign's notices, as App renders it.
         var cut = (IRenderedComponent<IComponent>)app.Render(b =>
@@ -56,17 +55,6 @@ public class SelfEmploymentTests
             await input.ChangeAsync(new ChangeEventArgs { Value = value });
         });
 
-    /// <summary>AntDesign's measuring calls get an empty object instead of null; the rest goes to the fake browser.</summary>
-    private sealed class MeasuringBrowser(FakeBrowser browser) : IJSRuntime
-    {
-        public ValueTask<TValue> InvokeAsync<TValue>(string identifier, object?[]? args) => InvokeAsync<TValue>(identifier, CancellationToken.None, args);
-
-        public async ValueTask<TValue> InvokeAsync<TValue>(string identifier, CancellationToken cancellationToken, object?[]? args)
-        {
-            var value = await browser.InvokeAsync<TValue>(identifier, cancellationToken, args);
-            return value is null && typeof(TValue) != typeof(string) && typeof(TValue).GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance<TValue>() : value;
-        }
-    }
 
     [Fact]
     public async Task Drivers_are_counted_filtered_by_tab_searched_and_paged()

@@ -35,7 +35,7 @@ public class ShellTests
 
         cut.WaitForAssertion(() => Assert.Contains("25,400,000", cut.Markup));
         Assert.Contains("Директор", cut.Markup);
-        Assert.Contains("Рассылка", cut.Markup);
+        Assert.Contains("href=\"telegramSender\"", cut.Markup);
         Assert.True(app.Browser.LocalStorage.ContainsKey("token"));
     }
 
@@ -46,10 +46,10 @@ public class ShellTests
 
         var cut = SignInThroughPage(app, "operator", "operator123");
 
-        cut.WaitForAssertion(() => Assert.Contains("Водители", cut.Markup));
+        cut.WaitForAssertion(() => Assert.Contains("href=\"transactions\"", cut.Markup));
         Assert.Contains("Оператор", cut.Markup);
-        Assert.DoesNotContain("Рассылка", cut.Markup);
-        Assert.DoesNotContain("Пользователи", cut.Markup);
+        Assert.DoesNotContain("href=\"telegramSender\"", cut.Markup);
+        Assert.DoesNotContain("href=\"users\"", cut.Markup);
     }
 
     [Fact]
