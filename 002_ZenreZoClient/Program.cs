@@ -72,6 +72,7 @@ namespace ZenreZo.Client
             services.AddScoped<SelfEmploymentApiService>();
             services.AddScoped<TelegramService>();
             services.AddScoped<SettingService>();
+            services.AddScoped<TaxiParkService>();
             services.AddScoped<NoticeHelper>();
             services.AddScoped<CurrentUserHelper>();
             services.AddScoped<CopyService>();

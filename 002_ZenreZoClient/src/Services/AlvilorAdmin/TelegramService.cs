@@ -28,9 +28,9 @@ namespace ZenreZo.Client.Services.AlvilorAdmin
                     try
                     {
                         var app = Files[i];
-                        // A file larger than 512,000 bytes makes this throw, so one oversized
-                        // image fails the whole upload before any request is sent.
-                        var file = new StreamContent(app.OpenReadStream(maxAllowedSize: 512_000));
+                        // A file larger than 3 MB (the limit the dialogs check) makes this throw,
+                        // so one oversized image fails the whole upload before any request is sent.
+                        var file = new StreamContent(app.OpenReadStream(maxAllowedSize: 3 * 1024 * 1024));
                         // The quotes are part of the form field name, so the server receives the
                         // part under the quoted name "files"; every file shares that name.
                         formData.Add(file, "\"files\"", app.Name);
@@ -62,6 +62,13 @@ namespace ZenreZo.Client.Services.AlvilorAdmin
             var content = await response;
 
             // An empty or unreadable body gives false, the same as a server refusal.
+            return JsonConvert.DeserializeObject<BaseResponse<bool>>(content)?.Data ?? false;
+        }
+
+        public async Task<bool> SendMessageToAll(TelegramPostRequest request)
+        {
+            var content = await _apiService.GetData("/api/AlvilorAdmin/SendPostToAll", HttpMethod.Post, request);
+
             return JsonConvert.DeserializeObject<BaseResponse<bool>>(content)?.Data ?? false;
         }
 

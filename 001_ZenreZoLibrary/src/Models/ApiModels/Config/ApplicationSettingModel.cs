@@ -1,3 +1,5 @@
+using ZenreZo.Library.Models.ApiModels.MainAdmin.TaxiParks;
+
 namespace ZenreZo.Library.Models.ApiModels.Config
 {
     /// <summary>
@@ -6,5 +8,6 @@ namespace ZenreZo.Library.Models.ApiModels.Config
     public class ApplicationSettingModel
     {
         public YandexConfig YandexConfig { get; set; } = new YandexConfig();
+        public AppConfig Config { get; set; } = new AppConfig();
     }
 }

@@ -14,7 +14,6 @@ using ZenreZo.Client.Components.Tab;
 using ZenreZo.Client.Pages.BasePage;
 using ZenreZo.Client.Pages.MainAdminPages.ParksListPage.Components;
 using ZenreZo.Client.Utils.StaticDatas;
-using ZenreZo.Client.Utils.Tools;
 using ZenreZo.Library.Models.ApiModels.MainAdmin.AuthModels;
 using ZenreZo.Library.Models.ApiModels.MainAdmin.TaxiParks;
 
@@ -22,7 +21,7 @@ namespace ZenreZo.Client.Pages.MainAdminPages.ParksListPage;
 
 [Authorize]
 [Route("/parks")]
-public class ParksListPage : BaseRazorComponent
+public class ParksListPage : BaseRazorComponent, IDisposable
 {
     private string searchText = "";
     private TaxiParkStatus statusParks = TaxiParkStatus.All;
@@ -110,6 +109,7 @@ public class ParksListPage : BaseRazorComponent
                 input.AddComponentReferenceCapture(2, value => searchControl = (SearchControl)value);
                 input.CloseComponent();
             }));
+            builder.AddAttribute(71, "PassNewTaxiPark", EventCallback.Factory.Create<(Guid, bool)>(this, _ => ResetFilters()));
             builder.AddComponentReferenceCapture(72, value => topActionsIndex = (TopActions)value);
             builder.CloseComponent();
             builder.CloseElement();
@@ -168,8 +168,8 @@ public class ParksListPage : BaseRazorComponent
         StaticDatas.RemovePark();
         mainLayout.ChangedState();
 
-        // Removing before adding keeps one subscription on the layout event if this page is
-        // initialised again.
+        // Removing before adding keeps one subscription of this instance; Dispose removes it when
+        // the page is left.
         mainLayout.RefreshParkMethod -= GetUserInfo;
         mainLayout.RefreshParkMethod += GetUserInfo;
 
@@ -263,6 +263,11 @@ public class ParksListPage : BaseRazorComponent
     }
 
     private SearchControl searchControl;
+
+    public void Dispose()
+    {
+        mainLayout.RefreshParkMethod -= GetUserInfo;
+    }
     
     private void Export()
     {

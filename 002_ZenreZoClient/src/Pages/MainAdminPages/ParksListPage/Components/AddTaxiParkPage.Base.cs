@@ -1,6 +1,7 @@
 using Microsoft.AspNetCore.Components;
 using Microsoft.JSInterop;
 using ZenreZo.Client.Services.MainAdminServices.ApiServices;
+using ZenreZo.Client.Utils;
 using ZenreZo.Library.Models.ApiModels.MainAdmin.TaxiParks;
 
 namespace ZenreZo.Client.Pages.MainAdminPages.ParksListPage.Components;
@@ -14,6 +15,7 @@ public class _AddTaxiBasePageClass : ComponentBase
 
     [Inject] public IJSRuntime? JSRuntime { get; set; }
     [Inject] public TaxiParkService? taxiParkService { get; set; }
+    [Inject] public NavigationManager? NavManager { get; set; }
 
     public async Task Step2(string taxiParkName, string domain)
     {
@@ -26,7 +28,7 @@ public class _AddTaxiBasePageClass : ComponentBase
         if (JSRuntime != null)
         {
             // The domain is lowercased before being used as the subdomain.
-            await JSRuntime.InvokeVoidAsync("openUrlInNewTab","https://"+domain.ToLower()+".fleetportal.example");
+            await JSRuntime.InvokeVoidAsync("openUrlInNewTab", NavManager!.ParkSiteUrl(domain.ToLower()));
         }
 
         if (taxiParkService != null)

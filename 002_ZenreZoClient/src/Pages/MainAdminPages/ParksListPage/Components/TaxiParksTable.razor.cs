@@ -9,12 +9,11 @@ using System.Diagnostics;
 using System.Linq.Expressions;
 using ZenreZo.Client.Components.NewFolder;
 using ZenreZo.Client.Components.Tab;
-using ZenreZo.Client.Components.TaxiParkTransactions;
 using ZenreZo.Client.Pages.BasePage;
 using ZenreZo.Client.Resources.Words;
 using ZenreZo.Client.Services;
 
-using ZenreZo.Client.Utils.Requests;
+using ZenreZo.Client.Utils;
 using ZenreZo.Client.Utils.StaticDatas;
 using ZenreZo.Library.Helpers;
 using ZenreZo.Library.Models.ApiModels.MainAdmin.Base;
@@ -91,7 +90,6 @@ namespace ZenreZo.Client.Pages.MainAdminPages.ParksListPage.Components
             builder.AddAttribute(7, "PageIndex", (object)_pageIndex);
             builder.AddAttribute(8, "PageSize", (object)_pageSize);
             builder.AddAttribute(9, "ScrollY", "55vh");
-            builder.AddAttribute(10, "Resizable", true);
             builder.AddAttribute(11, "Size", (object)TableSize.Small);
             builder.AddAttribute(12, "OnPageSizeChange", EventCallback.Factory.Create<PaginationEventArgs>(this, PageChanged));
             builder.AddAttribute(13, "OnPageIndexChange", EventCallback.Factory.Create<PaginationEventArgs>(this, PageChanged));
@@ -141,7 +139,7 @@ namespace ZenreZo.Client.Pages.MainAdminPages.ParksListPage.Components
                     columns.CloseComponent();
 
                     columns.OpenComponent<PropertyColumn<GetTaxiParkItem, decimal?>>(37);
-                    columns.AddAttribute(38, "Title", "Баланс");
+                    columns.AddAttribute(38, "Title", "Overdraft");
                     columns.AddAttribute(39, "Property", (object)(Expression<Func<GetTaxiParkItem, decimal?>>)(c => c.OverDraft));
                     columns.AddAttribute(40, "ChildContent", balanceError);
                     columns.CloseComponent();
@@ -274,7 +272,6 @@ namespace ZenreZo.Client.Pages.MainAdminPages.ParksListPage.Components
                                         confirm.AddAttribute(115, "Spin", _deleting && context.Id == _taxiParkToBeDeleted);
                                         confirm.AddAttribute(116, "TwotoneColor", "red");
                                         confirm.AddAttribute(117, "Theme", "outline");
-                                        confirm.AddAttribute(118, "AriaLabel", "Удалить");
                                         confirm.CloseComponent();
                                         confirm.OpenElement(119, "span");
                                         confirm.AddAttribute(120, "style", "padding-left:6px;");
@@ -403,7 +400,7 @@ namespace ZenreZo.Client.Pages.MainAdminPages.ParksListPage.Components
                             menu.AddAttribute(190, "ChildContent", new RenderFragment(item =>
                             {
                                 item.OpenElement(191, "a");
-                                item.AddAttribute(192, "href", "https://" + context.Domain + ".parks.example/");
+                                item.AddAttribute(192, "href", navManager.ParkSiteUrl(context.Domain));
                                 item.AddAttribute(193, "style", "display:flex; align-items:center;");
                                 item.AddAttribute(194, "target", "_blank");
                                 item.OpenComponent<Icon>(195);
@@ -555,7 +552,7 @@ namespace ZenreZo.Client.Pages.MainAdminPages.ParksListPage.Components
         {
             try
             {
-                telegramSendMessage.ModelVisiblity(visibility: true, toTero: false);
+                telegramSendMessage.ModelVisiblity(visibility: true, isForAll: false);
                 telegramSendMessage.PassData(taxi);
 
             }
@@ -722,11 +719,13 @@ namespace ZenreZo.Client.Pages.MainAdminPages.ParksListPage.Components
 
         public async Task ResetAll()
         {
-            // Filters and the query are cleared and loading restarts at skip 0 with the current
+            // Filters and the query are cleared and loading restarts on page 1 with the current
             // page size.
+            _pageIndex = 1;
             request.Status = null;
             request.OnlyTaxi = null;
             request.query = "";
+            searchText = "";
             await GetParks(0, _pageSize);
             StateHasChanged();
         }
@@ -741,6 +740,7 @@ namespace ZenreZo.Client.Pages.MainAdminPages.ParksListPage.Components
             {
                 request.Status = status;
             }
+            _pageIndex = 1;
             await GetParks(0, _pageSize, searchText);
         }
         public async Task TabParkTypeChanged(ParkTypes status)
@@ -756,6 +756,7 @@ namespace ZenreZo.Client.Pages.MainAdminPages.ParksListPage.Components
                 request.OnlyTaxi =true;
             }
             else {  request.OnlyTaxi = false; }
+            _pageIndex = 1;
             await GetParks(0, _pageSize, searchText);
         }
 

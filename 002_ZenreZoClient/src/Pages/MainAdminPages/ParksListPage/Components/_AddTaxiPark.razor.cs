@@ -9,6 +9,7 @@ using Microsoft.AspNetCore.Components.Forms;
 using ZenreZo.Client.Utils.MainAdmin;
 using ZenreZo.Client.Pages.BasePage;
 using ZenreZo.Client.Services;
+using ZenreZo.Client.Utils;
 namespace ZenreZo.Client.Pages.MainAdminPages.ParksListPage.Components;
 
 public partial class _AddTaxiPark
@@ -41,7 +42,7 @@ public partial class _AddTaxiPark
 
     private AdminApiBaseResponseModel<CreateTaxiParkApiResponse> createReposne = new();
 
-    private string url { get { return "https://" + model.Domain.ToLower() + ".taxiparks.example"; } }
+    private string url { get { return NavManager!.ParkSiteUrl(model.Domain.ToLower()); } }
 
     private async Task HandleCancel(MouseEventArgs e)
     {
@@ -76,7 +77,7 @@ public partial class _AddTaxiPark
             taxiParkId = TaxiPark.Id;
             model.Domain = TaxiPark.Domain ?? "";
             model.Name = TaxiPark.Name ?? "";
-            switch (TaxiPark.ConfigStep)
+            switch ((int)TaxiPark.ConfigStep)
             {
                 case -1:
                     CurrentStep = -1;

@@ -66,9 +66,10 @@ namespace ZenreZo.Client.Pages.MainAdminPages.ParksListPage.Components
                })))));
                 __builder2.AddAttribute(21, "ValueChanged", (object)(Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<DateTime?[]?>(this, new System.Func<DateTime?[]?, System.Threading.Tasks.Task>((e) =>
                {
+                   this.selectedRange = e;
                    return this.Search(TaxiPark);
                })))));
-                __builder2.AddAttribute(22, "OnChange", (object)(Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<AntDesign.DateRangeChangedEventArgs<DateTime?[]?>>(((object)this), new System.Func<AntDesign.DateRangeChangedEventArgs<DateTime?[]?>, System.Threading.Tasks.Task>((e) =>
+                __builder2.AddAttribute(22, "OnChange", (object)(Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<AntDesign.DateRangeChangedEventArgs>(((object)this), new System.Func<AntDesign.DateRangeChangedEventArgs, System.Threading.Tasks.Task>((e) =>
                 {
                     return this.Search(this.TaxiPark);
                 })))));

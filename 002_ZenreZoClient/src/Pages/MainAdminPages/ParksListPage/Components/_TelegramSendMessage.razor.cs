@@ -17,11 +17,8 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Net.Http.Json;
 using System.Threading.Tasks;
-using ZenreZo.Client.Services.Store.TaxiParkStore;
 using ZenreZo.Library.Models;
-using ZenreZo.Library.Models.ApiModels.MainAdmin.CorporationCabinetApplication;
-using ZenreZo.Library.Models.ApiModels.MainAdmin.Driver;
-using ZenreZo.Library.Models.ApiModels.MainAdmin.Telegram;
+using ZenreZo.Library.Models.ApiModels.AlvilorAdmin;
 using ZenreZo.Library.Models.ApiModels.MainAdmin.TaxiParks;
 
 namespace ZenreZo.Client.Pages.MainAdminPages.ParksListPage.Components;
@@ -29,7 +26,7 @@ namespace ZenreZo.Client.Pages.MainAdminPages.ParksListPage.Components;
 public class _TelegramSendMessage : ComponentBase
 {
     [Inject]
-    MultidriverAdmin.Services.ApiService.AdminTelegramService telegramService { get; set; }
+    ZenreZo.Client.Services.AlvilorAdmin.TelegramService telegramService { get; set; }
     [Inject]
     IJSRuntime jSRuntime { get; set; }
     [Inject]
@@ -212,7 +209,7 @@ public class _TelegramSendMessage : ComponentBase
             {
                 // Files are uploaded before they are attached. The returned strings become the
                 // image sources and later ImagePaths. A null result attaches nothing.
-                var uploadedFiles = await telegramService.UploadFiles(brFiles);
+                var uploadedFiles = (await telegramService.UploadFiles(brFiles)).Data;
                 if (uploadedFiles != null)
                 {
                     Files.AddRange(uploadedFiles);

@@ -13,13 +13,10 @@ using OneOf;
 
 using ZenreZo.Client.Pages.BasePage;
 using ZenreZo.Client.Pages.MainAdminPages.ParksListPage.Components.AddNewPark.Steps;
-using ZenreZo.Client.Pages.Pages.Components.SnackNotices;
 using ZenreZo.Client.Services.MainAdminServices.ApiServices;
 using ZenreZo.Library.Models.ApiModels.Config;
-using ZenreZo.Library.Models.ApiModels.MainAdmin.Dto;
 using ZenreZo.Library.Models.ApiModels.MainAdmin.Settings;
 using ZenreZo.Library.Models.ApiModels.MainAdmin.TaxiParks;
-using ZenreZo.Library.Responses;
 
 using static System.Net.WebRequestMethods;
 
@@ -113,6 +110,7 @@ public class AddTaxiPark : BaseRazorComponent
                 // The step's close argument is ignored, and closing goes to the parent's Hide
                 // callback.
                 content.AddAttribute(25, "CloseModal", EventCallback.Factory.Create(this, new Func<object, Task>(_ => Hide.InvokeAsync())));
+                content.AddComponentReferenceCapture(34, value => step2AddPark = (Step2AddPark)value);
                 content.CloseComponent();
                 break;
             case 3:

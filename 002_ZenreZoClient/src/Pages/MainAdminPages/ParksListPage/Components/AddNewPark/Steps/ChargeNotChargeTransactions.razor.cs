@@ -41,9 +41,9 @@ public class ChargeNotChargeTransactions : ComponentBase
 
         builder.OpenElement(2, "div");
         builder.AddAttribute(3, "class", "transactions-wrapper");
-        renderCategoryCard(builder, 4, "Не меняет баланс", BalanceRuleType.NotChangeBalance);
-        renderCategoryCard(builder, 5, "Не списывать с баланса", BalanceRuleType.NotCharge);
-        renderCategoryCard(builder, 6, "Списать пополнение баланс", BalanceRuleType.ChargeTopUp);
+        renderCategoryCard(builder, 4, "Не меняет баланс", BalanceRuleType.none);
+        renderCategoryCard(builder, 5, "Не списывать с баланса", BalanceRuleType.notCharge);
+        renderCategoryCard(builder, 6, "Списать пополнение баланс", BalanceRuleType.charge);
         builder.CloseElement();
 
         builder.OpenElement(7, "div");

@@ -46,7 +46,7 @@ namespace ZenreZo.Client.Pages.MainAdminPages.ParksListPage.Components.AddNewPar
                
 
                 var createResult = await taxiParkService.CreateTaxiPark(CreateParkRequest);
-                string TaxiParkId = createResult.Data.Id;
+                var TaxiParkId = createResult.Data?.Id;
 
                 if (createResult.Success)
                 {

@@ -7,7 +7,6 @@ using Microsoft.JSInterop;
 using System.Threading.Tasks;
 using ZenreZo.Client.Services;
 using ZenreZo.Client.Services.MainAdminServices.ApiServices;
-using ZenreZo.Library.Models.ApiModels.MainAdmin.Pants.NewFolder;
 
 namespace ZenreZo.Client.Pages.MainAdminPages.ParksListPage.Components.AddNewPark.Steps;
 
@@ -20,7 +19,7 @@ public class Step1AddPark : ComponentBase
     [Inject]
     SettingService SettingService { get; set; }
     [Inject]
-    AlvilorAdmin.Services.ApiService.TaxiParkService parkService { get; set; }
+    TaxiParkService parkService { get; set; }
     [Inject]
     IJSRuntime JSRuntime { get; set; }
 

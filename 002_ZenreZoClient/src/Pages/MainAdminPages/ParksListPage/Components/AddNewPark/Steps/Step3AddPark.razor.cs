@@ -11,7 +11,6 @@ using ZenreZo.Client.Services.AppApi.PartnerApi;
 using ZenreZo.Client.Utils;
 using ZenreZo.Client.Services;
 using ZenreZo.Client.Services.MainAdminServices.ApiServices;
-using ZenreZo.Library.Models.ApiModels.MainAdmin.Pants.NewFolder;
 
 namespace ZenreZo.Client.Pages.MainAdminPages.ParksListPage.Components.AddNewPark.Steps;
 
@@ -30,7 +29,7 @@ public class Step3AddPark : ComponentBase
     [Inject]
     SettingService SettingService { get; set; }
     [Inject]
-    AlvilorAdmin.Services.ApiService.TaxiParkService parkService { get; set; }
+    TaxiParkService parkService { get; set; }
 
     [Parameter]
     public ZenreZo.Library.Models.ApiModels.Config.YandexConfig YandexConfig { get; set; } = new();
@@ -177,8 +176,8 @@ public class Step3AddPark : ComponentBase
             // overwritten each time.
             transactionConfigure.ParkName = ParkName;
             transactionConfigure.YandexConfig = YandexConfig;
-            SettingService.configureTransactions(transactionConfigure);
-            // Step 4 is requested only if building and sending the configuration threw nothing.
+            await SettingService.configureTransactions(transactionConfigure);
+            // Step 4 is requested only if saving the configuration threw nothing.
             // Both validation checks above must also pass.
             await ChangeStep.InvokeAsync(4);
         }
