@@ -73,6 +73,7 @@ namespace ZenreZo.Client
             services.AddScoped<TelegramService>();
             services.AddScoped<SettingService>();
             services.AddScoped<StatsService>();
+            services.AddScoped<TaxiParkService>();
             services.AddScoped<NoticeHelper>();
             services.AddScoped<CurrentUserHelper>();
             services.AddScoped<CopyService>();

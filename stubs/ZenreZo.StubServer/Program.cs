@@ -28,6 +28,7 @@ app.MapStatsEndpoints();
 app.MapSelfEmploymentEndpoints();
 app.MapDriverEndpoints();
 app.MapMoneyEndpoints();
+app.MapAdminEndpoints();
 app.MapSharedEndpoints();
 
 app.MapStaticAssets();
