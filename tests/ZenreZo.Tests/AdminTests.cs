@@ -27,27 +27,7 @@ public class AdminTests
 {
     private static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
 
-    /// <summary>The admin host; IConfiguration is what the WebAssembly host registers for the broadcast dialog.</summary>
-    private static TestApp NewApp()
-    {
-        var app = new TestApp("admin.localhost");
-        app.Services.AddSingleton<IConfiguration>(new ConfigurationBuilder().Build());
-        app.Services.AddSingleton<IJSRuntime>(new AntBrowser(app.Browser));
-        return app;
-    }
-
-    /// <summary>The test browser, answering AntDesign's calls that read element sizes back with an empty object.</summary>
-    private sealed class AntBrowser(FakeBrowser browser) : IJSRuntime
-    {
-        public ValueTask<TValue> InvokeAsync<TValue>(string identifier, object?[]? args) => InvokeAsync<TValue>(identifier, CancellationToken.None, args);
-
-        public async ValueTask<TValue> InvokeAsync<TValue>(string identifier, CancellationToken cancellationToken, object?[]? args)
-        {
-            var value = await browser.InvokeAsync<TValue>(identifier, cancellationToken, args);
-            return value is null && typeof(TValue) != typeof(string) && typeof(TValue).GetConstructor(Type.EmptyTypes) != null
-                ? Activator.CreateInstance<TValue>() : value;
-        }
-    }
+    private static TestApp NewApp() => new("admin.localhost");
 
     /// <summary>Signs the admin in as the admin login page does and opens /parks in the app.</summary>
     private static IRenderedComponent<App> OpenParks(TestApp app, string user = "admin", string password = "admin123")

@@ -14,10 +14,14 @@ public class StatsTests
 {
     private static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
 
-    /// <summary>Signs in on the admin host, moves the seeded December 2026 activity into the current month and opens /driverStats.</summary>
+    /// <summary>
+    /// Signs in on the admin host with the three parks that have drivers, moves the seeded December
+    /// 2026 activity into the current month and opens /driverStats.
+    /// </summary>
     private static async Task<(TestApp App, IRenderedComponent<App> Cut)> Open(string user = "admin", string password = "admin123")
     {
         var app = new TestApp("admin.localhost");
+        app.Store.Parks.RemoveAll(p => p.Domain is not ("park1" or "unique" or "delivery"));
         foreach (var driver in app.Store.Parks.SelectMany(p => p.Drivers).Where(d => d.LastActivity is { Year: 2026, Month: 12 }))
             driver.LastActivity = DateTime.Now;
         await app.Services.GetRequiredService<AdminAuthenticationService>().GetToken(new LoginRequest { UserName = user, Password = password });

@@ -2,6 +2,7 @@ using System.Text.Json;
 using Bunit;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Mvc.Testing;
+using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.JSInterop;
 using ZenreZo.Client;
@@ -31,6 +32,8 @@ public sealed class TestApp : BunitContext
         var http = Server.CreateDefaultClient(new Uri(baseUri));
         Services.AddScoped(_ => http);
         Services.AddSingleton<IJSRuntime>(Browser);
+        // The WebAssembly host registers its configuration (wwwroot/appsettings.json) itself.
+        Services.AddSingleton<IConfiguration>(new ConfigurationBuilder().Build());
         Services.AddSingleton<NavigationManager>(new TestNavigation(baseUri));
     }
 
