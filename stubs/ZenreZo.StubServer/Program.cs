@@ -22,6 +22,7 @@ if (app.Environment.IsDevelopment())
     app.UseWebAssemblyDebugging();
 
 app.MapCoreEndpoints();
+app.MapSettingEndpoints();
 app.MapSharedEndpoints();
 
 app.MapStaticAssets();

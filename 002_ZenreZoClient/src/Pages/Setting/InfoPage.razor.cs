@@ -109,6 +109,7 @@ public class InfoPage : BaseRazorComponent
                 else
                 {
                     Notice.Show(result.Message, "", NotificationType.Error);
+                    return;
                 }
 
                 // Work rules are fetched only when the partner has self-employment settings.
@@ -164,6 +165,11 @@ public class InfoPage : BaseRazorComponent
             catch (Exception ex)
             {
                 Notice.Error(ex, "", NotificationType.Error);
+            }
+            finally
+            {
+                loading = false;
+                StateHasChanged();
             }
         }
 
@@ -282,12 +288,12 @@ public class InfoPage : BaseRazorComponent
         List<IdNameModel> selectedRows = new List<IdNameModel>();
 
         /// <summary>
-        /// Matches on the rule Id, not the category. The refresh puts the category back into the
-        /// pick list.
+        /// Matches the rule itself, since unsaved rules all have Id 0. The refresh puts the category
+        /// back into the pick list.
         /// </summary>
         private void removeItem(BalanceRuleType type, PartnerBalanceRuleModel item)
         {
-            var c = partnerModel.BalanceRuleList.FirstOrDefault(f => f.Id == item.Id);
+            var c = partnerModel.BalanceRuleList.FirstOrDefault(f => f == item);
 
             if (c != null)
                 partnerModel.BalanceRuleList.Remove(c);
@@ -556,7 +562,8 @@ public class InfoPage : BaseRazorComponent
         }
 
         /// <summary>
-        /// On open, LoadData is started without being awaited, and the search and list are reset.
+        /// On open, the search is reset and LoadData is started without being awaited, then the list
+        /// is reset.
         /// The pending queue is cleared only after a 1.5 s wait. Closing just hides the modal.
         /// Edits already applied to row objects are discarded when the list is reset on the next
         /// open.
@@ -566,8 +573,8 @@ public class InfoPage : BaseRazorComponent
             _exceptionalDriver = isOpen;
             if (isOpen)
             {
-                LoadData();
                 searchTextValue = "";
+                LoadData();
                 exceptionalDrivers = new List<ExceptionalDriverModel>();
                 StateHasChanged();
                 StateHasChanged();
@@ -1066,6 +1073,13 @@ public class InfoPage : BaseRazorComponent
                 builder.CloseElement();
             }
 
+            // Opens the dialog of drivers with their own work rules.
+            builder.OpenComponent<Button>(26);
+            builder.AddAttribute(27, "class", "btn-add mt-2");
+            builder.AddAttribute(28, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, () => hideOpen_exceptionalDriver(true)));
+            builder.AddAttribute(29, "ChildContent", (RenderFragment)(b => b.AddContent(0, "Исключительные водители")));
+            builder.CloseComponent();
+
             builder.CloseElement();
             builder.CloseRegion();
         }
@@ -1332,7 +1346,7 @@ public class InfoPage : BaseRazorComponent
                     builder.AddAttribute(620, "class", "btn-add");
                     builder.AddAttribute(621, "style", "width:fit-content; padding:6px 20px;");
                     builder.OpenElement(623, "a");
-                    builder.AddAttribute(624, "href", "https://api.partner-portal.example/api/Terms/Download");
+                    builder.AddAttribute(624, "href", "api/Terms/Download");
                     builder.AddAttribute(625, "style", "color:black");
                     builder.AddContent(627, "Скачать оферту");
                     builder.CloseElement();
@@ -1496,12 +1510,12 @@ public class InfoPage : BaseRazorComponent
             builder.OpenRegion(sequence);
             builder.OpenComponent<Select<string, WorkRule>>(0);
             builder.AddAttribute(1, "DataSource", (IEnumerable<WorkRule>)workRules);
-            builder.AddAttribute(2, "ItemValue", new Func<WorkRule, string>(c => c.Id));
+            builder.AddAttribute(2, "ValueName", "Id");
             builder.AddAttribute(3, "EnableSearch", true);
             if (disabled)
                 builder.AddAttribute(4, "Disabled", true);
             builder.AddAttribute(5, "AllowClear", true);
-            builder.AddAttribute(6, "ItemLabel", new Func<WorkRule, string>(c => c.Name));
+            builder.AddAttribute(6, "LabelName", "Name");
             builder.AddAttribute(7, "Value", value);
             builder.AddAttribute(8, "ValueChanged", EventCallback.Factory.Create(this, setValue));
             builder.AddAttribute(9, "ValueExpression", valueExpression);
