@@ -29,6 +29,7 @@ app.MapSelfEmploymentEndpoints();
 app.MapDriverEndpoints();
 app.MapMoneyEndpoints();
 app.MapAdminEndpoints();
+app.MapSettingEndpoints();
 app.MapSharedEndpoints();
 
 app.MapStaticAssets();
