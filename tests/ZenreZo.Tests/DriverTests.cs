@@ -242,7 +242,8 @@ public class DriverTests
         using var app = new TestApp("unique.localhost");
         var cut = Open(app, "/", "director", "unique123");
 
-        cut.WaitForAssertion(() => Assert.Contains("4 из 4", cut.Markup));
+        var drivers = app.Store.Parks.Single(p => p.Domain == "unique").Drivers;
+        cut.WaitForAssertion(() => Assert.Contains($"{drivers.Count(d => d.InBot)} из {drivers.Count}", cut.Markup));
         Assert.Contains("Модель машины", cut.Markup);
         Assert.DoesNotContain("Снять деньги", cut.Markup);
     }
