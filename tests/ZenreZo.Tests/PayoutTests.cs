@@ -40,6 +40,8 @@ public class PayoutTests
         cut.Find(".ant-input-search-button").Click();
         cut.WaitForElement(".pc-visible tr.ant-table-row", Wait).Click();
         cut.WaitForAssertion(() => Assert.False(cut.Find("button.btn-add").HasAttribute("disabled")), Wait);
+        // The saved cards show in the profile once loaded; the modal preselects from them.
+        cut.WaitForAssertion(() => Assert.Contains("8600", cut.Markup), Wait);
         cut.Find("button.btn-add").Click();
     }
 
