@@ -234,31 +234,8 @@ public static class SelfEmploymentEndpoints
             }).ToList();
 
     /// <summary>A one-page PDF naming the certificate and its holder's PINFL.</summary>
-    static byte[] CertificatePdf(string sourceId, string pinfl)
-    {
-        var text = $"BT /F1 18 Tf 72 760 Td (Self-employment certificate {sourceId}) Tj 0 -28 Td (PINFL: {pinfl}) Tj ET";
-        var objects = new[]
-        {
-            "<< /Type /Catalog /Pages 2 0 R >>",
-            "<< /Type /Pages /Kids [3 0 R] /Count 1 >>",
-            "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 595 842] /Resources << /Font << /F1 4 0 R >> >> /Contents 5 0 R >>",
-            "<< /Type /Font /Subtype /Type1 /BaseFont /Helvetica >>",
-            $"<< /Length {text.Length} >>\nstream\n{text}\nendstream"
-        };
-        var pdf = new StringBuilder("%PDF-1.4\n");
-        var offsets = new List<int>();
-        for (var i = 0; i < objects.Length; i++)
-        {
-            offsets.Add(pdf.Length);
-            pdf.Append($"{i + 1} 0 obj\n{objects[i]}\nendobj\n");
-        }
-        var xref = pdf.Length;
-        pdf.Append($"xref\n0 {objects.Length + 1}\n0000000000 65535 f \n");
-        foreach (var offset in offsets)
-            pdf.Append($"{offset:D10} 00000 n \n");
-        pdf.Append($"trailer\n<< /Size {objects.Length + 1} /Root 1 0 R >>\nstartxref\n{xref}\n%%EOF\n");
-        return Encoding.ASCII.GetBytes(pdf.ToString());
-    }
+    static byte[] CertificatePdf(string sourceId, string pinfl) =>
+        TelegramTermsEndpoints.OfferPdf(new[] { $"Self-employment certificate {sourceId}", $"PINFL: {pinfl}" });
 }
 
 public partial class Park

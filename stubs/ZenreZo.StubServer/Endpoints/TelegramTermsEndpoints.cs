@@ -175,8 +175,8 @@ public static class TelegramTermsEndpoints
         return doc;
     }
 
-    /// <summary>A one-page PDF of the seeded offer lines (ASCII, Helvetica).</summary>
-    private static byte[] OfferPdf(List<string> lines)
+    /// <summary>A one-page PDF of the given lines (ASCII, Helvetica): the offer, a certificate.</summary>
+    public static byte[] OfferPdf(IEnumerable<string> lines)
     {
         var text = new StringBuilder("BT /F1 12 Tf 50 790 Td 18 TL\n");
         foreach (var line in lines)
