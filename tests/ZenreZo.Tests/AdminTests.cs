@@ -294,6 +294,21 @@ public class AdminTests
     }
 
     [Fact]
+    public void The_broadcast_to_all_posts_the_message_in_every_active_park()
+    {
+        using var app = NewApp();
+        var cut = OpenParks(app);
+
+        ClickButton(cut, "Отправить");
+        cut.WaitForAssertion(() => Assert.Single(cut.FindComponents<TextArea>()), Wait);
+        cut.InvokeAsync(() => cut.FindComponent<TextArea>().Instance.ValueChanged.InvokeAsync("Всем паркам"));
+        Click(cut, () => cut.Find(".ant-modal button.ant-btn-primary"));
+
+        cut.WaitForAssertion(() => Assert.All(app.Store.Parks.Where(p => p.IsActive), p => Assert.Contains(p.Posts, m => m.Message == "Всем паркам")), Wait);
+        Assert.All(app.Store.Parks.Where(p => !p.IsActive), p => Assert.DoesNotContain(p.Posts, m => m.Message == "Всем паркам"));
+    }
+
+    [Fact]
     public void The_broadcast_refuses_a_wrong_type_too_many_files_and_a_file_over_3_MB()
     {
         using var app = NewApp();
