@@ -58,11 +58,17 @@ public partial class Store
     public ClaimsPrincipal? Caller(HttpContext ctx)
     {
         var header = ctx.Request.Headers.Authorization.ToString();
-        if (!header.StartsWith("bearer ", StringComparison.OrdinalIgnoreCase)) return null;
+        return header.StartsWith("bearer ", StringComparison.OrdinalIgnoreCase) ? Caller(header[7..].Trim()) : null;
+    }
+
+    /// <summary>The caller of a raw token (the bearer, or the token of the admin's loginData cookie).</summary>
+    public ClaimsPrincipal? Caller(string token)
+    {
+        if (string.IsNullOrEmpty(token)) return null;
         try
         {
             var handler = new JwtSecurityTokenHandler { MapInboundClaims = false };
-            return handler.ValidateToken(header[7..].Trim(), new TokenValidationParameters
+            return handler.ValidateToken(token, new TokenValidationParameters
             {
                 ValidateIssuer = false,
                 ValidateAudience = false,
@@ -75,6 +81,11 @@ public partial class Store
             return null;
         }
     }
+
+    /// <summary>The seeded main admin a caller is signed in as (an admin token carries no park), or null.</summary>
+    public AdminUser? Admin(ClaimsPrincipal? caller) =>
+        caller == null || caller.FindFirst(ParkClaim) != null ? null
+            : Admins.FirstOrDefault(a => a.UserName == caller.FindFirst(ClaimTypes.Name)?.Value);
 
     /// <summary>The park session of a partner token (a park user's, or the main admin's park token).</summary>
     public Session? PartnerSession(HttpContext ctx)

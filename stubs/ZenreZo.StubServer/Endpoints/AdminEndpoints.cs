@@ -259,9 +259,7 @@ public static class AdminEndpoints
     {
         lock (store)
         {
-            var caller = store.Caller(ctx);
-            var admin = caller?.FindFirst(Store.ParkClaim) != null ? null
-                : store.Admins.FirstOrDefault(a => a.UserName == caller?.FindFirst(ClaimTypes.Name)?.Value);
+            var admin = store.Admin(store.Caller(ctx));
             return admin == null ? Results.Text("Не авторизован", statusCode: 401) : handler(admin);
         }
     }

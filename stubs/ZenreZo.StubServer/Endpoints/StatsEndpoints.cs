@@ -1,9 +1,7 @@
 using System.Globalization;
-using System.IdentityModel.Tokens.Jwt;
 using System.Security.Claims;
 using System.Text.Json;
 using ClosedXML.Excel;
-using Microsoft.IdentityModel.Tokens;
 using ZenreZo.Library.Enums;
 using ZenreZo.Library.Models.ApiModels.Drivers.SelfDriverModels;
 using ZenreZo.Library.Models.ApiModels.MainAdmin.AuthModels;
@@ -155,8 +153,7 @@ public static class StatsEndpoints
     private static bool InMonth(DriverRow d, DateTime month) =>
         d.LastActivity is { } at && at.Year == month.Year && at.Month == month.Month;
 
-    private static bool IsAdmin(Store store, ClaimsPrincipal? caller) =>
-        caller != null && store.Admins.Any(a => a.UserName == caller.FindFirst(ClaimTypes.Name)?.Value);
+    private static bool IsAdmin(Store store, ClaimsPrincipal? caller) => store.Admin(caller) != null;
 
     /// <summary>Runs a main-admin call under the store's lock and answers the admin envelope.</summary>
     private static IResult Admin<T>(HttpContext ctx, Store store, Func<T> handler)
@@ -200,28 +197,4 @@ public class MonthlyReportRequest
     public string? query { get; set; }
     public DateTimeOffset start { get; set; }
     public DateTimeOffset end { get; set; }
-}
-
-public partial class Store
-{
-    /// <summary>The caller of a raw token (as <see cref="Caller(HttpContext)"/> validates a bearer).</summary>
-    public ClaimsPrincipal? Caller(string token)
-    {
-        if (string.IsNullOrEmpty(token)) return null;
-        try
-        {
-            var handler = new JwtSecurityTokenHandler { MapInboundClaims = false };
-            return handler.ValidateToken(token, new TokenValidationParameters
-            {
-                ValidateIssuer = false,
-                ValidateAudience = false,
-                IssuerSigningKey = _key,
-                ClockSkew = TimeSpan.Zero
-            }, out _);
-        }
-        catch (Exception)
-        {
-            return null;
-        }
-    }
 }

@@ -147,9 +147,7 @@ public static class TelegramTermsEndpoints
             """, "text/javascript"));
     }
 
-    private static bool IsAdmin(Store store, ClaimsPrincipal? caller) =>
-        caller != null && caller.FindFirst(ParkClaim) == null
-        && store.Admins.Any(a => a.UserName == caller.FindFirst(ClaimTypes.Name)?.Value);
+    private static bool IsAdmin(Store store, ClaimsPrincipal? caller) => store.Admin(caller) != null;
 
     private static bool IsEmpty(TelegramPostRequest request) =>
         string.IsNullOrWhiteSpace(request.Message) && (request.ImagePaths == null || request.ImagePaths.Count == 0);
