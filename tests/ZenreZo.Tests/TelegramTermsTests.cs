@@ -108,8 +108,8 @@ public class TelegramTermsTests
     }
 
     /// <summary>
-    /// The fake browser with the signing device plugged in (signDocument answers) and the size of
-    /// AntDesign's TextArea measured; every other call goes to the fake browser.
+    /// The fake browser with the signing device plugged in (signDocument answers); every other call
+    /// goes to the fake browser.
     /// </summary>
     private class Browser(FakeBrowser browser) : IJSRuntime
     {
@@ -117,8 +117,6 @@ public class TelegramTermsTests
 
         public ValueTask<TValue> InvokeAsync<TValue>(string identifier, CancellationToken cancellationToken, object?[]? args)
         {
-            if (identifier == "AntDesign.interop.inputHelper.getTextAreaInfo")
-                return new ValueTask<TValue>(Activator.CreateInstance<TValue>());
             if (identifier != "signDocument")
                 return browser.InvokeAsync<TValue>(identifier, cancellationToken, args);
             var json = $$"""{"pkcs7_64":"a2V5","serial":"7A1C0F3E","signatureHex":"ab12","owner":"КАРИМОВ АНВАР"}""";

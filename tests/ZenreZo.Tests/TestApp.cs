@@ -100,8 +100,8 @@ public class FakeBrowser : IJSRuntime
             _ => null
         };
         if (result is TValue value) return new ValueTask<TValue>(value);
-        // AntDesign reads objects (element sizes and the like) back from its own calls.
-        object? fallback = typeof(TValue) == typeof(string) ? "" : typeof(TValue).IsClass && typeof(TValue).GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance<TValue>() : default(TValue);
+        // AntDesign reads objects (element sizes, a colour palette and the like) back from its own calls.
+        object? fallback = typeof(TValue) == typeof(string) ? "" : typeof(TValue) == typeof(string[]) ? Enumerable.Repeat("#fce000", 10).ToArray() : typeof(TValue).IsClass && typeof(TValue).GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance<TValue>() : default(TValue);
         return new ValueTask<TValue>((TValue)fallback!);
     }
 }
