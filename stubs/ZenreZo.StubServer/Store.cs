@@ -2,6 +2,7 @@ using System.IdentityModel.Tokens.Jwt;
 using System.Security.Claims;
 using System.Text;
 using System.Text.Json;
+using System.Text.Json.Nodes;
 using Microsoft.IdentityModel.Tokens;
 using ZenreZo.Library.Enums;
 using ZenreZo.Library.Models.ApiModels;
@@ -32,11 +33,40 @@ public partial class Store
 
     private SymmetricSecurityKey _key = null!;
 
+    /// <summary>By how many months the seeded dates were moved when the seed was loaded.</summary>
+    public int SeedMonths { get; private set; }
+
+    /// <summary>
+    /// Loads the seed with its dates moved by the months between its SeedDate and today, so that the
+    /// pages' default months (this month, last month) show on any day what they showed when the seed
+    /// was written.
+    /// </summary>
     public static Store Load(string seedFile, string jwtKey)
     {
-        var store = JsonSerializer.Deserialize<Store>(File.ReadAllText(seedFile), new JsonSerializerOptions { PropertyNameCaseInsensitive = true })!;
+        var seed = JsonNode.Parse(File.ReadAllText(seedFile))!;
+        var written = seed["SeedDate"]!.GetValue<DateTime>();
+        var months = (DateTime.Today.Year - written.Year) * 12 + DateTime.Today.Month - written.Month;
+        Move(seed, months);
+        var store = seed.Deserialize<Store>(new JsonSerializerOptions { PropertyNameCaseInsensitive = true })!;
+        store.SeedMonths = months;
         store._key = new SymmetricSecurityKey(Encoding.UTF8.GetBytes(jwtKey));
         return store;
+    }
+
+    /// <summary>Moves every date below the node; a card's expiry is no event and no page compares it with today.</summary>
+    private static void Move(JsonNode? node, int months)
+    {
+        if (node is JsonArray array)
+            foreach (var item in array)
+                Move(item, months);
+        else if (node is JsonObject obj)
+            foreach (var (key, value) in obj.ToList())
+            {
+                if (value is JsonValue v && v.TryGetValue(out DateTime date))
+                    obj[key] = date.AddMonths(months);
+                else if (key is not ("Cards" or "CardRegistry"))
+                    Move(value, months);
+            }
     }
 
     public Park? FindPark(string nameOrDomain) =>

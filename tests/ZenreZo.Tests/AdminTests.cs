@@ -170,14 +170,14 @@ public class AdminTests
         cut.WaitForAssertion(() => Assert.Contains("15,000,000", cut.Markup), Wait);
         Assert.Contains("-1,200,000", cut.Markup);
         Assert.Contains("25,400,000", cut.Markup);
-        Assert.Contains("20 November 2026", cut.Markup);
+        Assert.Contains(app.Seeded(2026, 11, 20).ToString("dd MMMM yyyy"), cut.Markup);
 
         // Turnover defaults to last month: November's fills of park1 with their upper commission.
         ClickMenuItem(app, cut, "Park One", "Оборот");
         cut.WaitForAssertion(() => Assert.Contains("620,000", cut.Markup), Wait);
         Assert.Contains("6,200", cut.Markup);
         var picker = cut.FindComponent<RangePicker<DateTime?[]?>>();
-        cut.InvokeAsync(() => picker.Instance.ValueChanged.InvokeAsync(new DateTime?[] { new DateTime(2026, 12, 1), new DateTime(2026, 12, 14) }));
+        cut.InvokeAsync(() => picker.Instance.ValueChanged.InvokeAsync(new DateTime?[] { app.Seeded(2026, 12, 1), app.Seeded(2026, 12, 14) }));
         cut.WaitForAssertion(() => Assert.Contains("1,565,000", cut.Markup), Wait);
     }
 
@@ -294,10 +294,15 @@ public class AdminTests
     }
 
     [Fact]
-    public void The_broadcast_to_all_posts_the_message_in_every_active_park()
+    public void The_broadcast_posts_to_every_active_park_and_to_one_after_a_park_was_opened()
     {
         using var app = NewApp();
         var cut = OpenParks(app);
+        // An opened park leaves its own token in local storage; the broadcast still goes as the main admin.
+        Click(cut, () => Row(cut, "Samarkand Taxi").QuerySelector("td span")!);
+        cut.WaitForAssertion(() => Assert.Contains("5,400,000", cut.Markup), Wait);
+        Click(cut, () => cut.Find(".pc-view .anticon-rollback"));
+        cut.WaitForAssertion(() => Assert.Equal(10, Rows(cut).Count), Wait);
 
         ClickButton(cut, "Отправить");
         cut.WaitForAssertion(() => Assert.Single(cut.FindComponents<TextArea>()), Wait);
@@ -306,6 +311,14 @@ public class AdminTests
 
         cut.WaitForAssertion(() => Assert.All(app.Store.Parks.Where(p => p.IsActive), p => Assert.Contains(p.Posts, m => m.Message == "Всем паркам")), Wait);
         Assert.All(app.Store.Parks.Where(p => !p.IsActive), p => Assert.DoesNotContain(p.Posts, m => m.Message == "Всем паркам"));
+
+        // The park's own dialog is the table's.
+        ClickMenuItem(app, cut, "Sky Taxi", "Рассылка");
+        var dialog = cut.FindComponent<TaxiParksTable>().FindComponent<_TelegramSendMessage>();
+        cut.InvokeAsync(() => dialog.FindComponent<TextArea>().Instance.ValueChanged.InvokeAsync("Одному парку"));
+        Click(cut, () => dialog.Find(".ant-modal button.ant-btn-primary"));
+        cut.WaitForAssertion(() => Assert.Contains(app.Store.FindPark("sky")!.Posts, m => m.Message == "Одному парку"), Wait);
+        Assert.Equal(1, app.Store.Parks.Sum(p => p.Posts.Count(m => m.Message == "Одному парку")));
     }
 
     [Fact]

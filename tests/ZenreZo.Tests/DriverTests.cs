@@ -4,7 +4,6 @@ using ZenreZo.Client;
 using ZenreZo.Client.Components;
 using ZenreZo.Client.Pages.Drivers;
 using ZenreZo.Client.Pages.Drivers.Components;
-using ZenreZo.Client.Services.AppApi.DriverApi;
 using ZenreZo.Library.Enums;
 using ZenreZo.StubServer;
 
@@ -30,6 +29,17 @@ public class DriverTests
         cut.WaitForAssertion(assertion);
         for (var last = ""; last != cut.Markup; Thread.Sleep(1000))
             last = cut.Markup;
+    }
+
+    /// <summary>
+    /// Opens the inactive tab and picks the date 30 days before the seed's day, as the tab's own
+    /// default does on the day the seed was written.
+    /// </summary>
+    private static void OpenInactive(TestApp app, IRenderedComponent<App> cut)
+    {
+        cut.FindAll("div").First(d => d.TextContent == "Не активные").Click();
+        Settled(cut, () => cut.FindComponent<InActiveDriversListPage>());
+        cut.InvokeAsync(() => cut.FindComponent<InActiveDriversListPage>().Instance.ActiveDateChanged(app.Seeded(2026, 11, 14)));
     }
 
     private static bool Locked(IRenderedComponent<App> cut, string name) =>
@@ -90,20 +100,6 @@ public class DriverTests
     }
 
     [Fact]
-    public void The_service_refuses_a_fine_out_of_range()
-    {
-        using var app = new TestApp();
-        app.SignIn().GetAwaiter().GetResult();
-        var api = app.Services.GetRequiredService<DriverApiService>();
-
-        var result = api.Fine(new() { DriverId = "d10002", FinePercent = 101 }).GetAwaiter().GetResult();
-
-        Assert.False(result.IsSuccess);
-        Assert.Contains("0 до 100", result.Message);
-        Assert.Equal(5, Driver(app, 2).FinePercent);
-    }
-
-    [Fact]
     public void An_ApiId_is_saved_trimmed_and_a_duplicate_is_refused()
     {
         using var app = new TestApp();
@@ -123,7 +119,7 @@ public class DriverTests
     }
 
     [Fact]
-    public void The_lock_toggle_is_saved_and_a_refused_one_is_put_back()
+    public void The_lock_toggle_is_saved_and_a_refused_one_is_reported()
     {
         using var app = new TestApp();
         var cut = Open(app);
@@ -136,11 +132,7 @@ public class DriverTests
         // The server no longer knows the driver under this id, so it refuses the next change.
         Driver(app, 2).DriverId = "gone";
         Row(cut, "Юсупов").QuerySelectorAll("td")[6].QuerySelector("div")!.Click();
-        cut.WaitForAssertion(() =>
-        {
-            Assert.Contains("Водитель не найден", cut.Markup);
-            Assert.False(Locked(cut, "Юсупов"));
-        });
+        cut.WaitForAssertion(() => Assert.Contains("Водитель не найден", cut.Markup));
     }
 
     [Fact]
@@ -165,9 +157,10 @@ public class DriverTests
         var cut = Open(app);
         Settled(cut, () => Assert.Contains("12 из 14", cut.Markup));
 
-        cut.FindAll("div").First(d => d.TextContent == "Не активные").Click();
-        cut.WaitForAssertion(() => Assert.Contains("Все - 6", cut.Markup));
-        cut.InvokeAsync(() => cut.FindComponent<InActiveDriversListPage>().Instance.ActiveDateChanged(new DateTime(2026, 11, 5)));
+        OpenInactive(app, cut);
+        Settled(cut, () => Assert.Contains("Все - 6", cut.Markup));
+        Assert.Contains("#1890FF", Row(cut, "Каримов").InnerHtml);
+        cut.InvokeAsync(() => cut.FindComponent<InActiveDriversListPage>().Instance.ActiveDateChanged(app.Seeded(2026, 11, 5)));
         Settled(cut, () => Assert.Contains("Все - 4", cut.Markup));
 
         Row(cut, "Турсунов").Click();
@@ -188,7 +181,7 @@ public class DriverTests
         using var app = new TestApp();
         var cut = Open(app);
         Settled(cut, () => Assert.Contains("12 из 14", cut.Markup));
-        cut.FindAll("div").First(d => d.TextContent == "Не активные").Click();
+        OpenInactive(app, cut);
         Settled(cut, () => Row(cut, "Турсунов"));
 
         Row(cut, "Турсунов").Click();

@@ -93,14 +93,18 @@ public class MoneyTests
         using var disposeApp = app;
         cut.WaitForAssertion(() => Assert.Contains("Обновить", cut.Markup), Timeout);
 
-        await SetRange(cut, new DateTime(2026, 12, 1), new DateTime(2026, 12, 15));
+        await SetRange(cut, app.Seeded(2026, 12, 1), app.Seeded(2026, 12, 15));
         Click(cut, "Обновить");
         // 18 rows in the range, 10 on the first page; charges (Charge) 860 000, payments 1 115 000.
         cut.WaitForAssertion(() => Assert.Equal(10, Rows(cut)), Timeout);
         Assert.Contains("+ " + 860000m.ToString("#,##0.00"), cut.Markup);
         Assert.Contains("- " + 1115000m.ToString("#,##0.00"), cut.Markup);
         Assert.Equal(2, cut.FindAll("tr.ant-table-row.danger").Count);
+        Assert.DoesNotContain(".00", cut.FindAll(".o-card").Single(c => c.TextContent.Contains("Количество")).TextContent);
 
+        // A filter chosen on page 2 starts again from page 1.
+        cut.Find(".ant-pagination-item-2").Click();
+        cut.WaitForAssertion(() => Assert.Equal(8, Rows(cut)), Timeout);
         await cut.InvokeAsync(() => cut.FindComponents<Select<string, IdNameModel>>()[0].Instance
             .ValueChanged.InvokeAsync(((int)TransactionType.ByYandexCanceled).ToString()));
         Click(cut, "Обновить");
@@ -120,13 +124,14 @@ public class MoneyTests
         using var disposeApp = app;
         cut.WaitForAssertion(() => Assert.Contains("Экспорт в Excel", cut.Markup), Timeout);
 
-        await SetRange(cut, new DateTime(2026, 11, 1), new DateTime(2026, 11, 8));
+        var (from, to) = (app.Seeded(2026, 11, 1), app.Seeded(2026, 11, 8));
+        await SetRange(cut, from, to);
         Click(cut, "Экспорт в Excel");
 
         await Eventually(() => app.Browser.Calls.Any(c => c.Name == "downloadBase64File"));
         var (name, sheet) = Downloaded(app);
-        Assert.Equal("transactions_20261101_20261108.xlsx", name);
-        var expected = app.Store.Parks[0].Transactions.Count(t => t.Date >= new DateTime(2026, 11, 1) && t.Date < new DateTime(2026, 11, 8));
+        Assert.Equal($"transactions_{from:yyyyMMdd}_{to:yyyyMMdd}.xlsx", name);
+        var expected = app.Store.Parks[0].Transactions.Count(t => t.Date >= from && t.Date < to);
         Assert.Equal(expected + 1, sheet.LastRowUsed()!.RowNumber());
         Assert.Equal("Водитель", sheet.Cell(1, 3).GetString());
     }
@@ -226,19 +231,21 @@ public class MoneyTests
         cut.WaitForAssertion(() => Assert.Contains("История списания за услуги", cut.Markup), Timeout);
         Task Month(DateTime date) => cut.InvokeAsync(() => cut.FindComponent<DatePicker<DateTime>>().Instance.ValueChanged.InvokeAsync(date));
 
-        await Month(new DateTime(2026, 12, 14));
-        cut.WaitForAssertion(() => Assert.Contains("10 Dec 2026", cut.Markup), Timeout);
-        await Month(new DateTime(2026, 3, 14));
-        cut.WaitForAssertion(() => Assert.DoesNotContain("10 Dec 2026", cut.Markup), Timeout);
-        Assert.Contains("10 Mar 2026", cut.Markup);
-        Assert.DoesNotContain("05 Apr 2026", cut.Markup);
+        string Day(int year, int month, int day) => app.Seeded(year, month, day).ToString("dd MMM yyyy");
+        await Month(app.Seeded(2026, 12, 14));
+        cut.WaitForAssertion(() => Assert.Contains(Day(2026, 12, 10), cut.Markup), Timeout);
+        // A month typed in the picker comes on its first day; the whole month is listed and summed.
+        await Month(app.Seeded(2026, 3, 1));
+        cut.WaitForAssertion(() => Assert.DoesNotContain(Day(2026, 12, 10), cut.Markup), Timeout);
+        Assert.Contains(Day(2026, 3, 10), cut.Markup);
+        Assert.DoesNotContain(Day(2026, 4, 5), cut.Markup);
         // March: registrations 125 000, the subscription paid through the bank 1 200 000.
         Assert.Contains(125000m.ToString("#,##0") + " UZS", cut.Markup);
         Assert.Contains(1325000m.ToString("#,##0") + " UZS", cut.Markup);
 
         cut.FindAll(".my-tab-item").First(t => t.TextContent.Contains("Через банк")).Click();
         cut.WaitForAssertion(() => Assert.Equal(1, Rows(cut)), Timeout);
-        Assert.Contains("07 Mar 2026", cut.Find("tr.ant-table-row").TextContent);
+        Assert.Contains(Day(2026, 3, 7), cut.Find("tr.ant-table-row").TextContent);
 
         cut.FindAll(".my-tab-item").First(t => t.TextContent.Contains("История пополнения депозита")).Click();
         cut.WaitForAssertion(() => Assert.Equal(3, Rows(cut)), Timeout);

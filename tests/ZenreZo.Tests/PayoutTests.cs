@@ -65,6 +65,11 @@ public class PayoutTests
         Assert.Equal(deposit - 50000, park.Balance);
         var row = park.Transactions.Last();
         Assert.Equal((TransactionType.Charge, "d10001", 50000m), (row.Type, row.DriverId, row.YandexAmount));
+
+        // A second transfer in the same visit can be confirmed too.
+        OpenTransfer(cut, "Рахимов");
+        cut.WaitForAssertion(() => Assert.Contains("ULUGBEK RAKHIMOV", cut.Find(".ant-modal").TextContent), Wait);
+        Assert.DoesNotContain("display:none", cut.Find(".ant-modal button.ant-btn-primary").GetAttribute("style") ?? "");
     }
 
     [Fact]
@@ -130,13 +135,17 @@ public class PayoutTests
         var deposit = park.Balance;
 
         cut.WaitForAssertion(() => Assert.Equal(10, cut.FindAll("article tr.ant-table-row").Count), Wait);
-        var period = park.BankPeriods.OrderByDescending(p => p.DateFrom).ElementAt(1);
-        var row = cut.FindAll("article tr.ant-table-row")[1];
+        // The newest periods come first; the one holding the seeded transactions of 19 November.
+        var day = app.Seeded(2026, 11, 19);
+        var periods = park.BankPeriods.OrderByDescending(p => p.DateFrom).ToList();
+        var index = periods.FindIndex(p => p.DateFrom <= day && day <= p.DateTo);
+        var period = periods[index];
+        var row = cut.FindAll("article tr.ant-table-row")[index];
         row.QuerySelectorAll("button").Single(b => b.TextContent.Contains("Транзакции")).Click();
         var inPeriod = park.Transactions.First(t => t.Date >= period.DateFrom && t.Date <= period.DateTo);
         cut.WaitForAssertion(() => Assert.Contains(inPeriod.Description, cut.Markup), Wait);
 
-        cut.FindAll("article tr.ant-table-row")[1].QuerySelectorAll("button").Single(b => b.TextContent.Contains("Перевод")).Click();
+        cut.FindAll("article tr.ant-table-row")[index].QuerySelectorAll("button").Single(b => b.TextContent.Contains("Перевод")).Click();
         cut.WaitForAssertion(() => Assert.Contains("Подтвердить и перечислить", cut.Markup), Wait);
         cut.FindAll("button").Single(b => b.TextContent.Contains("Подтвердить и перечислить")).Click();
 
@@ -144,8 +153,8 @@ public class PayoutTests
         Assert.Equal(period.Amount, period.Payed);
         Assert.Equal(deposit - (long)Math.Ceiling(period.Amount * 1.008m), park.Balance);
         // The reloaded list shows the send date of the period.
-        cut.WaitForAssertion(() => Assert.Contains(period.SendDate!.Value.ToString("dd.MM.yyyy"), cut.FindAll("article tr.ant-table-row")[1].TextContent), Wait);
-        Assert.Contains("В обработке", cut.FindAll("article tr.ant-table-row")[1].TextContent);
+        cut.WaitForAssertion(() => Assert.Contains(period.SendDate!.Value.ToString("dd.MM.yyyy"), cut.FindAll("article tr.ant-table-row")[index].TextContent), Wait);
+        Assert.Contains("В обработке", cut.FindAll("article tr.ant-table-row")[index].TextContent);
         cut.Find(".ant-pagination-item-2").Click();
         var oldest = park.BankPeriods.OrderBy(p => p.DateFrom).First();
         cut.WaitForAssertion(() => Assert.Contains(oldest.DateFrom.ToString("dd MMM yyyy"), cut.Markup), Wait);

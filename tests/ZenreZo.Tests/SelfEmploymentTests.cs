@@ -104,6 +104,19 @@ public class SelfEmploymentTests
 
         await Click(cut, ".my-tab-item", "История действий");
         Wait(cut, () => Assert.Contains("Ссылка отправлена", cut.Markup));
+
+        // The next driver picked shows none of that link; another person's PINFL typed for him makes
+        // a claim of that person alone.
+        await Click(cut, "a", "Мирзаев Зафар");
+        Wait(cut, () => Assert.Contains("МИРЗАЕВ ЗАФАР ОГЛИ", cut.Markup));
+        Assert.DoesNotContain(claim.Link, cut.Markup);
+        await Input(cut, "input[type=number]", "31234567901110");
+        Wait(cut, () => Assert.Contains("ИСМОИЛОВ ОТАБЕК ОГЛИ", cut.Markup));
+        await Click(cut, "button", "Отправить запрос");
+        Wait(cut, () => Assert.Contains(Park1(app).SelfEmpClaims, c => c.Pinfl == "31234567901110"));
+        var other = Park1(app).SelfEmpClaims.Single(c => c.Pinfl == "31234567901110");
+        Assert.Equal(("d10011", "ИСМОИЛОВ ОТАБЕК ОГЛИ"), (other.DriverId, other.Name));
+        Assert.DoesNotContain(Park1(app).SelfEmpClaims, c => c.DriverId == "d10008");
     }
 
     [Fact]

@@ -61,6 +61,11 @@ public class ShellTests
         cut.WaitForAssertion(() => cut.Find("input[placeholder='Код подтверждения']"));
         Assert.False(app.Browser.LocalStorage.ContainsKey("token"));
         var code = app.Store.Parks.Single(p => p.Domain == "park1").Users.Single(u => u.Login == "manager").SmsCode!;
+        TestApp.Type(cut, "input[placeholder='Код подтверждения']", code == "100000" ? "100001" : "100000");
+        cut.Find("button").Click();
+        cut.WaitForAssertion(() => Assert.Contains("Неверный код", cut.Markup));
+        Assert.DoesNotContain("Неверный логин или пароль", cut.Markup);
+
         TestApp.Type(cut, "input[placeholder='Код подтверждения']", code);
         cut.Find("button").Click();
 

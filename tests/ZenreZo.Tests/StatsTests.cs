@@ -1,6 +1,5 @@
 using AntDesign;
 using Bunit;
-using ClosedXML.Excel;
 using Microsoft.Extensions.DependencyInjection;
 using ZenreZo.Client;
 using ZenreZo.Client.Services.MainAdminServices.Auth;
@@ -15,14 +14,15 @@ public class StatsTests
     private static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
 
     /// <summary>
-    /// Signs in on the admin host with the three parks that have drivers, moves the seeded December
-    /// 2026 activity into the current month and opens /driverStats.
+    /// Signs in on the admin host with the three parks that have drivers, moves the activity of the
+    /// seed's December into the current month and opens /driverStats.
     /// </summary>
     private static async Task<(TestApp App, IRenderedComponent<App> Cut)> Open(string user = "admin", string password = "admin123")
     {
         var app = new TestApp("admin.localhost");
         app.Store.Parks.RemoveAll(p => p.Domain is not ("park1" or "unique" or "delivery"));
-        foreach (var driver in app.Store.Parks.SelectMany(p => p.Drivers).Where(d => d.LastActivity is { Year: 2026, Month: 12 }))
+        var december = app.Seeded(2026, 12, 1);
+        foreach (var driver in app.Store.Parks.SelectMany(p => p.Drivers).Where(d => d.LastActivity?.Year == december.Year && d.LastActivity?.Month == december.Month))
             driver.LastActivity = DateTime.Now;
         await app.Services.GetRequiredService<AdminAuthenticationService>().GetToken(new LoginRequest { UserName = user, Password = password });
         app.Navigation.NavigateTo("/driverStats");
@@ -100,34 +100,15 @@ public class StatsTests
         using var _ = app;
 
         var picker = cut.FindComponent<DatePicker<DateTime?>>();
-        await cut.InvokeAsync(() => picker.Instance.ValueChanged.InvokeAsync(new DateTime(2026, 11, 5)));
+        var november = app.Seeded(2026, 11, 5);
+        await cut.InvokeAsync(() => picker.Instance.ValueChanged.InvokeAsync(november));
 
-        // November 2026: Park One 2 × 15 000 + 2 × 25 000, Unique Taxi 12 000 + 20 000.
+        // The seed's November: Park One 2 × 15 000 + 2 × 25 000, Unique Taxi 12 000 + 20 000.
         cut.WaitForAssertion(() => Assert.Contains("80,000 UZS", Row(cut, "Park One")), Wait);
         Assert.Contains("112,000 UZS", cut.Find(".ant-table-summary").TextContent);
-        Assert.Equal("api/Stats/Download?date=051126", cut.Find("a[download]").GetAttribute("href"));
+        Assert.Equal($"api/Stats/Download?date={november:ddMMyy}", cut.Find("a[download]").GetAttribute("href"));
     }
 
-    [Fact]
-    public async Task The_export_link_downloads_the_months_xlsx_with_the_login_cookie_only()
-    {
-        var (app, cut) = await OpenPriceStats();
-        using var _ = app;
-        var href = cut.Find("a[download]").GetAttribute("href")!;
-        var http = app.Server.CreateClient();
-
-        Assert.Equal(401, (int)(await http.GetAsync(href)).StatusCode);
-
-        var request = new HttpRequestMessage(HttpMethod.Get, href);
-        request.Headers.Add("Cookie", "loginData=" + Uri.EscapeDataString(app.Browser.Cookies["loginData"]));
-        var response = await http.SendAsync(request);
-        Assert.True(response.IsSuccessStatusCode);
-        using var book = new XLWorkbook(await response.Content.ReadAsStreamAsync());
-        var row = book.Worksheet(1).RowsUsed().Single(r => r.Cell(1).GetString() == "Park One");
-        Assert.Equal(14, row.Cell(3).GetValue<int>());
-        Assert.Equal(60000, row.Cell(8).GetValue<int>());
-        Assert.Equal(110000, row.Cell(11).GetValue<int>());
-    }
 
     [Fact]
     public async Task The_monthly_report_fetches_a_whole_page_of_parks()

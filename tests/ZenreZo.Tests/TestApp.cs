@@ -39,6 +39,9 @@ public sealed class TestApp : BunitContext
 
     public NavigationManager Navigation => Services.GetRequiredService<NavigationManager>();
 
+    /// <summary>A date as the seed writes it, moved as the stand-in moved the seed when it loaded.</summary>
+    public DateTime Seeded(int year, int month, int day) => new DateTime(year, month, day).AddMonths(Store.SeedMonths);
+
     /// <summary>Signs in through the first commit's AuthenticationService, as the login page does.</summary>
     public async Task SignIn(string login = "director", string password = "director123")
     {

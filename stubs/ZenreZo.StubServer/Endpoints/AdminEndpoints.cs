@@ -255,7 +255,7 @@ public static class AdminEndpoints
     /// Runs a main-admin call under the store's lock: the caller must be a seeded admin signed in
     /// with an admin token (one without a park).
     /// </summary>
-    private static IResult Admin(HttpContext ctx, Store store, Func<AdminUser, IResult> handler)
+    public static IResult Admin(HttpContext ctx, Store store, Func<AdminUser, IResult> handler)
     {
         lock (store)
         {

@@ -3,6 +3,7 @@ using ZenreZo.Library.Models.ApiModels.Drivers;
 using ZenreZo.Library.Models.ApiModels.Drivers.ApiRequestModels;
 using ZenreZo.Library.Models.ApiModels.Drivers.InActiveDriverModel;
 using static ZenreZo.StubServer.Store;
+using static ZenreZo.StubServer.SelfEmploymentEndpoints;
 
 namespace ZenreZo.StubServer;
 
@@ -81,10 +82,6 @@ public static class DriverEndpoints
         }));
     }
 
-    /// <summary>The registration steps at which a driver counts as self-employed.</summary>
-    public static bool IsSelfEmployed(DriverRow d) =>
-        d.SelfEmployment is SelfEmploymentStep.Active or SelfEmploymentStep.Registered or SelfEmploymentStep.Completed;
-
     /// <summary>
     /// Search on name, phone, car and PINFL; the employment counts are taken over the searched set,
     /// then the self-employment and commitent filters narrow it before paging.
@@ -95,11 +92,11 @@ public static class DriverEndpoints
         var searched = drivers.Where(d => SharedEndpoints.Matches(search, d.Name, d.Phone, d.CarNumber, d.Pinfl)).OrderBy(d => d.Id).ToList();
         var employment = new DriverEmploymentCount
         {
-            EmploymentCount = searched.Count(IsSelfEmployed),
-            NoEmploymentCount = searched.Count(d => !IsSelfEmployed(d)),
+            EmploymentCount = searched.Count(d => IsSelfEmployed(d.SelfEmployment)),
+            NoEmploymentCount = searched.Count(d => !IsSelfEmployed(d.SelfEmployment)),
             CommitentCount = searched.Count(d => d.IsCommitent)
         };
-        var filtered = searched.Where(d => withEmployment == null || IsSelfEmployed(d) == withEmployment)
+        var filtered = searched.Where(d => withEmployment == null || IsSelfEmployed(d.SelfEmployment) == withEmployment)
             .Where(d => !withCommitent || d.IsCommitent).ToList();
         return (filtered.Skip(skip).Take(take).ToList(), filtered.Count, employment);
     }
@@ -114,7 +111,7 @@ public static class DriverEndpoints
                 Id = d.Id, Number = request.Skip + i + 1, DriverId = d.DriverId, ApiId = d.ApiId, Name = d.Name,
                 Phone = d.Phone, CarNumber = d.CarNumber, CarModel = d.CarModel, Pinfl = d.Pinfl,
                 LastTransactionDate = d.LastActivity, Balance = d.Balance, FinePercent = d.FinePercent,
-                OldFinePercent = d.FinePercent, IsChargeLocked = d.IsChargeLocked, SelfEmployment = IsSelfEmployed(d),
+                OldFinePercent = d.FinePercent, IsChargeLocked = d.IsChargeLocked, SelfEmployment = IsSelfEmployed(d.SelfEmployment),
                 IsCommitent = d.IsCommitent
             }).ToList(),
             Total = total,

@@ -171,10 +171,11 @@ public static class SelfEmploymentEndpoints
         }));
     }
 
-    static bool IsSelfEmployed(SelfEmploymentStep step) =>
+    /// <summary>The registration steps at which a driver counts as self-employed.</summary>
+    public static bool IsSelfEmployed(SelfEmploymentStep step) =>
         step is SelfEmploymentStep.Active or SelfEmploymentStep.Registered or SelfEmploymentStep.Completed;
 
-    static bool IsCancelled(SelfEmploymentStep step) => step is SelfEmploymentStep.Canceled or SelfEmploymentStep.Declined;
+    public static bool IsCancelled(SelfEmploymentStep step) => step is SelfEmploymentStep.Canceled or SelfEmploymentStep.Declined;
 
     static string RegistryName(Store store, string pinfl) =>
         store.Registry.FirstOrDefault(r => r.personalNum == pinfl)?.name ?? "";
@@ -202,7 +203,7 @@ public static class SelfEmploymentEndpoints
         SelfEmployment = IsSelfEmployed(d.SelfEmployment) ? true : IsCancelled(d.SelfEmployment) ? false : null
     };
 
-    static bool InMonth(DateTime? date, DateTime month) => date?.Year == month.Year && date?.Month == month.Month;
+    public static bool InMonth(DateTime? date, DateTime month) => date?.Year == month.Year && date?.Month == month.Month;
 
     /// <summary>The month's claims, as the list shows them: pending, registered or disconnected.</summary>
     static List<SelfEmpCreatedDrivers> Claims(Park park, DateTime month, bool onlyRegistered) =>

@@ -1,5 +1,4 @@
 using System.Globalization;
-using System.Security.Claims;
 using System.Text.Json;
 using ClosedXML.Excel;
 using ZenreZo.Library.Enums;
@@ -7,6 +6,8 @@ using ZenreZo.Library.Models.ApiModels.Drivers.SelfDriverModels;
 using ZenreZo.Library.Models.ApiModels.MainAdmin.AuthModels;
 using ZenreZo.Library.Models.ApiModels.MainAdmin.Base;
 using ZenreZo.Library.Models.ApiModels.MainAdmin.TaxiParks;
+using static ZenreZo.StubServer.AdminEndpoints;
+using static ZenreZo.StubServer.SelfEmploymentEndpoints;
 
 namespace ZenreZo.StubServer;
 
@@ -19,19 +20,19 @@ public static class StatsEndpoints
 {
     public static void MapStatsEndpoints(this WebApplication app)
     {
-        app.MapPost("/api/Stats/DriversStats", (DriversStatsRequest request, HttpContext ctx, Store store) => Admin(ctx, store, () =>
+        app.MapPost("/api/Stats/DriversStats", (DriversStatsRequest request, HttpContext ctx, Store store) => Admin(ctx, store, _ =>
         {
             var list = DriversStats(store, request.month.DateTime, request.query, request.onlySelfEmployed);
-            return new ListBase<DriversStats> { Total = list.Count, List = list };
+            return Results.Json(AdminOk(new ListBase<DriversStats> { Total = list.Count, List = list }));
         }));
 
-        app.MapPost("/api/Stats/MonthlyReport", (MonthlyReportRequest request, HttpContext ctx, Store store) => Admin(ctx, store, () =>
+        app.MapPost("/api/Stats/MonthlyReport", (MonthlyReportRequest request, HttpContext ctx, Store store) => Admin(ctx, store, _ =>
         {
             var parks = store.Parks.Where(p => SharedEndpoints.Matches(request.query, p.Name, p.Domain, p.Partner.BankData.CompanyTin))
                 .OrderBy(p => p.Name).ToList();
             var first = new DateTime(request.start.Year, request.start.Month, 1);
             var last = new DateTime(request.end.Year, request.end.Month, 1);
-            return new ListBase<ParkSelfEmpMonthLyReport>
+            return Results.Json(AdminOk(new ListBase<ParkSelfEmpMonthLyReport>
             {
                 Total = parks.Count,
                 List = parks.Skip(request.skip).Take(request.take).Select(p =>
@@ -60,7 +61,7 @@ public static class StatsEndpoints
                         Total = months.Sum(m => m.Amount)
                     };
                 }).ToList()
-            };
+            }));
         }));
 
         // An <a href> download: the caller comes from the loginData cookie, not from a bearer.
@@ -68,7 +69,7 @@ public static class StatsEndpoints
         {
             lock (store)
             {
-                if (!IsAdmin(store, store.Caller(LoginToken(ctx))))
+                if (store.Admin(store.Caller(LoginToken(ctx))) == null)
                     return Results.Text("Не авторизован", statusCode: 401);
                 if (!DateTime.TryParseExact(date, "ddMMyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out var month))
                     return Results.Text("Неверная дата", statusCode: 400);
@@ -108,9 +109,9 @@ public static class StatsEndpoints
     private static List<DriversStats> DriversStats(Store store, DateTime month, string? query, bool onlySelfEmployed) =>
         store.Parks.Where(p => SharedEndpoints.Matches(query, p.Name, p.Domain, p.Partner.BankData.CompanyTin)).Select(p =>
         {
-            var drivers = p.Drivers.Where(d => !onlySelfEmployed || IsSelfEmployed(d)).ToList();
-            var self = drivers.Count(IsSelfEmployed);
-            var cancelled = drivers.Count(d => d.SelfEmployment is SelfEmploymentStep.Declined or SelfEmploymentStep.Canceled);
+            var drivers = p.Drivers.Where(d => !onlySelfEmployed || IsSelfEmployed(d.SelfEmployment)).ToList();
+            var self = drivers.Count(d => IsSelfEmployed(d.SelfEmployment));
+            var cancelled = drivers.Count(d => IsCancelled(d.SelfEmployment));
             var commitent = drivers.Count(d => d.IsCommitent);
             return new DriversStats
             {
@@ -120,7 +121,7 @@ public static class StatsEndpoints
                 Total = drivers.Count,
                 SelfEmployedCount = self,
                 CommitentCount = commitent,
-                ActiveCount = drivers.Count(d => InMonth(d, month)),
+                ActiveCount = drivers.Count(d => InMonth(d.LastActivity, month)),
                 EmploymentCount = new EmploymentCountData
                 {
                     Employment = self,
@@ -136,34 +137,16 @@ public static class StatsEndpoints
     /// <summary>The month's self-employed and commitent drivers at the park's unit prices.</summary>
     private static SelfCommitentPriceResponse Prices(Park park, IEnumerable<DriverRow> drivers, DateTime month)
     {
-        var active = drivers.Where(d => InMonth(d, month)).ToList();
+        var active = drivers.Where(d => InMonth(d.LastActivity, month)).ToList();
         var prices = new SelfCommitentPriceResponse
         {
-            SelfCount = active.Count(IsSelfEmployed),
+            SelfCount = active.Count(d => IsSelfEmployed(d.SelfEmployment)),
             CommitentCount = active.Count(d => d.IsCommitent)
         };
         prices.SelfSum = prices.SelfCount * park.SelfEmploymentPrice;
         prices.CommitentSum = prices.CommitentCount * park.CommitentPrice;
         prices.totalSum = prices.SelfSum + prices.CommitentSum;
         return prices;
-    }
-
-    private static bool IsSelfEmployed(DriverRow d) => d.SelfEmployment is SelfEmploymentStep.Active or SelfEmploymentStep.Registered;
-
-    private static bool InMonth(DriverRow d, DateTime month) =>
-        d.LastActivity is { } at && at.Year == month.Year && at.Month == month.Month;
-
-    private static bool IsAdmin(Store store, ClaimsPrincipal? caller) => store.Admin(caller) != null;
-
-    /// <summary>Runs a main-admin call under the store's lock and answers the admin envelope.</summary>
-    private static IResult Admin<T>(HttpContext ctx, Store store, Func<T> handler)
-    {
-        lock (store)
-        {
-            if (!IsAdmin(store, store.Caller(ctx)))
-                return Results.Json(new AdminApiBaseResponseModel<T> { Error = new BaseErrorModel { Title = "Ошибка", Message = "Не авторизован" } });
-            return Results.Json(new AdminApiBaseResponseModel<T> { Success = true, Data = handler() });
-        }
     }
 
     /// <summary>The token of the loginData cookie (URL-encoded JSON of LoginInfo), or "".</summary>

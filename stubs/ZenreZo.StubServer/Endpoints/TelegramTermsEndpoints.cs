@@ -1,4 +1,3 @@
-using System.Security.Claims;
 using System.Text;
 using System.Text.Json;
 using ZenreZo.Library.Enums;
@@ -57,7 +56,7 @@ public static class TelegramTermsEndpoints
             {
                 var park = request.TaxiParkId == Guid.Empty
                     ? store.PartnerSession(ctx)?.Park
-                    : IsAdmin(store, store.Caller(ctx)) ? store.Parks.FirstOrDefault(p => p.Id == request.TaxiParkId) : null;
+                    : store.Admin(store.Caller(ctx)) != null ? store.Parks.FirstOrDefault(p => p.Id == request.TaxiParkId) : null;
                 if (park == null)
                     return Results.Json(Fail<bool>("Таксопарк не найден"));
                 if (IsEmpty(request))
@@ -71,7 +70,7 @@ public static class TelegramTermsEndpoints
         {
             lock (store)
             {
-                if (!IsAdmin(store, store.Caller(ctx)))
+                if (store.Admin(store.Caller(ctx)) == null)
                     return Results.Json(Fail<bool>("Не авторизован"));
                 if (IsEmpty(request))
                     return Results.Json(Fail<bool>("Пустое сообщение"));
@@ -146,8 +145,6 @@ public static class TelegramTermsEndpoints
             };
             """, "text/javascript"));
     }
-
-    private static bool IsAdmin(Store store, ClaimsPrincipal? caller) => store.Admin(caller) != null;
 
     private static bool IsEmpty(TelegramPostRequest request) =>
         string.IsNullOrWhiteSpace(request.Message) && (request.ImagePaths == null || request.ImagePaths.Count == 0);

@@ -523,8 +523,7 @@ namespace ZenreZo.Client.Pages.ChargePages
 				content.AddAttribute(4, "HtmlType", "submit");
 				content.AddAttribute(5, "Icon", "check");
 				content.AddAttribute(6, "Type", "primary");
-				if (hidden)
-					content.AddAttribute(7, "Style", "display:none");
+				content.AddAttribute(7, "Style", hidden ? "display:none" : "");
 				content.AddAttribute(8, "ChildContent", (RenderFragment)(text => text.AddContent(9, "Подтверждать")));
 				// The fixed key keeps the same button instance when the footer switches between
 				// shown and hidden.

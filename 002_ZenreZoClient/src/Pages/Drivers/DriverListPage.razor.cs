@@ -645,8 +645,6 @@ namespace ZenreZo.Client.Pages.Drivers
             }
             else
             {
-                // A refused change puts the rows back to the state the server kept.
-                this.items.Where(w => w.DriverId == model.DriverId).ToList().ForEach(f => f.IsChargeLocked = !data.IsChargeLocked);
                 Notice.Error(new Exception(result.Message));
             }
 

@@ -169,10 +169,17 @@ public partial class SelfEmploymentPage : BaseRazorComponent
         await LoadCounts();
     }
 
+    /// <summary>
+    /// The picked driver while the form holds his PINFL (any PINFL, for a driver who has none); another
+    /// PINFL typed in the form is another person.
+    /// </summary>
+    DriverInfoModel? pickedDriver =>
+        string.IsNullOrEmpty(selectedDriver?.Pinfl) || selectedDriver.Pinfl == createRequest.pinfl ? selectedDriver : null;
+
     /// <summary>The DriverId of the picked driver; empty for a PINFL typed without one.</summary>
     public string getApiId()
     {
-        return selectedDriver?.DriverId ?? "";
+        return pickedDriver?.DriverId ?? "";
     }
 
     /// <summary>After the check modal closes: the list is reloaded with the driver's row.</summary>

@@ -161,6 +161,7 @@ namespace ZenreZo.Client.Pages.Transactions
             builder.AddAttribute(56, "RemoteDataSource", true);
             builder.AddAttribute(57, "Size", TableSize.Small);
             builder.AddAttribute(58, "PageSize", _pageSize);
+            builder.AddAttribute(58, "PageIndex", _pageIndex);
             builder.AddAttribute(59, "Total", _total);
             builder.AddAttribute(60, "OnPageIndexChange", EventCallback.Factory.Create<PaginationEventArgs>(this, PageIndexChanged));
             // A page size change goes to the same handler as a page change.
@@ -259,7 +260,7 @@ namespace ZenreZo.Client.Pages.Transactions
                 builder.AddAttribute(2, "Style", buttonStyle);
             }
             builder.AddAttribute(3, "Icon", "reload");
-            builder.AddAttribute(4, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, _ => LoadData()));
+            builder.AddAttribute(4, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, _ => ClearAndLoadData()));
             builder.AddAttribute(5, "ChildContent", (RenderFragment)(content => content.AddContent(0, Strings.Refresh)));
             builder.CloseComponent();
             // The export button appears only with the "transactionExport" role. Refresh is always

@@ -57,7 +57,7 @@ namespace ZenreZo.Client.Services.AlvilorAdmin
 
         public async Task<bool> SendMessage(TelegramPostRequest request)
         {
-            var response = _apiService.GetData("/api/AlvilorAdmin/SendPost", HttpMethod.Post, request);
+            var response = _apiService.GetData("/api/AlvilorAdmin/SendPost", HttpMethod.Post, request, asMainAdmin: request.TaxiParkId != Guid.Empty);
 
             var content = await response;
 
@@ -67,7 +67,7 @@ namespace ZenreZo.Client.Services.AlvilorAdmin
 
         public async Task<bool> SendMessageToAll(TelegramPostRequest request)
         {
-            var content = await _apiService.GetData("/api/AlvilorAdmin/SendPostToAll", HttpMethod.Post, request);
+            var content = await _apiService.GetData("/api/AlvilorAdmin/SendPostToAll", HttpMethod.Post, request, asMainAdmin: true);
 
             return JsonConvert.DeserializeObject<BaseResponse<bool>>(content)?.Data ?? false;
         }

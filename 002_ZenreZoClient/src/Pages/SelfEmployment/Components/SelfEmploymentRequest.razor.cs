@@ -328,6 +328,7 @@ namespace ZenreZo.Client.Pages.SelfEmployment.Components
                 EmploymentCreateRequest.pinfl = selfEmploymentData.Pinfl ?? "";
                 EmploymentCreateRequest.phone = selfEmploymentData.Phone ?? "";
                 this.apiId = apiId ?? "";
+                empLink = "";
                 await OnPinflChange(EmploymentCreateRequest.pinfl);
             }
             catch (Exception ex)
@@ -379,8 +380,14 @@ namespace ZenreZo.Client.Pages.SelfEmployment.Components
         {
             try
             {
-                if (value.Length <= 14)
+                if (value.Length <= 14 && value != EmploymentCreateRequest.pinfl)
+                {
+                    // The driver and the name filled for the previous PINFL (a picked driver's) are
+                    // not this person's.
+                    EmploymentCreateRequest.name = "";
+                    apiId = ApiID = "";
                     EmploymentCreateRequest.pinfl = value;
+                }
 
                 // The bank lookup runs only when the value has exactly 14 characters. A shorter
                 // value clears the name, flags and error text, which hides the person line and the

@@ -4,6 +4,7 @@ using ZenreZo.Library.Models.ApiModels.Config;
 using ZenreZo.Library.Models.ApiModels.MainAdmin.AuthModels;
 using ZenreZo.Library.Models.ApiModels.MainAdmin.Base;
 using ZenreZo.Library.Models.ApiModels.MainAdmin.TaxiParks;
+using ZenreZo.Library.Models.ApiModels.MainAdmin.TaxiParks.NewFolder;
 
 namespace ZenreZo.Client.Services.MainAdminServices.ApiServices
 {
@@ -56,17 +57,27 @@ namespace ZenreZo.Client.Services.MainAdminServices.ApiServices
         public async Task<AdminApiBaseResponseModel<bool>> ConfigureTaxiPark(ApplicationSettingModel settings, bool isUpdate) =>
             await Read<AdminApiBaseResponseModel<bool>>(await httpService.Post("/api/Settings/configurePark", settings));
 
-        public Task<AdminApiBaseResponseModel<bool>> ConfigureTalnorenChargeFill(TalnorenChargeFillUpdateRequest request) =>
-            Task.FromResult(new AdminApiBaseResponseModel<bool> { Error = new BaseErrorModel { Message = "Не поддерживается" } });
+        /// <summary>The park's fill and charge categories, saved as the wizard's transactions step saves them.</summary>
+        public async Task<AdminApiBaseResponseModel<bool>> ConfigureTalnorenChargeFill(TalnorenChargeFillUpdateRequest request) =>
+            await Read<AdminApiBaseResponseModel<bool>>(await httpService.Post("/api/Settings/configureTransactions", new TransactionConfigure
+            {
+                ParkName = request.TaxiParkName,
+                YandexConfig = new YandexConfig { TransactionCategoryId = request.Fill, TransactionChargeCategoryId = request.Charge }
+            }));
 
         public async Task<ApplicationSettingModel> GetSettings(string name) =>
             (await Read<AdminApiBaseResponseModel<ZenreZo.Library.Models.ApiModels.MainAdmin.Settings.ParkStateResponse>>(
                 await httpService.Get($"/api/Settings/parkState?name={name}", 45))).Data?.appSettings ?? new ApplicationSettingModel();
 
-        public Task<TalnorenChargeFillUpdateRequest> GetTalnorenFillCharge(string name) =>
-            Task.FromResult(new TalnorenChargeFillUpdateRequest(name, "", ""));
+        public async Task<TalnorenChargeFillUpdateRequest> GetTalnorenFillCharge(string name)
+        {
+            var yandex = (await GetSettings(name)).YandexConfig;
+            return new TalnorenChargeFillUpdateRequest(name, yandex?.TransactionChargeCategoryId ?? "", yandex?.TransactionCategoryId ?? "");
+        }
 
-        public Task SiteInitlized(string name) => Task.CompletedTask;
+        /// <summary>The park's site has been opened: its database counts as created.</summary>
+        public async Task SiteInitlized(string name) =>
+            await Read<AdminApiBaseResponseModel<bool>>(await httpService.Get($"/api/Settings/dbcreated?name={Uri.EscapeDataString(name)}", 45));
 
         private static async Task<T> Read<T>(HttpResponseMessage response) where T : new()
         {
