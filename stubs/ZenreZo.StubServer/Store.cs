@@ -44,8 +44,8 @@ public partial class Store
     public static Store Load(string seedFile, string jwtKey)
     {
         var seed = JsonNode.Parse(File.ReadAllText(seedFile))!;
-        var written = seed["SeedDate"]!.GetValue<DateTime>();
-        var months = (DateTime.Today.Year - written.Year) * 12 + DateTime.Today.Month - written.Month;
+        var (written, today) = (seed["SeedDate"]!.GetValue<DateTime>(), DateTime.Today);
+        var months = (today.Year - written.Year) * 12 + today.Month - written.Month;
         Move(seed, months);
         var store = seed.Deserialize<Store>(new JsonSerializerOptions { PropertyNameCaseInsensitive = true })!;
         store.SeedMonths = months;

@@ -107,11 +107,16 @@ public class SelfEmploymentTests
 
         // The next driver picked shows none of that link; another person's PINFL typed for him makes
         // a claim of that person alone.
+        Wait(cut, () => Assert.Contains(cut.FindAll("a"), a => a.TextContent.Contains("Мирзаев Зафар")));
         await Click(cut, "a", "Мирзаев Зафар");
         Wait(cut, () => Assert.Contains("МИРЗАЕВ ЗАФАР ОГЛИ", cut.Markup));
         Assert.DoesNotContain(claim.Link, cut.Markup);
         await Input(cut, "input[type=number]", "31234567901110");
-        Wait(cut, () => Assert.Contains("ИСМОИЛОВ ОТАБЕК ОГЛИ", cut.Markup));
+        Wait(cut, () =>
+        {
+            Assert.Contains("ИСМОИЛОВ ОТАБЕК ОГЛИ", cut.Markup);
+            Assert.Contains(cut.FindAll("button"), b => b.TextContent.Contains("Отправить запрос"));
+        });
         await Click(cut, "button", "Отправить запрос");
         Wait(cut, () => Assert.Contains(Park1(app).SelfEmpClaims, c => c.Pinfl == "31234567901110"));
         var other = Park1(app).SelfEmpClaims.Single(c => c.Pinfl == "31234567901110");
