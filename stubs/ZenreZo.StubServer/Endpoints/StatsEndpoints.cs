@@ -1,7 +1,6 @@
 using System.Globalization;
 using System.Text.Json;
 using ClosedXML.Excel;
-using ZenreZo.Library.Enums;
 using ZenreZo.Library.Models.ApiModels.Drivers.SelfDriverModels;
 using ZenreZo.Library.Models.ApiModels.MainAdmin.AuthModels;
 using ZenreZo.Library.Models.ApiModels.MainAdmin.Base;
