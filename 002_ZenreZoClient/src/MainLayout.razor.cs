@@ -58,9 +58,10 @@ namespace ZenreZo.Client
             _loading = true;
             try
             {
-                await AUTHService.IsAuthorized();
-
-                await LoadUserData(forceReload: false);
+                // Signed out, the sign-in loads the user: an anonymous load that ended after it
+                // would leave the signed-in shell without the user.
+                if (await AUTHService.IsAuthorized())
+                    await LoadUserData(forceReload: false);
             }
             catch (Exception err)
             {

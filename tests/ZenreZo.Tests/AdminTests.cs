@@ -36,10 +36,7 @@ public class AdminTests
         app.Navigation.NavigateTo("/parks");
         var cut = app.Render<App>();
         if (user != "modifier")
-        {
             cut.WaitForAssertion(() => Assert.NotEmpty(Rows(cut)), Wait);
-            Settle(cut);
-        }
         return cut;
     }
 
@@ -48,23 +45,6 @@ public class AdminTests
 
     private static IElement Row(IRenderedComponent<App> cut, string name) =>
         cut.FindAll("tbody tr.ant-table-row").Single(r => r.QuerySelector("td")!.TextContent.Trim() == name);
-
-    /// <summary>Waits until the page stops re-rendering (its handlers change on each render), so a click meets the current ones.</summary>
-    private static void Settle(IRenderedComponent<App> cut)
-    {
-        string markup;
-        do
-        {
-            markup = cut.Markup;
-            Thread.Sleep(300);
-        } while (markup != cut.Markup);
-    }
-
-    private static void Click(IRenderedComponent<App> cut, Func<IElement> find)
-    {
-        Settle(cut);
-        find().Click();
-    }
 
     private static IElement Tab(IRenderedComponent<App> cut, string label) =>
         cut.FindAll(".my-tab-item").First(t => t.ChildNodes[0].TextContent.Trim() == label);
@@ -96,24 +76,24 @@ public class AdminTests
 
         Assert.Equal(10, Rows(cut).Count);
         Assert.Equal("12", Tab(cut, "Все").TextContent.Trim()[3..]);
-        cut.Find(".ant-pagination-item-2").Click();
+        TestApp.Click(cut, ".ant-pagination-item-2");
         cut.WaitForAssertion(() => Assert.Equal(new[] { "Unique Taxi", "Park One" }, Rows(cut)), Wait);
 
-        Tab(cut, "Неактивные").Click();
+        TestApp.Click(cut, () => Tab(cut, "Неактивные"));
         cut.WaitForAssertion(() => Assert.Equal(new[] { "Courier Plus", "City Cab", "Delivery Park" }, Rows(cut)), Wait);
         Assert.Equal("1", cut.Find(".ant-pagination-item-active").TextContent.Trim());
-        Tab(cut, "Доставка").Click();
+        TestApp.Click(cut, () => Tab(cut, "Доставка"));
         cut.WaitForAssertion(() => Assert.Equal(new[] { "Courier Plus", "Delivery Park" }, Rows(cut)), Wait);
 
-        Enter(cut.Find("input.ant-input"), "courier");
-        cut.Find(".ant-input-search-button").Click();
+        TestApp.Type(cut, "input.ant-input", "courier");
+        TestApp.Click(cut, ".ant-input-search-button");
         cut.WaitForAssertion(() => Assert.Equal(new[] { "Courier Plus" }, Rows(cut)), Wait);
 
         // The top bar's "Таксопарки" resets tabs, search and page; paging then runs without the old search.
-        cut.Find("a[href=parks]").Click();
+        TestApp.Click(cut, "a[href=parks]");
         cut.WaitForAssertion(() => Assert.Equal(10, Rows(cut).Count), Wait);
         Assert.Equal("", cut.Find("input.ant-input").GetAttribute("value") ?? "");
-        cut.Find(".ant-pagination-item-2").Click();
+        TestApp.Click(cut, ".ant-pagination-item-2");
         cut.WaitForAssertion(() => Assert.Equal(new[] { "Unique Taxi", "Park One" }, Rows(cut)), Wait);
     }
 
@@ -136,7 +116,7 @@ public class AdminTests
         Confirm(app, cut, "Sky Taxi", "Вы хотите отключить");
         cut.WaitForAssertion(() => Assert.Contains("back-red", Row(cut, "Sky Taxi").ClassName), Wait);
         Assert.False(app.Store.Parks.Single(p => p.Domain == "sky").IsActive);
-        Tab(cut, "Неактивные").Click();
+        TestApp.Click(cut, () => Tab(cut, "Неактивные"));
         cut.WaitForAssertion(() => Assert.Equal(new[] { "Courier Plus", "City Cab", "Sky Taxi", "Delivery Park" }, Rows(cut)), Wait);
         Assert.EndsWith("4", Tab(cut, "Неактивные").TextContent.Trim());
 
@@ -162,7 +142,7 @@ public class AdminTests
     {
         using var app = NewApp();
         var cut = OpenParks(app);
-        cut.Find(".ant-pagination-item-2").Click();
+        TestApp.Click(cut, ".ant-pagination-item-2");
         cut.WaitForAssertion(() => Assert.Contains("Park One", Rows(cut)), Wait);
 
         ClickMenuItem(app, cut, "Park One", "История баланса");
@@ -187,7 +167,7 @@ public class AdminTests
         using var app = NewApp();
         var cut = OpenParks(app);
 
-        Click(cut, () => Row(cut, "Samarkand Taxi").QuerySelector("td span")!);
+        TestApp.Click(cut, () => Row(cut, "Samarkand Taxi").QuerySelector("td span")!);
         cut.WaitForAssertion(() => Assert.EndsWith("/drivers/Samarkand Taxi", Uri.UnescapeDataString(app.Navigation.Uri)), Wait);
         var token = new JwtSecurityTokenHandler().ReadJwtToken(app.Browser.LocalStorage["token"].Trim('"'));
         Assert.Equal("samarkand", token.Claims.Single(c => c.Type == "park").Value);
@@ -195,22 +175,18 @@ public class AdminTests
         cut.WaitForAssertion(() => Assert.Contains("5,400,000", cut.Markup), Wait);
         Assert.Contains("Samarkand Taxi", cut.Find(".pc-view").TextContent);
 
-        Click(cut, () => cut.Find(".pc-view .anticon-rollback"));
+        cut.WaitForElement(".pc-view .anticon-rollback", Wait);
+        TestApp.Click(cut, ".pc-view .anticon-rollback");
         cut.WaitForAssertion(() => Assert.Equal(10, Rows(cut).Count), Wait);
         Assert.EndsWith("/parks", app.Navigation.Uri);
-    }
-
-    /// <summary>Types into an AntDesign input as a user does: the value is taken on input, then committed on change.</summary>
-    private static void Enter(IElement input, string value)
-    {
-        input.Input(value);
-        input.Change(value);
     }
 
     private static IElement Modal(IRenderedComponent<App> cut) => cut.Find(".ant-modal");
 
     private static void ClickButton(IRenderedComponent<App> cut, string text) =>
-        Click(cut, () => cut.FindAll("button").First(b => b.TextContent.Trim().StartsWith(text)));
+        TestApp.Click(cut, () => cut.FindAll("button").First(b => b.TextContent.Trim().StartsWith(text)));
+
+    private static void Submit(IRenderedComponent<App> cut) => cut.InvokeAsync(() => cut.Find(".ant-modal form").Submit()).GetAwaiter().GetResult();
 
     [Fact]
     public void Adding_a_park_refuses_a_taken_domain_then_creates_it_and_waits_for_its_database()
@@ -221,15 +197,15 @@ public class AdminTests
 
         ClickButton(cut, "Добавить");
         cut.WaitForAssertion(() => Assert.Equal(3, Modal(cut).QuerySelectorAll("input.ant-input").Length), Wait);
-        Enter(Modal(cut).QuerySelectorAll("input.ant-input")[0], "Tashkent Go");
-        Enter(Modal(cut).QuerySelectorAll("input.ant-input")[1], "park1");
-        Enter(Modal(cut).QuerySelectorAll("input.ant-input")[2], "tashkent_db");
-        cut.Find(".ant-modal form").Submit();
+        TestApp.Type(cut, () => Modal(cut).QuerySelectorAll("input.ant-input")[0], "Tashkent Go");
+        TestApp.Type(cut, () => Modal(cut).QuerySelectorAll("input.ant-input")[1], "park1");
+        TestApp.Type(cut, () => Modal(cut).QuerySelectorAll("input.ant-input")[2], "tashkent_db");
+        Submit(cut);
         cut.WaitForAssertion(() => Assert.Contains("Таксопарк с таким названием или доменом уже существует", cut.Markup), Wait);
         Assert.Equal(parks, app.Store.Parks.Count);
 
-        Enter(Modal(cut).QuerySelectorAll("input.ant-input")[1], "tashkent");
-        cut.Find(".ant-modal form").Submit();
+        TestApp.Type(cut, () => Modal(cut).QuerySelectorAll("input.ant-input")[1], "tashkent");
+        Submit(cut);
         cut.WaitForAssertion(() => Assert.Contains("Инициализация службы...", cut.Markup), Wait);
         var park = app.Store.Parks.Single(p => p.Domain == "tashkent");
         Assert.Equal("tashkent_db", park.Config.ConnectionString);
@@ -248,9 +224,9 @@ public class AdminTests
 
         ClickMenuItem(app, cut, "Mid Park", "Настройки");
         cut.WaitForAssertion(() => Assert.Contains("Multy Secret", cut.Markup), Wait);
-        Enter(Modal(cut).QuerySelectorAll("input")[0], "mid-secret");
-        Enter(Modal(cut).QuerySelectorAll("input")[2], "app-mid");
-        cut.Find(".ant-modal form").Submit();
+        TestApp.Type(cut, () => Modal(cut).QuerySelectorAll("input")[0], "mid-secret");
+        TestApp.Type(cut, () => Modal(cut).QuerySelectorAll("input")[2], "app-mid");
+        Submit(cut);
 
         // Step 3: the fleet's categories, read with the park's token.
         cut.WaitForAssertion(() => Assert.Equal(2, cut.FindComponents<Select<string, IdNameModel>>().Count), Wait);
@@ -279,14 +255,14 @@ public class AdminTests
     {
         using var app = NewApp();
         var cut = OpenParks(app);
-        cut.Find(".ant-pagination-item-2").Click();
+        TestApp.Click(cut, ".ant-pagination-item-2");
         cut.WaitForAssertion(() => Assert.Contains("Park One", Rows(cut)), Wait);
 
         ClickMenuItem(app, cut, "Park One", "Настройки");
         cut.WaitForAssertion(() => Assert.Contains("Обновление: Park One", cut.Markup), Wait);
         cut.WaitForAssertion(() => Assert.Equal("app-park1", Modal(cut).QuerySelectorAll("input")[2].GetAttribute("value")), Wait);
-        Enter(Modal(cut).QuerySelectorAll("input")[2], "app-park1-v2");
-        cut.Find(".ant-modal form").Submit();
+        TestApp.Type(cut, () => Modal(cut).QuerySelectorAll("input")[2], "app-park1-v2");
+        Submit(cut);
 
         cut.WaitForAssertion(() => Assert.DoesNotContain("Обновление: Park One", cut.Markup), Wait);
         var park = app.Store.Parks.Single(p => p.Domain == "park1");
@@ -299,15 +275,16 @@ public class AdminTests
         using var app = NewApp();
         var cut = OpenParks(app);
         // An opened park leaves its own token in local storage; the broadcast still goes as the main admin.
-        Click(cut, () => Row(cut, "Samarkand Taxi").QuerySelector("td span")!);
+        TestApp.Click(cut, () => Row(cut, "Samarkand Taxi").QuerySelector("td span")!);
         cut.WaitForAssertion(() => Assert.Contains("5,400,000", cut.Markup), Wait);
-        Click(cut, () => cut.Find(".pc-view .anticon-rollback"));
+        cut.WaitForElement(".pc-view .anticon-rollback", Wait);
+        TestApp.Click(cut, ".pc-view .anticon-rollback");
         cut.WaitForAssertion(() => Assert.Equal(10, Rows(cut).Count), Wait);
 
         ClickButton(cut, "Отправить");
         cut.WaitForAssertion(() => Assert.Single(cut.FindComponents<TextArea>()), Wait);
         cut.InvokeAsync(() => cut.FindComponent<TextArea>().Instance.ValueChanged.InvokeAsync("Всем паркам"));
-        Click(cut, () => cut.Find(".ant-modal button.ant-btn-primary"));
+        TestApp.Click(cut, () => cut.Find(".ant-modal button.ant-btn-primary"));
 
         cut.WaitForAssertion(() => Assert.All(app.Store.Parks.Where(p => p.IsActive), p => Assert.Contains(p.Posts, m => m.Message == "Всем паркам")), Wait);
         Assert.All(app.Store.Parks.Where(p => !p.IsActive), p => Assert.DoesNotContain(p.Posts, m => m.Message == "Всем паркам"));
@@ -316,7 +293,7 @@ public class AdminTests
         ClickMenuItem(app, cut, "Sky Taxi", "Рассылка");
         var dialog = cut.FindComponent<TaxiParksTable>().FindComponent<_TelegramSendMessage>();
         cut.InvokeAsync(() => dialog.FindComponent<TextArea>().Instance.ValueChanged.InvokeAsync("Одному парку"));
-        Click(cut, () => dialog.Find(".ant-modal button.ant-btn-primary"));
+        TestApp.Click(cut, () => dialog.Find(".ant-modal button.ant-btn-primary"));
         cut.WaitForAssertion(() => Assert.Contains(app.Store.FindPark("sky")!.Posts, m => m.Message == "Одному парку"), Wait);
         Assert.Equal(1, app.Store.Parks.Sum(p => p.Posts.Count(m => m.Message == "Одному парку")));
     }

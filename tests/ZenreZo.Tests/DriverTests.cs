@@ -23,33 +23,26 @@ public class DriverTests
     private static AngleSharp.Dom.IElement Row(IRenderedComponent<App> cut, string name) =>
         cut.FindAll("tr.ant-table-row").Single(r => r.TextContent.Contains(name));
 
-    /// <summary>Waits for the assertion, then until the page stops rendering, so clicks meet the final handlers.</summary>
-    private static void Settled(IRenderedComponent<App> cut, Action assertion)
-    {
-        cut.WaitForAssertion(assertion);
-        for (var last = ""; last != cut.Markup; Thread.Sleep(1000))
-            last = cut.Markup;
-    }
-
     /// <summary>
-    /// Opens the inactive tab and picks the date 30 days before the seed's day, as the tab's own
-    /// default does on the day the seed was written.
+    /// Opens the inactive tab and, once its first list (of its own default date) has loaded, picks
+    /// the date 30 days before the seed's day, as that default does on the day the seed was written.
     /// </summary>
     private static void OpenInactive(TestApp app, IRenderedComponent<App> cut)
     {
-        cut.FindAll("div").First(d => d.TextContent == "Не активные").Click();
-        Settled(cut, () => cut.FindComponent<InActiveDriversListPage>());
+        TestApp.Click(cut, () => cut.FindAll("div").First(d => d.TextContent == "Не активные"));
+        cut.WaitForAssertion(() => Assert.Empty(cut.FindComponent<InActiveDriversListPage>().FindAll(".ant-spin-spinning")));
         cut.InvokeAsync(() => cut.FindComponent<InActiveDriversListPage>().Instance.ActiveDateChanged(app.Seeded(2026, 11, 14)));
     }
 
     private static bool Locked(IRenderedComponent<App> cut, string name) =>
         Row(cut, name).QuerySelectorAll("td")[6].InnerHtml.Contains("#F5222D");
 
-    /// <summary>Types as a user does: AntDesign inputs take the value on input, then on change.</summary>
-    private static void Type(Func<AngleSharp.Dom.IElement> input, string value)
+    /// <summary>Opens a cell of the row for editing, types the value and leaves the cell, which saves it.</summary>
+    private static void Edit(IRenderedComponent<App> cut, string name, int cell, string value)
     {
-        input().Input(value);
-        input().Change(value);
+        TestApp.Click(cut, () => Row(cut, name).QuerySelectorAll(".editable-cell-value-wrap")[cell]);
+        TestApp.Type(cut, () => Row(cut, name).QuerySelector("input")!, value);
+        cut.InvokeAsync(() => Row(cut, name).QuerySelector("input")!.Blur()).GetAwaiter().GetResult();
     }
 
     [Fact]
@@ -58,21 +51,21 @@ public class DriverTests
         using var app = new TestApp();
         var cut = Open(app);
 
-        Settled(cut, () => Assert.Contains("12 из 14", cut.Markup));
+        cut.WaitForAssertion(() => Assert.Contains("12 из 14", cut.Markup));
         Assert.Equal(10, cut.FindAll("tr.ant-table-row").Count);
         cut.Find("a[href='/driver/1']");
 
-        cut.Find(".ant-pagination-item-2").Click();
-        Settled(cut, () => Assert.Equal(2, cut.FindAll("tr.ant-table-row").Count));
+        TestApp.Click(cut, ".ant-pagination-item-2");
+        cut.WaitForAssertion(() => Assert.Equal(2, cut.FindAll("tr.ant-table-row").Count));
         Assert.StartsWith("11", Row(cut, "Абдуллаев").TextContent.Trim());
 
         cut.InvokeAsync(() => cut.FindComponent<SearchControl>().Instance.OnSearch!("Азимов"));
-        Settled(cut, () => Assert.Contains("1 из 14", cut.Markup));
+        cut.WaitForAssertion(() => Assert.Contains("1 из 14", cut.Markup));
         Assert.Contains("Только комитент (1)", cut.Markup);
 
         cut.InvokeAsync(() => cut.FindComponent<SearchControl>().Instance.OnSearch!(""));
-        Settled(cut, () => Assert.Contains("12 из 14", cut.Markup));
-        cut.FindAll("div.d-flex.align-items-center").First(d => d.TextContent.Contains("Только самозанятый")).Click();
+        cut.WaitForAssertion(() => Assert.Contains("12 из 14", cut.Markup));
+        TestApp.Click(cut, () => cut.FindAll("div.d-flex.align-items-center").First(d => d.TextContent.Contains("Только самозанятый")));
         cut.WaitForAssertion(() => Assert.Contains("4 из 14", cut.Markup));
         Assert.Equal(4, cut.FindAll("tr.ant-table-row").Count);
     }
@@ -82,16 +75,14 @@ public class DriverTests
     {
         using var app = new TestApp();
         var cut = Open(app);
-        Settled(cut, () => Row(cut, "Каримов"));
+        cut.WaitForAssertion(() => Row(cut, "Каримов"));
 
-        Row(cut, "Каримов").QuerySelectorAll(".editable-cell-value-wrap")[1].Click();
-        Type(() => Row(cut, "Каримов").QuerySelector("input")!, "25");
-        Row(cut, "Каримов").QuerySelector("input")!.Blur();
-        cut.WaitForAssertion(() => Assert.Equal(25, Driver(app, 1).FinePercent));
+        Edit(cut, "Каримов", 1, "25");
+        // The saved cell closes when the answer has come, as the notice shows.
+        cut.WaitForAssertion(() => Assert.Contains("Изменение успешно сохранено", cut.Markup));
+        Assert.Equal(25, Driver(app, 1).FinePercent);
 
-        Row(cut, "Юсупов").QuerySelectorAll(".editable-cell-value-wrap")[1].Click();
-        Type(() => Row(cut, "Юсупов").QuerySelector("input")!, "150");
-        Row(cut, "Юсупов").QuerySelector("input")!.Blur();
+        Edit(cut, "Юсупов", 1, "150");
         cut.WaitForAssertion(() => Assert.Contains("5 %", Row(cut, "Юсупов").TextContent));
         Assert.Equal(5, Driver(app, 2).FinePercent);
 
@@ -104,16 +95,13 @@ public class DriverTests
     {
         using var app = new TestApp();
         var cut = Open(app);
-        Settled(cut, () => Row(cut, "Турсунов"));
+        cut.WaitForAssertion(() => Row(cut, "Турсунов"));
 
-        Row(cut, "Турсунов").QuerySelectorAll(".editable-cell-value-wrap")[0].Click();
-        Type(() => Row(cut, "Турсунов").QuerySelector("input")!, " 404 ");
-        Row(cut, "Турсунов").QuerySelector("input")!.Blur();
-        Settled(cut, () => Assert.Equal("404", Driver(app, 4).ApiId));
+        Edit(cut, "Турсунов", 0, " 404 ");
+        cut.WaitForAssertion(() => Assert.Contains("Изменение успешно сохранено", cut.Markup));
+        Assert.Equal("404", Driver(app, 4).ApiId);
 
-        Row(cut, "Мирзаев").QuerySelectorAll(".editable-cell-value-wrap")[0].Click();
-        Type(() => Row(cut, "Мирзаев").QuerySelector("input")!, "101");
-        Row(cut, "Мирзаев").QuerySelector("input")!.Blur();
+        Edit(cut, "Мирзаев", 0, "101");
         cut.WaitForAssertion(() => Assert.Contains("уже у другого водителя", cut.Markup));
         Assert.Equal("", Driver(app, 8).ApiId);
     }
@@ -123,15 +111,16 @@ public class DriverTests
     {
         using var app = new TestApp();
         var cut = Open(app);
-        Settled(cut, () => Row(cut, "Каримов"));
+        cut.WaitForAssertion(() => Row(cut, "Каримов"));
 
-        Row(cut, "Каримов").QuerySelectorAll("td")[6].QuerySelector("div")!.Click();
-        Settled(cut, () => Assert.True(Driver(app, 1).IsChargeLocked));
+        TestApp.Click(cut, () => Row(cut, "Каримов").QuerySelectorAll("td")[6].QuerySelector("div")!);
+        cut.WaitForAssertion(() => Assert.Contains("Изменение успешно сохранено", cut.Markup));
+        Assert.True(Driver(app, 1).IsChargeLocked);
         Assert.True(Locked(cut, "Каримов"));
 
         // The server no longer knows the driver under this id, so it refuses the next change.
         Driver(app, 2).DriverId = "gone";
-        Row(cut, "Юсупов").QuerySelectorAll("td")[6].QuerySelector("div")!.Click();
+        TestApp.Click(cut, () => Row(cut, "Юсупов").QuerySelectorAll("td")[6].QuerySelector("div")!);
         cut.WaitForAssertion(() => Assert.Contains("Водитель не найден", cut.Markup));
     }
 
@@ -140,9 +129,9 @@ public class DriverTests
     {
         using var app = new TestApp();
         var cut = Open(app);
-        Settled(cut, () => Assert.Contains("12 из 14", cut.Markup));
+        cut.WaitForAssertion(() => Assert.Contains("12 из 14", cut.Markup));
 
-        cut.FindAll("div").First(d => d.TextContent == "Нет в боте").Click();
+        TestApp.Click(cut, () => cut.FindAll("div").First(d => d.TextContent == "Нет в боте"));
 
         cut.WaitForAssertion(() => Assert.Contains("Все - 2", cut.Markup));
         Assert.Contains("Саидов Иброхим", cut.Markup);
@@ -155,19 +144,19 @@ public class DriverTests
     {
         using var app = new TestApp();
         var cut = Open(app);
-        Settled(cut, () => Assert.Contains("12 из 14", cut.Markup));
+        cut.WaitForAssertion(() => Assert.Contains("12 из 14", cut.Markup));
 
         OpenInactive(app, cut);
-        Settled(cut, () => Assert.Contains("Все - 6", cut.Markup));
+        cut.WaitForAssertion(() => Assert.Contains("Все - 6", cut.Markup));
         Assert.Contains("#1890FF", Row(cut, "Каримов").InnerHtml);
         cut.InvokeAsync(() => cut.FindComponent<InActiveDriversListPage>().Instance.ActiveDateChanged(app.Seeded(2026, 11, 5)));
-        Settled(cut, () => Assert.Contains("Все - 4", cut.Markup));
+        cut.WaitForAssertion(() => Assert.Contains("Все - 4", cut.Markup));
 
-        Row(cut, "Турсунов").Click();
+        TestApp.Click(cut, () => Row(cut, "Турсунов"));
         var changer = cut.FindComponent<DriverStatusChanger>();
         changer.Instance.selectedProfile!.Status = YandexDriverStatus.OPEN;
-        Type(() => changer.Find("textarea"), "Выйдет завтра");
-        changer.Find("button").Click();
+        TestApp.Type(changer, "textarea", "Выйдет завтра");
+        TestApp.Click(changer, "button");
 
         cut.WaitForAssertion(() => Assert.Contains("Выйдет завтра", Row(cut, "Турсунов").TextContent));
         Assert.Equal((YandexDriverStatus.OPEN, "Выйдет завтра"), (Driver(app, 4).Status, Driver(app, 4).Comment));
@@ -180,15 +169,15 @@ public class DriverTests
     {
         using var app = new TestApp();
         var cut = Open(app);
-        Settled(cut, () => Assert.Contains("12 из 14", cut.Markup));
+        cut.WaitForAssertion(() => Assert.Contains("12 из 14", cut.Markup));
         OpenInactive(app, cut);
-        Settled(cut, () => Row(cut, "Турсунов"));
+        cut.WaitForAssertion(() => Row(cut, "Турсунов"));
 
-        Row(cut, "Турсунов").Click();
+        TestApp.Click(cut, () => Row(cut, "Турсунов"));
         var changer = cut.FindComponent<DriverStatusChanger>();
         changer.Instance.selectedProfile!.Status = YandexDriverStatus.REJECTED;
-        Type(() => changer.Find("textarea"), "черновик");
-        changer.Find(".ant-modal-title div[style*='cursor']").Click();
+        TestApp.Type(changer, "textarea", "черновик");
+        TestApp.Click(changer, ".ant-modal-title div[style*='cursor']");
 
         cut.WaitForAssertion(() => Assert.Empty(cut.FindComponents<DriverStatusChanger>()));
         Assert.Contains("Предупреждение", Row(cut, "Турсунов").TextContent);
@@ -202,13 +191,13 @@ public class DriverTests
         using var app = new TestApp();
         var cut = Open(app, "/driver/1");
 
-        Settled(cut, () => Assert.Contains("Каримов Алишер", cut.Markup));
+        cut.WaitForAssertion(() => Assert.Contains("Каримов Алишер", cut.Markup));
         Assert.Contains("01A100AB", cut.Markup);
         Assert.Equal(3, cut.FindAll("tr.ant-table-row").Count);
 
-        cut.FindAll("div.filter-item").Single(d => d.TextContent == "Баланс инфо").Click();
+        TestApp.Click(cut, () => cut.FindAll("div.filter-item").Single(d => d.TextContent == "Баланс инфо"));
         cut.WaitForAssertion(() => Assert.Equal(2, cut.FindAll("tr.ant-table-row").Count));
-        cut.FindAll("tr.ant-table-row")[0].Click();
+        TestApp.Click(cut, () => cut.FindAll("tr.ant-table-row")[0]);
 
         cut.WaitForAssertion(() => Assert.Contains("Операция 15", cut.Markup));
         Assert.Contains("Yandex транзакции", cut.Markup);

@@ -36,9 +36,13 @@ public class MoneyTests
         return (app, app.Render<TPage>(p => p.AddCascadingValue(layout)), notices);
     }
 
-    /// <summary>Clicks the button, finding it again while the page is still re-rendering.</summary>
-    private static void Click(IRenderedComponent<IComponent> cut, string text) =>
-        cut.WaitForAssertion(() => cut.FindAll("button").First(b => b.TextContent.Contains(text)).Click(), Timeout);
+    /// <summary>Clicks the button once the page shows it.</summary>
+    private static void Click(IRenderedComponent<IComponent> cut, string text)
+    {
+        AngleSharp.Dom.IElement Button() => cut.FindAll("button").First(b => b.TextContent.Contains(text));
+        cut.WaitForAssertion(() => Button(), Timeout);
+        TestApp.Click(cut, Button);
+    }
 
     private static int Rows(IRenderedComponent<IComponent> cut) => cut.FindAll("tr.ant-table-row").Count;
 
@@ -103,7 +107,7 @@ public class MoneyTests
         Assert.DoesNotContain(".00", cut.FindAll(".o-card").Single(c => c.TextContent.Contains("Количество")).TextContent);
 
         // A filter chosen on page 2 starts again from page 1.
-        cut.Find(".ant-pagination-item-2").Click();
+        TestApp.Click(cut, ".ant-pagination-item-2");
         cut.WaitForAssertion(() => Assert.Equal(8, Rows(cut)), Timeout);
         await cut.InvokeAsync(() => cut.FindComponents<Select<string, IdNameModel>>()[0].Instance
             .ValueChanged.InvokeAsync(((int)TransactionType.ByYandexCanceled).ToString()));
@@ -243,11 +247,11 @@ public class MoneyTests
         Assert.Contains(125000m.ToString("#,##0") + " UZS", cut.Markup);
         Assert.Contains(1325000m.ToString("#,##0") + " UZS", cut.Markup);
 
-        cut.FindAll(".my-tab-item").First(t => t.TextContent.Contains("Через банк")).Click();
+        TestApp.Click(cut, () => cut.FindAll(".my-tab-item").First(t => t.TextContent.Contains("Через банк")));
         cut.WaitForAssertion(() => Assert.Equal(1, Rows(cut)), Timeout);
         Assert.Contains(Day(2026, 3, 7), cut.Find("tr.ant-table-row").TextContent);
 
-        cut.FindAll(".my-tab-item").First(t => t.TextContent.Contains("История пополнения депозита")).Click();
+        TestApp.Click(cut, () => cut.FindAll(".my-tab-item").First(t => t.TextContent.Contains("История пополнения депозита")));
         cut.WaitForAssertion(() => Assert.Equal(3, Rows(cut)), Timeout);
         Assert.Contains("Пополнение депозита", cut.Find("tr.ant-table-row").TextContent);
     }

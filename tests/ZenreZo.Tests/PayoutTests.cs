@@ -1,3 +1,4 @@
+using AngleSharp.Dom;
 using Bunit;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.JSInterop;
@@ -24,25 +25,19 @@ public class PayoutTests
         return (app, cut);
     }
 
-    /// <summary>Types into an AntDesign input, which takes the typed text on change or blur.</summary>
-    private static void Type(IRenderedComponent<App> cut, string selector, string text, int index = 0)
-    {
-        cut.FindAll(selector)[index].Input(text);
-        cut.FindAll(selector)[index].Change(text);
-        cut.FindAll(selector)[index].Blur();
-    }
-
     /// <summary>Searches a driver on /transfer, picks it and opens the withdrawal modal.</summary>
-    private static void OpenTransfer(IRenderedComponent<App> cut, string search)
+    private static void OpenTransfer(IRenderedComponent<App> cut, string search, string card)
     {
         cut.WaitForElement(".ant-input-search input", Wait);
-        Type(cut, ".ant-input-search input", search);
-        cut.Find(".ant-input-search-button").Click();
-        cut.WaitForElement(".pc-visible tr.ant-table-row", Wait).Click();
+        TestApp.Type(cut, ".ant-input-search input", search);
+        TestApp.Click(cut, ".ant-input-search-button");
+        IElement Found() => cut.FindAll(".pc-visible tr.ant-table-row").Single(r => r.TextContent.Contains(search));
+        cut.WaitForAssertion(() => Found(), Wait);
+        TestApp.Click(cut, Found);
         cut.WaitForAssertion(() => Assert.False(cut.Find("button.btn-add").HasAttribute("disabled")), Wait);
-        // The saved cards show in the profile once loaded; the modal preselects from them.
-        cut.WaitForAssertion(() => Assert.Contains("8600", cut.Markup), Wait);
-        cut.Find("button.btn-add").Click();
+        // The driver's saved cards show in the profile once loaded; the modal preselects from them.
+        cut.WaitForAssertion(() => Assert.Contains(card, cut.Markup), Wait);
+        TestApp.Click(cut, "button.btn-add");
     }
 
     [Fact]
@@ -54,11 +49,11 @@ public class PayoutTests
         var driver = park.Drivers.Single(d => d.DriverId == "d10001");
         var deposit = park.Balance;
 
-        OpenTransfer(cut, "Каримов");
+        OpenTransfer(cut, "Каримов", "8600000000007919");
         // The single saved card is preselected and its holder comes from the card check.
         cut.WaitForAssertion(() => Assert.Contains("ALISHER KARIMOV", cut.Find(".ant-modal").TextContent), Wait);
-        Type(cut, ".ant-modal .ant-input-number-input", "50000");
-        cut.Find(".ant-modal button.ant-btn-primary").Click();
+        TestApp.Type(cut, ".ant-modal .ant-input-number-input", "50000");
+        TestApp.Click(cut, ".ant-modal button.ant-btn-primary");
 
         cut.WaitForAssertion(() => Assert.Contains(100000m.ToString("#,##0") + " сум", cut.Markup), Wait);
         Assert.Equal(100000m, driver.Balance);
@@ -67,7 +62,7 @@ public class PayoutTests
         Assert.Equal((TransactionType.Charge, "d10001", 50000m), (row.Type, row.DriverId, row.YandexAmount));
 
         // A second transfer in the same visit can be confirmed too.
-        OpenTransfer(cut, "Рахимов");
+        OpenTransfer(cut, "Рахимов", "8600000000023757");
         cut.WaitForAssertion(() => Assert.Contains("ULUGBEK RAKHIMOV", cut.Find(".ant-modal").TextContent), Wait);
         Assert.DoesNotContain("display:none", cut.Find(".ant-modal button.ant-btn-primary").GetAttribute("style") ?? "");
     }
@@ -81,16 +76,16 @@ public class PayoutTests
         var driver = park.Drivers.Single(d => d.DriverId == "d10003");
         var count = park.Transactions.Count;
 
-        OpenTransfer(cut, "Рахимов");
+        OpenTransfer(cut, "Рахимов", "8600000000023757");
         cut.WaitForAssertion(() => Assert.Contains("ULUGBEK RAKHIMOV", cut.Find(".ant-modal").TextContent), Wait);
-        Type(cut, ".ant-modal .ant-input-number-input", "300000");
+        TestApp.Type(cut, ".ant-modal .ant-input-number-input", "300000");
         // The balance went down since the page loaded it.
         lock (app.Store) driver.Balance = 200000;
-        cut.Find(".ant-modal button.ant-btn-primary").Click();
+        TestApp.Click(cut, ".ant-modal button.ant-btn-primary");
         cut.WaitForAssertion(() => Assert.Contains("Сумма должна быть от 1 000 до", cut.Markup), Wait);
 
-        Type(cut, ".ant-modal input.ant-input", "8600 9999 9999 9999");
-        cut.Find(".ant-modal button.ant-btn-primary").Click();
+        TestApp.Type(cut, ".ant-modal input.ant-input", "8600 9999 9999 9999");
+        TestApp.Click(cut, ".ant-modal button.ant-btn-primary");
         cut.WaitForAssertion(() => Assert.Contains("Карта не найдена", cut.Markup), Wait);
 
         Assert.Equal(200000m, driver.Balance);
@@ -105,21 +100,22 @@ public class PayoutTests
         var park = app.Store.Parks[0];
         var deposit = park.Balance;
 
-        cut.WaitForElements("article input.ant-input", Wait);
-        Type(cut, "article input.ant-input", "8600 1234 5678 1234");
-        Type(cut, "article input.ant-input", "05/28", 1);
-        Type(cut, "article .ant-input-number-input", "2000000");
-        cut.Find("article button.btn-add").Click();
+        // The page shows the deposit once it has loaded the partner.
+        cut.WaitForAssertion(() => Assert.Contains(deposit.ToString("#,##0") + " сум", cut.Find("article").TextContent), Wait);
+        TestApp.Type(cut, "article input.ant-input", "8600 1234 5678 1234");
+        TestApp.Type(cut, () => cut.FindAll("article input.ant-input")[1], "05/28");
+        TestApp.Type(cut, "article .ant-input-number-input", "2000000");
+        TestApp.Click(cut, "article button.btn-add");
         cut.WaitForAssertion(() => Assert.Contains("***4567", cut.Markup), Wait);
         var fill = park.PendingFills.Single();
 
-        Type(cut, "article input.ant-input", "000000", 2);
-        cut.Find("article button.btn-add").Click();
+        TestApp.Type(cut, () => cut.FindAll("article input.ant-input")[2], "000000");
+        TestApp.Click(cut, "article button.btn-add");
         cut.WaitForAssertion(() => Assert.Contains("Неверный код подтверждения", cut.Markup), Wait);
         Assert.Equal(deposit, park.Balance);
 
-        Type(cut, "article input.ant-input", fill.Code, 2);
-        cut.Find("article button.btn-add").Click();
+        TestApp.Type(cut, () => cut.FindAll("article input.ant-input")[2], fill.Code);
+        TestApp.Click(cut, "article button.btn-add");
         cut.WaitForAssertion(() => Assert.Contains("Депозит: " + (deposit + 2000000).ToString("#,##0"), string.Concat(cut.Nodes.Select(n => n.TextContent))), Wait);
         Assert.Equal(deposit + 2000000, park.Balance);
         Assert.Equal(2000000m, park.Wallets.Last().AmountValue);
@@ -140,14 +136,14 @@ public class PayoutTests
         var periods = park.BankPeriods.OrderByDescending(p => p.DateFrom).ToList();
         var index = periods.FindIndex(p => p.DateFrom <= day && day <= p.DateTo);
         var period = periods[index];
-        var row = cut.FindAll("article tr.ant-table-row")[index];
-        row.QuerySelectorAll("button").Single(b => b.TextContent.Contains("Транзакции")).Click();
+        IElement Button(string text) => cut.FindAll("article tr.ant-table-row")[index].QuerySelectorAll("button").Single(b => b.TextContent.Contains(text));
+        TestApp.Click(cut, () => Button("Транзакции"));
         var inPeriod = park.Transactions.First(t => t.Date >= period.DateFrom && t.Date <= period.DateTo);
         cut.WaitForAssertion(() => Assert.Contains(inPeriod.Description, cut.Markup), Wait);
 
-        cut.FindAll("article tr.ant-table-row")[index].QuerySelectorAll("button").Single(b => b.TextContent.Contains("Перевод")).Click();
+        TestApp.Click(cut, () => Button("Перевод"));
         cut.WaitForAssertion(() => Assert.Contains("Подтвердить и перечислить", cut.Markup), Wait);
-        cut.FindAll("button").Single(b => b.TextContent.Contains("Подтвердить и перечислить")).Click();
+        TestApp.Click(cut, () => cut.FindAll("button").Single(b => b.TextContent.Contains("Подтвердить и перечислить")));
 
         cut.WaitForAssertion(() => Assert.Equal(BankTransactionStatus.Processing, period.Status), Wait);
         Assert.Equal(period.Amount, period.Payed);
@@ -155,7 +151,7 @@ public class PayoutTests
         // The reloaded list shows the send date of the period.
         cut.WaitForAssertion(() => Assert.Contains(period.SendDate!.Value.ToString("dd.MM.yyyy"), cut.FindAll("article tr.ant-table-row")[index].TextContent), Wait);
         Assert.Contains("В обработке", cut.FindAll("article tr.ant-table-row")[index].TextContent);
-        cut.Find(".ant-pagination-item-2").Click();
+        TestApp.Click(cut, ".ant-pagination-item-2");
         var oldest = park.BankPeriods.OrderBy(p => p.DateFrom).First();
         cut.WaitForAssertion(() => Assert.Contains(oldest.DateFrom.ToString("dd MMM yyyy"), cut.Markup), Wait);
     }
@@ -168,9 +164,9 @@ public class PayoutTests
         var park = app.Store.Parks[0];
 
         cut.WaitForAssertion(() => Assert.Equal(10, cut.FindAll("article tr.ant-table-row").Count), Wait);
-        cut.FindAll("article tr.ant-table-row")[1].QuerySelectorAll("button").Single(b => b.TextContent.Contains("Перевод")).Click();
+        TestApp.Click(cut, () => cut.FindAll("article tr.ant-table-row")[1].QuerySelectorAll("button").Single(b => b.TextContent.Contains("Перевод")));
         cut.WaitForAssertion(() => Assert.Contains("Подтвердить и перечислить", cut.Markup), Wait);
-        cut.FindAll("button").Single(b => b.TextContent.Contains("Подтвердить и перечислить")).Click();
+        TestApp.Click(cut, () => cut.FindAll("button").Single(b => b.TextContent.Contains("Подтвердить и перечислить")));
 
         cut.WaitForAssertion(() => Assert.Contains("Реквизиты не настроен", cut.Markup), Wait);
         Assert.All(park.BankPeriods.Where(p => p.Id > 9), p => Assert.Equal(BankTransactionStatus.New, p.Status));

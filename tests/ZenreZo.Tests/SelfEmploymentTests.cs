@@ -41,19 +41,12 @@ public class SelfEmploymentTests
 
     private static string Rows(IRenderedComponent<IComponent> cut) => string.Join("|", cut.FindAll(".ant-table-tbody tr").Select(r => Regex.Replace(r.TextContent, @"\s+", " ").Trim()));
 
-    /// <summary>Finds and clicks on the renderer's thread, so no render of a pending load comes between.</summary>
-    private static Task Click(IRenderedComponent<IComponent> cut, string selector, string text) =>
-        cut.InvokeAsync(() => cut.FindAll(selector).First(e => e.TextContent.Contains(text)).ClickAsync(new MouseEventArgs()));
+    private static void Click(IRenderedComponent<IComponent> cut, string selector, string text) =>
+        TestApp.Click(cut, () => cut.FindAll(selector).First(e => e.TextContent.Contains(text)));
 
-    private static Task Input(IRenderedComponent<IComponent> cut, string selector, string value, int next = 0) =>
-        cut.InvokeAsync(async () =>
-        {
-            var inputs = cut.FindAll("input").ToList();
-            var input = inputs[inputs.FindIndex(i => i.Matches(selector)) + next];
-            // AntDesign's Input keeps the typed text on input and takes it as its value on change.
-            await input.InputAsync(new ChangeEventArgs { Value = value });
-            await input.ChangeAsync(new ChangeEventArgs { Value = value });
-        });
+    /// <summary>Types into the first input of the selector, or into the <paramref name="next"/>th input after it.</summary>
+    private static void Input(IRenderedComponent<IComponent> cut, string selector, string value, int next = 0) =>
+        TestApp.Type(cut, () => cut.FindAll("input").SkipWhile(i => !i.Matches(selector)).ElementAt(next), value);
 
 
     [Fact]
@@ -65,18 +58,18 @@ public class SelfEmploymentTests
         Wait(cut, () => Assert.Equal(new[] { "Все14", "Самозанятые6", "Не самозанятые8", "Комитент4", "Не комитент10" },
             cut.FindAll(".my-tab-item").Take(5).Select(t => t.TextContent.Trim())));
 
-        await Click(cut, ".my-tab-item", "Самозанятые6");
+        Click(cut, ".my-tab-item", "Самозанятые6");
         Wait(cut, () => Assert.Equal(6, cut.FindAll(".ant-table-tbody tr").Count));
         Assert.Contains("Абдуллаев Нодир", Rows(cut));
         Assert.DoesNotContain("Юсупов Лазиз", Rows(cut));
 
-        await Click(cut, ".my-tab-item", "Все");
+        Click(cut, ".my-tab-item", "Все");
         Wait(cut, () => Assert.Equal(10, cut.FindAll(".ant-table-tbody tr").Count));
-        await Click(cut, ".ant-pagination-item-2", "2");
+        Click(cut, ".ant-pagination-item-2", "2");
         Wait(cut, () => Assert.StartsWith("11 Исмоилов Отабек", Rows(cut)));
 
-        await Input(cut, "input[placeholder='Поиск']", "Назаров");
-        await Click(cut, ".ant-input-search-button", "");
+        Input(cut, "input[placeholder='Поиск']", "Назаров");
+        Click(cut, ".ant-input-search-button", "");
         Wait(cut, () => Assert.Single(cut.FindAll(".ant-table-tbody tr")));
         Assert.Contains("31234567899999", Rows(cut));
     }
@@ -87,7 +80,7 @@ public class SelfEmploymentTests
         var (app, cut) = await Open();
         using var _ = app;
 
-        await Click(cut, "a", "Юсупов Лазиз");
+        Click(cut, "a", "Юсупов Лазиз");
         // The PINFL fills the name and the region and district of the tax registry (ns10Code 18, ns11Code 1801).
         Wait(cut, () =>
         {
@@ -96,28 +89,28 @@ public class SelfEmploymentTests
             Assert.Contains("г. Самарканд", cut.Markup);
         });
 
-        await Click(cut, "button", "Отправить запрос");
+        Click(cut, "button", "Отправить запрос");
         Wait(cut, () => Assert.Contains("https://selfemp.example/claim/", cut.Markup));
         var claim = Assert.Single(Park1(app).SelfEmpClaims, c => c.Pinfl == "31234567891111");
         Assert.Equal("d10002", claim.DriverId);
         Assert.Contains(claim.Link, cut.Markup);
 
-        await Click(cut, ".my-tab-item", "История действий");
+        Click(cut, ".my-tab-item", "История действий");
         Wait(cut, () => Assert.Contains("Ссылка отправлена", cut.Markup));
 
         // The next driver picked shows none of that link; another person's PINFL typed for him makes
         // a claim of that person alone.
         Wait(cut, () => Assert.Contains(cut.FindAll("a"), a => a.TextContent.Contains("Мирзаев Зафар")));
-        await Click(cut, "a", "Мирзаев Зафар");
+        Click(cut, "a", "Мирзаев Зафар");
         Wait(cut, () => Assert.Contains("МИРЗАЕВ ЗАФАР ОГЛИ", cut.Markup));
         Assert.DoesNotContain(claim.Link, cut.Markup);
-        await Input(cut, "input[type=number]", "31234567901110");
+        Input(cut, "input[type=number]", "31234567901110");
         Wait(cut, () =>
         {
             Assert.Contains("ИСМОИЛОВ ОТАБЕК ОГЛИ", cut.Markup);
             Assert.Contains(cut.FindAll("button"), b => b.TextContent.Contains("Отправить запрос"));
         });
-        await Click(cut, "button", "Отправить запрос");
+        Click(cut, "button", "Отправить запрос");
         Wait(cut, () => Assert.Contains(Park1(app).SelfEmpClaims, c => c.Pinfl == "31234567901110"));
         var other = Park1(app).SelfEmpClaims.Single(c => c.Pinfl == "31234567901110");
         Assert.Equal(("d10011", "ИСМОИЛОВ ОТАБЕК ОГЛИ"), (other.DriverId, other.Name));
@@ -130,11 +123,11 @@ public class SelfEmploymentTests
         var (app, cut) = await Open();
         using var _ = app;
 
-        await Click(cut, "a", "Каримов Алишер");
+        Click(cut, "a", "Каримов Алишер");
         Wait(cut, () => Assert.Contains("Самозанятые другого типа", cut.Markup));
         Assert.DoesNotContain(cut.FindAll("button"), b => b.TextContent.Contains("Отправить запрос"));
 
-        await Click(cut, "button", "Посмотреть");
+        Click(cut, "button", "Посмотреть");
         Wait(cut, () =>
         {
             Assert.Contains("Перевозка пассажиров и багажа легковым такси", cut.Markup);
@@ -157,13 +150,13 @@ public class SelfEmploymentTests
         // One registered claim this month at the park's 15 000 a head.
         Wait(cut, () => Assert.Contains($"{15000:N0} UZS", cut.FindAll(".o-card").First(c => c.TextContent.Contains("Зарегистрировано самозанятых")).TextContent));
 
-        await Click(cut, ".o-card", "Зарегистрировано самозанятых");
+        Click(cut, ".o-card", "Зарегистрировано самозанятых");
         Wait(cut, () => Assert.Contains("Готовый Водитель", cut.Markup));
         Assert.DoesNotContain("Ждущий Водитель", cut.Markup);
         await cut.InvokeAsync(() => cut.Find(".ant-modal .ant-checkbox-input").ChangeAsync(new ChangeEventArgs { Value = false }));
         Wait(cut, () => Assert.Contains("Ждущий Водитель", cut.Markup));
 
-        await Click(cut, ".o-card", "Активные водители");
+        Click(cut, ".o-card", "Активные водители");
         Wait(cut, () => Assert.Contains(cut.FindAll(".ant-modal"), m => m.TextContent.Contains("Дата создания комитента") && m.TextContent.Contains("Азимов Тимур")));
     }
 
@@ -173,7 +166,7 @@ public class SelfEmploymentTests
         var (app, cut) = await Open();
         using var _ = app;
 
-        await Input(cut, "input[type=number]", "39999999999999");
+        Input(cut, "input[type=number]", "39999999999999");
 
         Wait(cut, () => Assert.Contains("не найден", cut.Markup));
         Assert.DoesNotContain(Park1(app).SelfEmpClaims, c => c.Pinfl == "39999999999999");
@@ -184,13 +177,13 @@ public class SelfEmploymentTests
     {
         var (app, cut) = await Open();
         using var _ = app;
-        await Input(cut, "input[type=number]", "31234567897777");
+        Input(cut, "input[type=number]", "31234567897777");
         Wait(cut, () => Assert.Contains(cut.FindAll("button"), b => b.TextContent.Contains("Отправить запрос")));
-        await Input(cut, "input[type=number]", "998901095053", next: 1);
+        Input(cut, "input[type=number]", "998901095053", next: 1);
 
         // Registered elsewhere after the form looked the person up.
         Park1(app).SelfEmpPersons.Add(new SelfEmpPersonRow { Pinfl = "31234567897777", IsSelfEmployed = true });
-        await Click(cut, "button", "Отправить запрос");
+        Click(cut, "button", "Отправить запрос");
 
         Wait(cut, () => Assert.Contains("Этот пинфл имеет самозанятость", cut.Markup));
         Assert.DoesNotContain(Park1(app).SelfEmpClaims, c => c.Pinfl == "31234567897777");

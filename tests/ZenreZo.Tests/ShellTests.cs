@@ -11,7 +11,7 @@ public class ShellTests
         cut.WaitForAssertion(() => cut.Find("input[placeholder='Логин']"));
         TestApp.Type(cut, "input[placeholder='Логин']", login);
         TestApp.Type(cut, "input[placeholder='Пароль']", password);
-        cut.Find("button").Click();
+        TestApp.Click(cut, "button");
         return cut;
     }
 
@@ -62,12 +62,12 @@ public class ShellTests
         Assert.False(app.Browser.LocalStorage.ContainsKey("token"));
         var code = app.Store.Parks.Single(p => p.Domain == "park1").Users.Single(u => u.Login == "manager").SmsCode!;
         TestApp.Type(cut, "input[placeholder='Код подтверждения']", code == "100000" ? "100001" : "100000");
-        cut.Find("button").Click();
+        TestApp.Click(cut, "button");
         cut.WaitForAssertion(() => Assert.Contains("Неверный код", cut.Markup));
         Assert.DoesNotContain("Неверный логин или пароль", cut.Markup);
 
         TestApp.Type(cut, "input[placeholder='Код подтверждения']", code);
-        cut.Find("button").Click();
+        TestApp.Click(cut, "button");
 
         cut.WaitForAssertion(() => Assert.Contains("Менеджер", cut.Markup));
     }
@@ -118,9 +118,9 @@ public class ShellTests
         var cut = app.Render<App>();
         cut.WaitForAssertion(() => cut.Find("input[placeholder='Username']"));
 
-        cut.Find("input[placeholder='Username']").Change("admin");
-        cut.Find("input[placeholder='Password']").Change("admin123");
-        cut.Find("button").Click();
+        TestApp.Type(cut, "input[placeholder='Username']", "admin");
+        TestApp.Type(cut, "input[placeholder='Password']", "admin123");
+        TestApp.Click(cut, "button");
 
         cut.WaitForAssertion(() => Assert.EndsWith("/parks", app.Navigation.Uri));
         Assert.Contains("\"UserName\":\"admin\"", app.Browser.Cookies["loginData"]);
@@ -134,9 +134,9 @@ public class ShellTests
         var cut = app.Render<App>();
         cut.WaitForAssertion(() => cut.Find("input[placeholder='Username']"));
 
-        cut.Find("input[placeholder='Username']").Change("admin");
-        cut.Find("input[placeholder='Password']").Change("bad");
-        cut.Find("button").Click();
+        TestApp.Type(cut, "input[placeholder='Username']", "admin");
+        TestApp.Type(cut, "input[placeholder='Password']", "bad");
+        TestApp.Click(cut, "button");
 
         cut.WaitForAssertion(() => Assert.Contains("Ошибка при входе", cut.Markup));
         Assert.False(app.Browser.Cookies.ContainsKey("loginData"));

@@ -40,7 +40,7 @@ public class StatsTests
     private static void Switch(IRenderedComponent<App> cut, string tab)
     {
         cut.WaitForAssertion(() => Assert.Contains("Delivery Park", cut.Markup), Wait);
-        cut.FindAll(".my-tab-item").First(e => e.TextContent.Contains(tab)).Click();
+        TestApp.Click(cut, () => cut.FindAll(".my-tab-item").First(e => e.TextContent.Contains(tab)));
         cut.WaitForAssertion(() => Assert.Equal(tab == "Месячно", cut.FindAll(".ant-picker-range").Any()), Wait);
         cut.WaitForAssertion(() => Assert.Contains("Delivery Park", cut.Markup), Wait);
     }
@@ -70,7 +70,7 @@ public class StatsTests
         Assert.Contains("122,000 UZS", summary);
 
         // The self-employed-only switch keeps the self-employed drivers alone: one active commitent is left.
-        cut.FindAll("span").First(e => e.TextContent == "Только самозанятость").ParentElement!.Click();
+        TestApp.Click(cut, () => cut.FindAll("span").First(e => e.TextContent == "Только самозанятость").ParentElement!);
         cut.WaitForAssertion(() => Assert.Contains("85,000 UZS", Row(cut, "Park One")), Wait);
 
         // A search lists the matching park only.
@@ -88,7 +88,7 @@ public class StatsTests
         Switch(cut, "Водители и цены");
 
         // Unique Taxi has fewer self-employed drivers than Park One but the larger sum.
-        cut.FindAll("th").First(t => t.TextContent.Contains("Общая сумма")).QuerySelector(".ant-table-column-sorters")!.Click();
+        TestApp.Click(cut, () => cut.FindAll("th").First(t => t.TextContent.Contains("Общая сумма")).QuerySelector(".ant-table-column-sorters")!);
         cut.WaitForAssertion(() => Assert.Equal(new[] { "Delivery Park", "Park One", "Unique Taxi" },
             cut.FindAll("tr.ant-table-row").Select(r => r.QuerySelector("td")!.TextContent.Trim())), Wait);
     }
@@ -123,7 +123,7 @@ public class StatsTests
         // 12 parks by name: page 1 holds 10 of them, page 2 the last two.
         cut.WaitForAssertion(() => Assert.Contains("Extra 09", cut.Markup), Wait);
         Assert.DoesNotContain("Park One", cut.Markup);
-        cut.Find(".ant-pagination-item-2").Click();
+        TestApp.Click(cut, ".ant-pagination-item-2");
         cut.WaitForAssertion(() => Assert.Contains("Unique Taxi", cut.Markup), Wait);
         Assert.Contains("Park One", cut.Markup);
         Assert.DoesNotContain("Extra 09", cut.Markup);

@@ -1,4 +1,6 @@
+using AngleSharp.Dom;
 using Bunit;
+using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.JSInterop;
@@ -32,16 +34,15 @@ public class TelegramTermsTests
 
         cut.FindComponent<InputFile>().UploadFiles(InputFileContent.CreateFromBinary(new byte[] { 0x89, 0x50, 0x4e, 0x47 }, "photo.png"));
         cut.WaitForAssertion(() => Assert.Single(cut.FindAll(".image-container img")), Wait);
-        cut.Find("textarea").Input("Новый график выплат");
-        cut.Find("textarea").Change("Новый график выплат");
-        cut.FindAll("button").Single(b => b.TextContent.Contains("Отправить")).Click();
+        TestApp.Type(cut, "textarea", "Новый график выплат");
+        TestApp.Click(cut, () => cut.FindAll("button").Single(b => b.TextContent.Contains("Отправить")));
 
         cut.WaitForAssertion(() => Assert.Equal(before + 1, posts.Count), Wait);
         var post = posts.Last();
         Assert.Equal("Новый график выплат", post.Message);
         Assert.StartsWith("/uploads/", Assert.Single(post.Imgs));
 
-        cut.FindAll(".my-tab-item").Single(t => t.TextContent.Contains("История")).Click();
+        TestApp.Click(cut, () => cut.FindAll(".my-tab-item").Single(t => t.TextContent.Contains("История")));
         cut.WaitForAssertion(() => Assert.Contains("Новый график выплат", cut.Find(".ant-table").TextContent), Wait);
     }
 
@@ -54,10 +55,12 @@ public class TelegramTermsTests
         cut.FindComponent<InputFile>().UploadFiles(InputFileContent.CreateFromBinary(new byte[] { 0x89, 0x50, 0x4e, 0x47 }, "photo.png"));
         cut.WaitForAssertion(() => Assert.Single(cut.FindAll(".image-container img")), Wait);
 
-        cut.FindAll("button").Single(b => b.TextContent.Contains("Отправить")).Click();
+        TestApp.Click(cut, () => cut.FindAll("button").Single(b => b.TextContent.Contains("Отправить")));
 
         Assert.Equal(before, app.Store.FindPark("park1")!.Posts.Count);
     }
+
+    private static IElement Sign<T>(IRenderedComponent<T> cut) where T : IComponent => cut.FindAll("button").Single(b => b.TextContent.Contains("Подписать"));
 
     [Fact]
     public void Offer_link_signs_the_park_document_with_the_signing_device()
@@ -67,7 +70,8 @@ public class TelegramTermsTests
         app.Navigation.NavigateTo($"/park1/{Park1Key}/x");
         var cut = app.Render<App>();
 
-        cut.WaitForAssertion(() => cut.FindAll("button").Single(b => b.TextContent.Contains("Подписать")).Click(), Wait);
+        cut.WaitForAssertion(() => Sign(cut), Wait);
+        TestApp.Click(cut, () => Sign(cut));
 
         var park = app.Store.FindPark("park1")!;
         var doc = park.Documents.Single(d => d.Key == Park1Key);
@@ -86,7 +90,8 @@ public class TelegramTermsTests
         await app.SignIn();
         var cut = app.Render<SigningPage>(p => p.Add(c => c.code, Park1Key.ToString()));
 
-        cut.WaitForAssertion(() => cut.FindAll("button").Single(b => b.TextContent.Contains("Подписать")).Click(), Wait);
+        cut.WaitForAssertion(() => Sign(cut), Wait);
+        TestApp.Click(cut, () => Sign(cut));
 
         cut.WaitForAssertion(() => Assert.Contains("Дата подписания", cut.Markup), Wait);
         Assert.True(app.Store.FindPark("park1")!.TermsAccepted);

@@ -1,4 +1,4 @@
-using System.Text.Json;
+using AngleSharp.Dom;
 using Bunit;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Mvc.Testing;
@@ -50,12 +50,26 @@ public sealed class TestApp : BunitContext
         Assert.False(string.IsNullOrEmpty(result?.token));
     }
 
-    /// <summary>Types into an input as a user does: AntDesign inputs take the value on input, then change.</summary>
-    public static void Type<T>(IRenderedComponent<T> cut, string selector, string value) where T : IComponent
+    /// <summary>
+    /// Types as a user does: the browser fires input (AntDesign inputs keep the text on it), then
+    /// change. Each event is found and fired in one step on the renderer's thread, so no render of a
+    /// pending load comes between finding its handler and calling it.
+    /// </summary>
+    public static void Type<T>(IRenderedComponent<T> cut, Func<IElement> input, string value) where T : IComponent
     {
-        cut.Find(selector).Input(value);
-        cut.Find(selector).Change(value);
+        cut.InvokeAsync(() => { if (input().HasAttribute("blazor:oninput")) input().Input(value); }).GetAwaiter().GetResult();
+        cut.InvokeAsync(() => input().Change(value)).GetAwaiter().GetResult();
     }
+
+    public static void Type<T>(IRenderedComponent<T> cut, string selector, string value) where T : IComponent =>
+        Type(cut, () => cut.Find(selector), value);
+
+    /// <summary>Finds and clicks in one step on the renderer's thread, as <see cref="Type{T}(IRenderedComponent{T}, Func{IElement}, string)"/> does.</summary>
+    public static void Click<T>(IRenderedComponent<T> cut, Func<IElement> element) where T : IComponent =>
+        cut.InvokeAsync(() => element().Click()).GetAwaiter().GetResult();
+
+    public static void Click<T>(IRenderedComponent<T> cut, string selector) where T : IComponent =>
+        Click(cut, () => cut.Find(selector));
 
     protected override void Dispose(bool disposing)
     {
