@@ -40,6 +40,14 @@ public class PayoutTests
         TestApp.Click(cut, "button.btn-add");
     }
 
+    /// <summary>Waits for /bank's periods with the partner's requisites (the table stops spinning) and the deposit (the transfer buttons).</summary>
+    private static void BankLoaded(IRenderedComponent<App> cut) => cut.WaitForAssertion(() =>
+    {
+        Assert.Equal(10, cut.FindAll("article tr.ant-table-row").Count);
+        Assert.Empty(cut.FindAll("article .ant-spin-spinning"));
+        Assert.Contains("Перевод", cut.Find("article").TextContent);
+    }, Wait);
+
     [Fact]
     public async Task Transfer_charges_the_driver_to_the_saved_card()
     {
@@ -83,6 +91,8 @@ public class PayoutTests
         lock (app.Store) driver.Balance = 200000;
         TestApp.Click(cut, ".ant-modal button.ant-btn-primary");
         cut.WaitForAssertion(() => Assert.Contains("Сумма должна быть от 1 000 до", cut.Markup), Wait);
+        // The refused charge reloads the driver, with the balance of now.
+        cut.WaitForAssertion(() => Assert.Equal(200000m.ToString("#,##0"), cut.Find(".transfer-value.mt-4 span").TextContent), Wait);
 
         TestApp.Type(cut, ".ant-modal input.ant-input", "8600 9999 9999 9999");
         TestApp.Click(cut, ".ant-modal button.ant-btn-primary");
@@ -130,7 +140,7 @@ public class PayoutTests
         var park = app.Store.Parks[0];
         var deposit = park.Balance;
 
-        cut.WaitForAssertion(() => Assert.Equal(10, cut.FindAll("article tr.ant-table-row").Count), Wait);
+        BankLoaded(cut);
         // The newest periods come first; the one holding the seeded transactions of 19 November.
         var day = app.Seeded(2026, 11, 19);
         var periods = park.BankPeriods.OrderByDescending(p => p.DateFrom).ToList();
@@ -163,7 +173,7 @@ public class PayoutTests
         using var _ = app;
         var park = app.Store.Parks[0];
 
-        cut.WaitForAssertion(() => Assert.Equal(10, cut.FindAll("article tr.ant-table-row").Count), Wait);
+        BankLoaded(cut);
         TestApp.Click(cut, () => cut.FindAll("article tr.ant-table-row")[1].QuerySelectorAll("button").Single(b => b.TextContent.Contains("Перевод")));
         cut.WaitForAssertion(() => Assert.Contains("Подтвердить и перечислить", cut.Markup), Wait);
         TestApp.Click(cut, () => cut.FindAll("button").Single(b => b.TextContent.Contains("Подтвердить и перечислить")));

@@ -7,6 +7,7 @@ using Microsoft.Extensions.DependencyInjection;
 using Microsoft.JSInterop;
 using ZenreZo.Client.Pages.SelfEmployment;
 using ZenreZo.Library.Models.ApiModels.SelfEmployment;
+using ZenreZo.Library.Models.ApiModels.SelfEmployment.Addresses;
 using ZenreZo.StubServer;
 
 namespace ZenreZo.Tests;
@@ -30,6 +31,8 @@ public class SelfEmploymentTests
         {
             Assert.Contains("Юсупов Лазиз", cut.Markup);
             Assert.Contains("г. Ташкент", cut.Markup);
+            // The form's start ends with the districts of the park's region.
+            Assert.NotEmpty(cut.FindComponent<Select<int, SelfEmploymentDistricts>>().Instance.DataSource!);
         });
         return (app, cut);
     }
@@ -102,7 +105,12 @@ public class SelfEmploymentTests
         // a claim of that person alone.
         Wait(cut, () => Assert.Contains(cut.FindAll("a"), a => a.TextContent.Contains("Мирзаев Зафар")));
         Click(cut, "a", "Мирзаев Зафар");
-        Wait(cut, () => Assert.Contains("МИРЗАЕВ ЗАФАР ОГЛИ", cut.Markup));
+        // His PINFL's lookup has ended when the send button shows again.
+        Wait(cut, () =>
+        {
+            Assert.Contains("МИРЗАЕВ ЗАФАР ОГЛИ", cut.Markup);
+            Assert.Contains(cut.FindAll("button"), b => b.TextContent.Contains("Отправить запрос"));
+        });
         Assert.DoesNotContain(claim.Link, cut.Markup);
         Input(cut, "input[type=number]", "31234567901110");
         Wait(cut, () =>

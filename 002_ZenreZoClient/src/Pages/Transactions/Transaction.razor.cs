@@ -45,6 +45,7 @@ namespace ZenreZo.Client.Pages.Transactions
             };
 
         TransactionListResult transactionListResult = new TransactionListResult();
+        TransactionListApiRequest? lastRequest;
 
         /// <summary>
         /// The default range is today to tomorrow. LoadData and ExportExcel fall back to these same
@@ -512,7 +513,11 @@ namespace ZenreZo.Client.Pages.Transactions
                 Statuses = statusList,
                 Type = statusType
             };
+            lastRequest = request;
             var response = await transactionApi.List(request);
+            // A late answer to an earlier request (the first load's range) does not replace the last one.
+            if (request != lastRequest)
+                return;
             // A null Data gives an empty result, so the table, the totals cards and the total
             // count all fall back to their defaults.
             transactionListResult = response.Data ?? new TransactionListResult();
