@@ -175,7 +175,6 @@ public class AdminTests
         cut.WaitForAssertion(() => Assert.Contains("5,400,000", cut.Markup), Wait);
         Assert.Contains("Samarkand Taxi", cut.Find(".pc-view").TextContent);
 
-        cut.WaitForElement(".pc-view .anticon-rollback", Wait);
         TestApp.Click(cut, ".pc-view .anticon-rollback");
         cut.WaitForAssertion(() => Assert.Equal(10, Rows(cut).Count), Wait);
         Assert.EndsWith("/parks", app.Navigation.Uri);
@@ -277,7 +276,6 @@ public class AdminTests
         // An opened park leaves its own token in local storage; the broadcast still goes as the main admin.
         TestApp.Click(cut, () => Row(cut, "Samarkand Taxi").QuerySelector("td span")!);
         cut.WaitForAssertion(() => Assert.Contains("5,400,000", cut.Markup), Wait);
-        cut.WaitForElement(".pc-view .anticon-rollback", Wait);
         TestApp.Click(cut, ".pc-view .anticon-rollback");
         cut.WaitForAssertion(() => Assert.Equal(10, Rows(cut).Count), Wait);
 

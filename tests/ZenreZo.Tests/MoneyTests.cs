@@ -36,13 +36,8 @@ public class MoneyTests
         return (app, app.Render<TPage>(p => p.AddCascadingValue(layout)), notices);
     }
 
-    /// <summary>Clicks the button once the page shows it.</summary>
-    private static void Click(IRenderedComponent<IComponent> cut, string text)
-    {
-        AngleSharp.Dom.IElement Button() => cut.FindAll("button").First(b => b.TextContent.Contains(text));
-        cut.WaitForAssertion(() => Button(), Timeout);
-        TestApp.Click(cut, Button);
-    }
+    private static void Click(IRenderedComponent<IComponent> cut, string text) =>
+        TestApp.Click(cut, () => cut.FindAll("button").First(b => b.TextContent.Contains(text)));
 
     private static int Rows(IRenderedComponent<IComponent> cut) => cut.FindAll("tr.ant-table-row").Count;
 

@@ -28,12 +28,9 @@ public class PayoutTests
     /// <summary>Searches a driver on /transfer, picks it and opens the withdrawal modal.</summary>
     private static void OpenTransfer(IRenderedComponent<App> cut, string search, string card)
     {
-        cut.WaitForElement(".ant-input-search input", Wait);
         TestApp.Type(cut, ".ant-input-search input", search);
         TestApp.Click(cut, ".ant-input-search-button");
-        IElement Found() => cut.FindAll(".pc-visible tr.ant-table-row").Single(r => r.TextContent.Contains(search));
-        cut.WaitForAssertion(() => Found(), Wait);
-        TestApp.Click(cut, Found);
+        TestApp.Click(cut, () => cut.FindAll(".pc-visible tr.ant-table-row").Single(r => r.TextContent.Contains(search)));
         cut.WaitForAssertion(() => Assert.False(cut.Find("button.btn-add").HasAttribute("disabled")), Wait);
         // The driver's saved cards show in the profile once loaded; the modal preselects from them.
         cut.WaitForAssertion(() => Assert.Contains(card, cut.Markup), Wait);

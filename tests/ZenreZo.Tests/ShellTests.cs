@@ -8,7 +8,6 @@ public class ShellTests
     private static IRenderedComponent<App> SignInThroughPage(TestApp app, string login, string password)
     {
         var cut = app.Render<App>();
-        cut.WaitForAssertion(() => cut.Find("input[placeholder='Логин']"));
         TestApp.Type(cut, "input[placeholder='Логин']", login);
         TestApp.Type(cut, "input[placeholder='Пароль']", password);
         TestApp.Click(cut, "button");
@@ -116,7 +115,6 @@ public class ShellTests
     {
         using var app = new TestApp("admin.localhost");
         var cut = app.Render<App>();
-        cut.WaitForAssertion(() => cut.Find("input[placeholder='Username']"));
 
         TestApp.Type(cut, "input[placeholder='Username']", "admin");
         TestApp.Type(cut, "input[placeholder='Password']", "admin123");
@@ -132,7 +130,6 @@ public class ShellTests
     {
         using var app = new TestApp("admin.localhost");
         var cut = app.Render<App>();
-        cut.WaitForAssertion(() => cut.Find("input[placeholder='Username']"));
 
         TestApp.Type(cut, "input[placeholder='Username']", "admin");
         TestApp.Type(cut, "input[placeholder='Password']", "bad");

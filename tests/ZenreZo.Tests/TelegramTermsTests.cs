@@ -1,6 +1,4 @@
-using AngleSharp.Dom;
 using Bunit;
-using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.JSInterop;
@@ -60,8 +58,6 @@ public class TelegramTermsTests
         Assert.Equal(before, app.Store.FindPark("park1")!.Posts.Count);
     }
 
-    private static IElement Sign<T>(IRenderedComponent<T> cut) where T : IComponent => cut.FindAll("button").Single(b => b.TextContent.Contains("Подписать"));
-
     [Fact]
     public void Offer_link_signs_the_park_document_with_the_signing_device()
     {
@@ -70,8 +66,7 @@ public class TelegramTermsTests
         app.Navigation.NavigateTo($"/park1/{Park1Key}/x");
         var cut = app.Render<App>();
 
-        cut.WaitForAssertion(() => Sign(cut), Wait);
-        TestApp.Click(cut, () => Sign(cut));
+        TestApp.Click(cut, () => cut.FindAll("button").Single(b => b.TextContent.Contains("Подписать")));
 
         var park = app.Store.FindPark("park1")!;
         var doc = park.Documents.Single(d => d.Key == Park1Key);
@@ -90,8 +85,7 @@ public class TelegramTermsTests
         await app.SignIn();
         var cut = app.Render<SigningPage>(p => p.Add(c => c.code, Park1Key.ToString()));
 
-        cut.WaitForAssertion(() => Sign(cut), Wait);
-        TestApp.Click(cut, () => Sign(cut));
+        TestApp.Click(cut, () => cut.FindAll("button").Single(b => b.TextContent.Contains("Подписать")));
 
         cut.WaitForAssertion(() => Assert.Contains("Дата подписания", cut.Markup), Wait);
         Assert.True(app.Store.FindPark("park1")!.TermsAccepted);

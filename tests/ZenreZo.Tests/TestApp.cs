@@ -51,25 +51,34 @@ public sealed class TestApp : BunitContext
     }
 
     /// <summary>
-    /// Types as a user does: the browser fires input (AntDesign inputs keep the text on it), then
-    /// change. Each event is found and fired in one step on the renderer's thread, so no render of a
-    /// pending load comes between finding its handler and calling it.
+    /// Types as a user does, once the page shows the input: the browser fires input (AntDesign
+    /// inputs keep the text on it), then change.
     /// </summary>
     public static void Type<T>(IRenderedComponent<T> cut, Func<IElement> input, string value) where T : IComponent
     {
-        cut.InvokeAsync(() => { if (input().HasAttribute("blazor:oninput")) input().Input(value); }).GetAwaiter().GetResult();
-        cut.InvokeAsync(() => input().Change(value)).GetAwaiter().GetResult();
+        Fire(cut, input, e => { if (e.HasAttribute("blazor:oninput")) e.Input(value); });
+        Fire(cut, input, e => e.Change(value));
     }
 
     public static void Type<T>(IRenderedComponent<T> cut, string selector, string value) where T : IComponent =>
         Type(cut, () => cut.Find(selector), value);
 
-    /// <summary>Finds and clicks in one step on the renderer's thread, as <see cref="Type{T}(IRenderedComponent{T}, Func{IElement}, string)"/> does.</summary>
+    /// <summary>Clicks the element once the page shows it.</summary>
     public static void Click<T>(IRenderedComponent<T> cut, Func<IElement> element) where T : IComponent =>
-        cut.InvokeAsync(() => element().Click()).GetAwaiter().GetResult();
+        Fire(cut, element, e => e.Click());
 
     public static void Click<T>(IRenderedComponent<T> cut, string selector) where T : IComponent =>
         Click(cut, () => cut.Find(selector));
+
+    /// <summary>
+    /// Finds the element and fires its event in one step on the renderer's thread, so no render of a
+    /// pending load comes between finding the handler and calling it.
+    /// </summary>
+    private static void Fire<T>(IRenderedComponent<T> cut, Func<IElement> element, Action<IElement> fire) where T : IComponent
+    {
+        cut.WaitForAssertion(() => element());
+        cut.InvokeAsync(() => fire(element())).GetAwaiter().GetResult();
+    }
 
     protected override void Dispose(bool disposing)
     {

@@ -119,8 +119,12 @@ namespace ZenreZo.Client.Pages.ChargePages
             base.OnInitialized();
         }
 
+        /// <summary>Counts the loads started, so only the last one's list is shown.</summary>
+        private int loads;
+
         protected override async void LoadData()
         {
+            var load = ++loads;
             var response = await salaryApi.Balance();
             // Formats with grouping and two decimals, e.g. 1234567.5 becomes "1,234,567.50" under
             // an en-US culture. Empty when no data comes back.
@@ -151,6 +155,10 @@ namespace ZenreZo.Client.Pages.ChargePages
                         Status = salaryStatus,
                         Take = _pageSize,
                     });
+                    // A late answer to an earlier load (the start's second one, say) does not
+                    // replace the last one's, nor the rows of a file imported meanwhile.
+                    if (load != loads)
+                        return;
 
                     result = r.Data ?? new SalaryListResult();
 
@@ -162,6 +170,8 @@ namespace ZenreZo.Client.Pages.ChargePages
             else
             {
                 var r = await salaryApi.ForSalary();
+                if (load != loads)
+                    return;
                 result = r.Data ?? new SalaryListResult();
                 _total = result.TotalForFilter;
             }

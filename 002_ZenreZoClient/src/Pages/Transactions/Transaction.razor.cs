@@ -45,7 +45,8 @@ namespace ZenreZo.Client.Pages.Transactions
             };
 
         TransactionListResult transactionListResult = new TransactionListResult();
-        TransactionListApiRequest? lastRequest;
+        /// <summary>Counts the loads started, so only the last one's list is shown.</summary>
+        private int loads;
 
         /// <summary>
         /// The default range is today to tomorrow. LoadData and ExportExcel fall back to these same
@@ -513,10 +514,10 @@ namespace ZenreZo.Client.Pages.Transactions
                 Statuses = statusList,
                 Type = statusType
             };
-            lastRequest = request;
+            var load = ++loads;
             var response = await transactionApi.List(request);
-            // A late answer to an earlier request (the first load's range) does not replace the last one.
-            if (request != lastRequest)
+            // A late answer to an earlier load (the start's, of today) does not replace the last one's.
+            if (load != loads)
                 return;
             // A null Data gives an empty result, so the table, the totals cards and the total
             // count all fall back to their defaults.
