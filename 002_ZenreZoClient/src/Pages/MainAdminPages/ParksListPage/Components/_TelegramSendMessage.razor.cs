@@ -167,7 +167,7 @@ public class _TelegramSendMessage : ComponentBase
             StateHasChanged();
             if (maxFile < e.FileCount)
             {
-                Task.Run(async () => await _message.Error("Вы не можете загружать более 6 файлов."));
+                _message.Error("Вы не можете загружать более 6 файлов.");
 
                 return;
             }
@@ -181,7 +181,7 @@ public class _TelegramSendMessage : ComponentBase
 
             if (loadedFiles.Any(a => a.Size > maxSizeBytes))
             {
-                Task.Run(async () => await _message.Error("Размер файла должен быть менее 3МБ."));
+                _message.Error("Размер файла должен быть менее 3МБ.");
 
                 return;
             }
@@ -197,8 +197,8 @@ public class _TelegramSendMessage : ComponentBase
                 else
                 {
                     string allowedExtensionsString = string.Join(", ", allowedExtensions);
-                    Task.Run(async () => await _message.Error("Неподдерживаемый тип файла " + file.Name));
-                    Task.Run(async () => await _message.Error("Поддерживаемый типы: " + allowedExtensionsString));
+                    _message.Error("Неподдерживаемый тип файла " + file.Name);
+                    _message.Error("Поддерживаемый типы: " + allowedExtensionsString);
 
                     return;
                 }
@@ -217,14 +217,14 @@ public class _TelegramSendMessage : ComponentBase
             }
             catch (Exception res)
             {
-                Task.Run(async () => await _message.Error(ErrorModelGenerator.errorMessage));
+                _message.Error(ErrorModelGenerator.errorMessage);
 
                 SentryLogger.Error(res, "DriverInfoPage.ActiveDateChanged");
             }
         }
         catch (Exception res)
         {
-            Task.Run(async () => await _message.Error("Произошла ошибка при загрузке изображения."));
+            _message.Error("Произошла ошибка при загрузке изображения.");
 
             SentryLogger.Error(res);
 
