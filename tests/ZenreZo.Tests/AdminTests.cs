@@ -185,7 +185,7 @@ public class AdminTests
     private static void ClickButton(IRenderedComponent<App> cut, string text) =>
         TestApp.Click(cut, () => cut.FindAll("button").First(b => b.TextContent.Trim().StartsWith(text)));
 
-    private static void Submit(IRenderedComponent<App> cut) => cut.InvokeAsync(() => cut.Find(".ant-modal form").Submit()).GetAwaiter().GetResult();
+    private static void Submit(IRenderedComponent<App> cut) => TestApp.Fire(cut, () => cut.Find(".ant-modal form"), e => e.Submit());
 
     [Fact]
     public void Adding_a_park_refuses_a_taken_domain_then_creates_it_and_waits_for_its_database()
@@ -282,7 +282,7 @@ public class AdminTests
         ClickButton(cut, "Отправить");
         cut.WaitForAssertion(() => Assert.Single(cut.FindComponents<TextArea>()), Wait);
         cut.InvokeAsync(() => cut.FindComponent<TextArea>().Instance.ValueChanged.InvokeAsync("Всем паркам"));
-        TestApp.Click(cut, () => cut.Find(".ant-modal button.ant-btn-primary"));
+        TestApp.Click(cut, ".ant-modal button.ant-btn-primary");
 
         cut.WaitForAssertion(() => Assert.All(app.Store.Parks.Where(p => p.IsActive), p => Assert.Contains(p.Posts, m => m.Message == "Всем паркам")), Wait);
         Assert.All(app.Store.Parks.Where(p => !p.IsActive), p => Assert.DoesNotContain(p.Posts, m => m.Message == "Всем паркам"));

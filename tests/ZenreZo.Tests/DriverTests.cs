@@ -42,7 +42,7 @@ public class DriverTests
     {
         TestApp.Click(cut, () => Row(cut, name).QuerySelectorAll(".editable-cell-value-wrap")[cell]);
         TestApp.Type(cut, () => Row(cut, name).QuerySelector("input")!, value);
-        cut.InvokeAsync(() => Row(cut, name).QuerySelector("input")!.Blur()).GetAwaiter().GetResult();
+        TestApp.Fire(cut, () => Row(cut, name).QuerySelector("input")!, e => e.Blur());
     }
 
     [Fact]

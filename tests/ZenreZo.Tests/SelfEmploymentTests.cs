@@ -2,7 +2,6 @@ using System.Text.RegularExpressions;
 using AntDesign;
 using Bunit;
 using Microsoft.AspNetCore.Components;
-using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.JSInterop;
 using ZenreZo.Client.Pages.SelfEmployment;
@@ -161,7 +160,7 @@ public class SelfEmploymentTests
         Click(cut, ".o-card", "Зарегистрировано самозанятых");
         Wait(cut, () => Assert.Contains("Готовый Водитель", cut.Markup));
         Assert.DoesNotContain("Ждущий Водитель", cut.Markup);
-        await cut.InvokeAsync(() => cut.Find(".ant-modal .ant-checkbox-input").ChangeAsync(new ChangeEventArgs { Value = false }));
+        TestApp.Fire(cut, () => cut.Find(".ant-modal .ant-checkbox-input"), e => e.Change(false));
         Wait(cut, () => Assert.Contains("Ждущий Водитель", cut.Markup));
 
         Click(cut, ".o-card", "Активные водители");

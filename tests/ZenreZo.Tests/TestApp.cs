@@ -74,7 +74,7 @@ public sealed class TestApp : BunitContext
     /// Finds the element and fires its event in one step on the renderer's thread, so no render of a
     /// pending load comes between finding the handler and calling it.
     /// </summary>
-    private static void Fire<T>(IRenderedComponent<T> cut, Func<IElement> element, Action<IElement> fire) where T : IComponent
+    public static void Fire<T>(IRenderedComponent<T> cut, Func<IElement> element, Action<IElement> fire) where T : IComponent
     {
         cut.WaitForAssertion(() => element());
         cut.InvokeAsync(() => fire(element())).GetAwaiter().GetResult();

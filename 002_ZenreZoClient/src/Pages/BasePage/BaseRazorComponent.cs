@@ -24,6 +24,8 @@ public class BaseRazorComponent : ComponentBase
     protected int _pageSize = 10;
     protected int _pageSkip => (_pageIndex - 1) * _pageSize;
     protected string searchTextValue = "";
+    /// <summary>Counts the loads started, so a page that checks it shows only the last one's list.</summary>
+    protected int loads;
 
     protected bool isSuperAdmin => mainLayout?.loginInfo?.userRole == "SuperAdmin";
     protected bool isModifier => mainLayout?.loginInfo?.userRole == "Modifier";

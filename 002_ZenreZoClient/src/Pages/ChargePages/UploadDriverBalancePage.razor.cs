@@ -119,9 +119,6 @@ namespace ZenreZo.Client.Pages.ChargePages
             base.OnInitialized();
         }
 
-        /// <summary>Counts the loads started, so only the last one's list is shown.</summary>
-        private int loads;
-
         protected override async void LoadData()
         {
             var load = ++loads;

@@ -45,8 +45,6 @@ namespace ZenreZo.Client.Pages.Transactions
             };
 
         TransactionListResult transactionListResult = new TransactionListResult();
-        /// <summary>Counts the loads started, so only the last one's list is shown.</summary>
-        private int loads;
 
         /// <summary>
         /// The default range is today to tomorrow. LoadData and ExportExcel fall back to these same
