@@ -80,10 +80,15 @@ public sealed class TestApp : BunitContext
         cut.InvokeAsync(() => fire(element())).GetAwaiter().GetResult();
     }
 
+    /// <summary>
+    /// Disposes the app on the renderer's thread, so an answer that comes at a test's end renders
+    /// before or after the disposal, not during it.
+    /// </summary>
     protected override void Dispose(bool disposing)
     {
-        base.Dispose(disposing);
-        if (disposing) Server.Dispose();
+        if (!disposing) { base.Dispose(false); return; }
+        Renderer.Dispatcher.InvokeAsync(() => base.Dispose(true)).GetAwaiter().GetResult();
+        Server.Dispose();
     }
 }
 
