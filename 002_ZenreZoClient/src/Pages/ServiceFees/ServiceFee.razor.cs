@@ -162,7 +162,11 @@ public partial class ServiceFee : BaseRazorComponent
             // Fetch data for the last 16 months
             var fromDate = new DateTime(selectedDate.AddMonths(-16).Date.Year, selectedDate.AddMonths(-16).Date.Month, 1);
             var toDate = new DateTime(selectedDate.Year, selectedDate.Month, 1).AddMonths(1).AddTicks(-1);
+            var load = ++loads;
             var response = await talnorenApi.GetDebitList(fromDate, toDate);
+            // A late answer to an earlier load (the start's, of this month) does not replace the last one's.
+            if (load != loads)
+                return;
             // A null Data becomes an empty list, so the table and the count below never get null.
             allDebits = response.Data ?? new List<Library.Models.ApiModels.MainAdmin.TaxiParks.TalnoRenWalletHistory>();
             // A tab other than All keeps the debits whose type is the tab's name.

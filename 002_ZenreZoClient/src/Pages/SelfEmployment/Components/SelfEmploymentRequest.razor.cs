@@ -584,13 +584,14 @@ namespace ZenreZo.Client.Pages.SelfEmployment.Components
         /// The region Select binds through this property, so picking a region writes it to the
         /// request, resets district and village to 0 and reloads the district list. The returned
         /// task is not awaited. The new list shows up when RegionChanged re-renders through
-        /// InvokeAsync.
+        /// InvokeAsync. The Select hands back the value it was given on each render: the value the
+        /// request holds already changes nothing.
         /// </summary>
-        private int regionId { get => EmploymentCreateRequest.regionId; set { EmploymentCreateRequest.regionId = value; RegionChanged(); } }
+        private int regionId { get => EmploymentCreateRequest.regionId; set { if (value == EmploymentCreateRequest.regionId) return; EmploymentCreateRequest.regionId = value; RegionChanged(); } }
         /// <summary>
         /// Same as regionId, one level down: picking a district clears the village and reloads the
         /// village list without awaiting it.
         /// </summary>
-        private int districtId { get => EmploymentCreateRequest.districtId; set { EmploymentCreateRequest.districtId = value; DistictChanged(); } }
+        private int districtId { get => EmploymentCreateRequest.districtId; set { if (value == EmploymentCreateRequest.districtId) return; EmploymentCreateRequest.districtId = value; DistictChanged(); } }
     }
 }
