@@ -83,12 +83,14 @@ public class SelfEmploymentTests
         using var _ = app;
 
         Click(cut, "a", "Юсупов Лазиз");
-        // The PINFL fills the name and the region and district of the tax registry (ns10Code 18, ns11Code 1801).
+        // The PINFL fills the name and the region and district of the tax registry (ns10Code 18, ns11Code 1801),
+        // and the village list offers that district's villages.
         Wait(cut, () =>
         {
             Assert.Contains("ЮСУПОВ ЛАЗИЗ ОГЛИ", cut.Markup);
             Assert.Contains("Самаркандская область", cut.Markup);
             Assert.Contains("г. Самарканд", cut.Markup);
+            Assert.Contains(cut.FindComponent<Select<int, SelfEmploymentVillages>>().Instance.DataSource!, v => v.nameRu == "махалля Регистан");
         });
 
         Click(cut, "button", "Отправить запрос");
