@@ -1,19 +1,19 @@
 namespace ZenreZo.Library.ServiceModels.TelegramSmsVerification
 {
     /// <summary>
-    /// Delivery status of a sent message. updated_at is read as milliseconds since the Unix epoch.
+    /// Delivery status of a sent message. updated_at is the Unix time of the last
+    /// update, in seconds.
     /// </summary>
     public class TgVerficationDeliveryStatus
     {
-        public int updated_at { get; set; }
+        public long updated_at { get; set; }
 
         /// <summary>
-        /// Rounds milliseconds to whole seconds, then converts to local time. For example, 1500
-        /// becomes 2 seconds after the epoch, because Math.Round rounds halves to even.
+        /// Converts the seconds since the epoch to local time.
         /// </summary>
         public DateTime updateDate { get {
                 DateTime dt = new DateTime(1970, 1, 1, 0, 0, 0, 0);
-                dt = dt.AddSeconds(Math.Round(updated_at / 1000.0));
+                dt = dt.AddSeconds(updated_at);
                 return dt.ToLocalTime();
             } }
 

@@ -1,13 +1,13 @@
 namespace ZenreZo.Library.ServiceModels.TelegramSmsVerification
 {
     /// <summary>
-    /// Request body for checking a code against an earlier request_id. The code is numeric here, so
-    /// any leading zeros are not kept.
+    /// Request body for checking a code against an earlier request_id. The code is kept as the
+    /// text the user entered, leading zeros included.
     /// </summary>
     public class TgVerificationCheck
     {
         public string request_id { get; set; } = "";
 
-        public int code { get; set; }
+        public string code { get; set; } = "";
     }
 }

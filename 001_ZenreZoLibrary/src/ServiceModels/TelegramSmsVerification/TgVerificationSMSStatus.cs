@@ -5,18 +5,18 @@ namespace ZenreZo.Library.ServiceModels.TelegramSmsVerification
     /// </summary>
     public class TgVerificationSMSStatus
     {
-        public int updated_at { get; set; }
+        public long updated_at { get; set; }
 
         /// <summary>
-        /// Converts updated_at the same way as the delivery status: epoch milliseconds rounded to
-        /// seconds, shown in local time.
+        /// Converts updated_at the same way as the delivery status: Unix seconds, shown in local
+        /// time.
         /// </summary>
         public DateTime updateDate
         {
             get
             {
                 DateTime dt = new DateTime(1970, 1, 1, 0, 0, 0, 0);
-                dt = dt.AddSeconds(Math.Round(updated_at / 1000.0));
+                dt = dt.AddSeconds(updated_at);
                 return dt.ToLocalTime();
             }
         }

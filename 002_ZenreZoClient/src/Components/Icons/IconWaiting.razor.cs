@@ -27,15 +27,14 @@ public class IconWaiting : ComponentBase
             "<path d=\"M8.07192 9.83619C8.92446 10.6887 10.3067 10.6887 11.1592 9.83619L13.3645 7.63097C14.217 6.77843 14.217 5.39619 13.3645 4.54366C12.5119 3.69112 11.1297 3.69112 10.2771 4.54366L9.17453 5.64627\" stroke=\"#373737\" stroke-linecap=\"round\"></path>" +
             "<path d=\"M9.83604 8.07201C8.9835 7.21947 7.60126 7.21947 6.74873 8.07201L4.5435 10.2772C3.69096 11.1298 3.69096 12.512 4.5435 13.3645C5.39604 14.2171 6.77828 14.2171 7.63081 13.3645L8.73343 12.2619\" stroke=\"#373737\" stroke-linecap=\"round\"></path>");
 
-        // The clip rect also takes Width and Height, but it measures them in viewBox units. With
-        // the default 18 it covers the whole drawing. A value of 36 changes nothing, while 9 clips
-        // the icon to its top-left quarter.
+        // The clip rect is measured in viewBox units, so it covers the whole 18-unit drawing at any
+        // Width and Height.
         builder.OpenElement(7, "defs");
         builder.OpenElement(8, "clipPath");
         builder.AddAttribute(9, "id", "clip0_96_1086");
         builder.OpenElement(10, "rect");
-        builder.AddAttribute(11, "width", Width);
-        builder.AddAttribute(12, "height", Height);
+        builder.AddAttribute(11, "width", "18");
+        builder.AddAttribute(12, "height", "18");
         builder.AddAttribute(13, "fill", "white");
         builder.CloseElement();
         builder.CloseElement();
