@@ -247,6 +247,13 @@ public class AdminTests
         var auth = app.Services.GetRequiredService<Client.Authentication.IAuthenticationService>();
         var signedIn = await auth.Login(new AuthenticationUserModel { Login = credentials.UserUserName, Password = credentials.UserPassword, Domain = "mid" });
         Assert.False(string.IsNullOrEmpty(signedIn?.token));
+
+        // A refused token request shows its reason and leaves the categories button usable.
+        app.Store.Parks.Remove(park);
+        ClickButton(cut, "Настроить категории");
+        cut.WaitForAssertion(() => Assert.Contains("Таксопарк не найден", cut.Markup), Wait);
+        cut.WaitForAssertion(() => Assert.DoesNotContain("ant-btn-loading", cut.FindAll("button").First(b => b.TextContent.Contains("Настроить категории")).ClassName), Wait);
+        Assert.Contains("mid_admin", cut.Markup);
     }
 
     [Fact]
@@ -317,5 +324,32 @@ public class AdminTests
 
         // Nothing was uploaded, so no image is attached.
         Assert.Empty(cut.FindComponents<Image>());
+    }
+
+    [Fact]
+    public void OK_on_the_settings_dialogs_last_step_closes_it_and_reports_the_finished_park()
+    {
+        using var app = NewApp();
+        var park = new Park { Name = "Mid Park", Domain = "mid", AddedDate = DateTime.Now, ConfigStep = TaxiParkConfigStep.SettingService };
+        app.Store.Parks.Add(park);
+        app.Services.GetRequiredService<AdminAuthenticationService>().GetToken(new LoginRequest { UserName = "admin", Password = "admin123" }).GetAwaiter().GetResult();
+        var states = new List<bool>();
+        var reported = new List<(Guid, bool)>();
+        var cut = app.Render<_AddTaxiPark>(p => p
+            .Add(d => d.isUpdate, true)
+            .Add(d => d.Visisblity, true)
+            .Add(d => d.TaxiPark, new GetTaxiParkItem { Id = park.Id, Name = park.Name, Domain = park.Domain, ConfigStep = TaxiParkConfigStep.SettingService })
+            .Add(d => d.modalState, v => states.Add(v))
+            .Add(d => d.NewTaxiPark, v => reported.Add(v)));
+
+        TestApp.Type(cut, () => cut.FindAll(".ant-modal input")[0], "cat-fill");
+        TestApp.Type(cut, () => cut.FindAll(".ant-modal input")[1], "cat-charge");
+        TestApp.Fire(cut, () => cut.Find(".ant-modal form"), e => e.Submit());
+        cut.WaitForAssertion(() => Assert.Contains("Служба успешно настроена!", cut.Markup), Wait);
+        Assert.Equal(TaxiParkConfigStep.Success, park.ConfigStep);
+
+        TestApp.Click(cut, ".ant-modal-footer .ant-btn-primary");
+        cut.WaitForAssertion(() => Assert.Equal((park.Id, true), Assert.Single(reported)), Wait);
+        Assert.Equal(new[] { false }, states);
     }
 }

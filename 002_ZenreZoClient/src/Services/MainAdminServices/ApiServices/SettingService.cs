@@ -37,8 +37,7 @@ namespace ZenreZo.Client.Services.MainAdminServices.ApiServices
                     return new ParkStateResponse();
                 }
                 var responseBaseModel = new AdminApiBaseResponseModel<ParkStateResponse>();
-                // The name goes into the query unescaped, so & or # in it would change the query.
-                var response = await httpService.Get($"/api/Settings/parkState?name={name}", 45);
+                var response = await httpService.Get($"/api/Settings/parkState?name={Uri.EscapeDataString(name)}", 45);
 
                 // Must stay before the body is read, so that error responses surface as
                 // CustomException and not as a deserialization failure.
@@ -65,7 +64,7 @@ namespace ZenreZo.Client.Services.MainAdminServices.ApiServices
             try
             {
                 var responseBaseModel = new AdminApiBaseResponseModel<bool>();
-                var response = await httpService.Get($"/api/Settings/dbcreated?name={request}", 45);
+                var response = await httpService.Get($"/api/Settings/dbcreated?name={Uri.EscapeDataString(request)}", 45);
 
                 await ErrorModelGenerator.CheckResponse(response);
 
@@ -141,7 +140,7 @@ namespace ZenreZo.Client.Services.MainAdminServices.ApiServices
             try
             {
                 var responseBaseModel = new AdminApiBaseResponseModel<FinishParkResponse>();
-                var response = await httpService.Get($"/api/Settings/Finish?name={request}", 45);
+                var response = await httpService.Get($"/api/Settings/Finish?name={Uri.EscapeDataString(request)}", 45);
 
                 await ErrorModelGenerator.CheckResponse(response);
 

@@ -67,7 +67,7 @@ namespace ZenreZo.Client.Services.MainAdminServices.ApiServices
 
         public async Task<ApplicationSettingModel> GetSettings(string name) =>
             (await Read<AdminApiBaseResponseModel<ZenreZo.Library.Models.ApiModels.MainAdmin.Settings.ParkStateResponse>>(
-                await httpService.Get($"/api/Settings/parkState?name={name}", 45))).Data?.appSettings ?? new ApplicationSettingModel();
+                await httpService.Get($"/api/Settings/parkState?name={Uri.EscapeDataString(name)}", 45))).Data?.appSettings ?? new ApplicationSettingModel();
 
         public async Task<TalnorenChargeFillUpdateRequest> GetTalnorenFillCharge(string name)
         {

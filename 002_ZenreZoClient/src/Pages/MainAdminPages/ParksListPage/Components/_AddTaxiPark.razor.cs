@@ -122,11 +122,17 @@ public partial class _AddTaxiPark
         try
         {
             loading = true;
+            // Reset so a save that throws is not taken for an earlier success.
+            responseModel = new();
             // The second argument is true only in edit mode, when the park is already configured.
             responseModel = await taxiParkService.ConfigureTaxiPark(configModal, CurrentStep == 5);
-            // In edit mode saving closes the dialog; during setup it advances to the Talnoren
-            // step.
-            if (CurrentStep == 5)
+            // In edit mode a successful save closes the dialog; during setup it advances to the
+            // Talnoren step. A refused save keeps the step so the user can correct and retry.
+            if (!responseModel.Success)
+            {
+                _ = Task.Run(async () => await message.Error(responseModel.Error.Message));
+            }
+            else if (CurrentStep == 5)
             {
                 Visisblity = false;
                 await modalState.InvokeAsync(false);
@@ -147,8 +153,8 @@ public partial class _AddTaxiPark
         }
         finally
         {
-            // In edit mode the dialog closes even when saving threw.
-            if (CurrentStep == 5)
+            // In edit mode the dialog closes only after a successful save.
+            if (CurrentStep == 5 && responseModel.Success)
             {
                 Visisblity = false;
                 StateHasChanged();
@@ -159,9 +165,9 @@ public partial class _AddTaxiPark
 
     public async Task FinishTalnorenChargeFill(EditContext editContext)
     {
+        AdminApiBaseResponseModel<bool> response = new();
         try
         {
-            AdminApiBaseResponseModel<bool> response;
             try
             {
                 loading = true;
@@ -199,7 +205,7 @@ public partial class _AddTaxiPark
         }
         finally
         {
-            if (CurrentStep == 5)
+            if (CurrentStep == 5 && response.Success)
             {
                 Visisblity = false;
                 StateHasChanged();
@@ -231,8 +237,8 @@ public partial class _AddTaxiPark
         }
     }
     /// <summary>
-    /// Routes the OK button to the form of the current step; step 1 has no action and step 4 only
-    /// closes.
+    /// Routes the OK button to the form of the current step; step 1 has no action and step 4 closes
+    /// and reports the finished park to the parent.
     /// </summary>
     private async Task HandleOk(MouseEventArgs e)
     {
@@ -253,6 +259,8 @@ public partial class _AddTaxiPark
         else if (CurrentStep == 4)
         {
             Visisblity = false;
+            await modalState.InvokeAsync(false);
+            await NewTaxiPark.InvokeAsync((taxiParkId, true));
         }
     }
 

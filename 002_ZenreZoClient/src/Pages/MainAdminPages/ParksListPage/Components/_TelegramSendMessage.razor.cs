@@ -114,7 +114,7 @@ public class _TelegramSendMessage : ComponentBase
                     group.OpenComponent<Icon>(47);
                     group.AddAttribute(48, "Type", "plus");
                     group.CloseComponent();
-                    group.AddMarkupContent(50, "<div className=\"ant-upload-text\">Upload</div>");
+                    group.AddMarkupContent(50, "<div class=\"ant-upload-text\">Upload</div>");
                     group.CloseElement();
                     group.OpenComponent<InputFile>(52);
                     group.AddAttribute(53, "multiple", true);
@@ -165,7 +165,8 @@ public class _TelegramSendMessage : ComponentBase
             // event callback re-renders again once this handler finishes, which shows the reset in
             // finally.
             StateHasChanged();
-            if (maxFile < e.FileCount)
+            // The images already attached count towards the limit.
+            if (maxFile < Files.Count + e.FileCount)
             {
                 _message.Error("Вы не можете загружать более 6 файлов.");
 

@@ -50,12 +50,19 @@ namespace ZenreZo.Client.Pages.MainAdminPages.ParksListPage.Components.AddNewPar
         }
         private async Task OpenService()
         {
-            LoginResponse park = await parkService.GetToken(Name ?? "");
-            // The token and selected park are stored before the tab opens, so they are already set
-            // when "/drivers/{Name}" loads.
-            await local.SetToken(park.token);
-            StaticDatas.SetPark(Name ?? "");
-            await JSRuntime.InvokeVoidAsync("openUrlInNewTab", "/drivers/" + Name);
+            try
+            {
+                LoginResponse park = await parkService.GetToken(Name ?? "");
+                // The token and selected park are stored before the tab opens, so they are already set
+                // when "/drivers/{Name}" loads.
+                await local.SetToken(park.token);
+                StaticDatas.SetPark(Name ?? "");
+                await JSRuntime.InvokeVoidAsync("openUrlInNewTab", "/drivers/" + Name);
+            }
+            catch (Exception ex)
+            {
+                notice.Error(ex, "", NotificationType.Error);
+            }
         }
         bool loading = false; bool loadingSetChargeNotCategory = false;
 
@@ -70,15 +77,24 @@ namespace ZenreZo.Client.Pages.MainAdminPages.ParksListPage.Components.AddNewPar
             }
             loadingSetChargeNotCategory = true;
             StateHasChanged();
-            LoginResponse park = await parkService.GetToken(Name ?? "");
+            try
+            {
+                LoginResponse park = await parkService.GetToken(Name ?? "");
 
-            await local.SetToken(park.token);
+                await local.SetToken(park.token);
 
-            // The park's token is saved before switching to step _7, so that step starts with it
-            // in local storage.
-            await ChangeStep.InvokeAsync(Contstats.ADMIN_STEP_ADD_NEW_PARK._7);
-
-            loadingSetChargeNotCategory = false;
+                // The park's token is saved before switching to step _7, so that step starts with it
+                // in local storage.
+                await ChangeStep.InvokeAsync(Contstats.ADMIN_STEP_ADD_NEW_PARK._7);
+            }
+            catch (Exception ex)
+            {
+                notice.Error(ex, "", NotificationType.Error);
+            }
+            finally
+            {
+                loadingSetChargeNotCategory = false;
+            }
         }
         async Task Copy(string data = "")
         {

@@ -14,7 +14,7 @@ namespace ZenreZo.Client.Pages.MainAdminPages.ParksListPage.Components.AddNewPar
 /// Wizard step that shows only a spinner while it counts down, then prepares the park and requests
 /// step 2.
 /// </summary>
-public class Step1AddPark : ComponentBase
+public class Step1AddPark : ComponentBase, IDisposable
 {
     [Inject]
     SettingService SettingService { get; set; }
@@ -31,6 +31,7 @@ public class Step1AddPark : ComponentBase
     [Parameter]
     public EventCallback<int> ChangeStep { get; set; }
     public int timer = 30;
+    bool disposed;
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
@@ -47,10 +48,13 @@ public class Step1AddPark : ComponentBase
         builder.CloseElement();
     }
 
-    protected override void OnInitialized()
+    protected override async Task OnInitializedAsync()
     {
-        StartTimer();
+        await StartTimer();
     }
+
+    // A closed wizard stops the countdown, so nothing runs for a step that is gone.
+    public void Dispose() => disposed = true;
 
     public async Task StartTimer()
     {
@@ -60,6 +64,7 @@ public class Step1AddPark : ComponentBase
         while (timer > 0)
         {
             await Task.Delay(1000);
+            if (disposed) return;
             timer--;
             StateHasChanged();
         }
@@ -78,7 +83,7 @@ public class Step1AddPark : ComponentBase
             }
 
             // Step 2 is requested whether or not setup succeeded, so the wizard always moves on.
-            ChangeStep.InvokeAsync(2);
+            await ChangeStep.InvokeAsync(2);
         }
     }
 }
