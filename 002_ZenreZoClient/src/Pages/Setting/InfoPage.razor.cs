@@ -564,7 +564,8 @@ public class InfoPage : BaseRazorComponent
         /// <summary>
         /// On open, the search is reset and LoadData is started without being awaited, then the list
         /// is reset.
-        /// The pending queue is cleared only after a 1.5 s wait. Closing just hides the modal.
+        /// The pending queue is cleared at once, before any row can be edited, so an edit made right
+        /// after opening is kept. Closing just hides the modal.
         /// Edits already applied to row objects are discarded when the list is reset on the next
         /// open.
         /// </summary>
@@ -576,10 +577,10 @@ public class InfoPage : BaseRazorComponent
                 searchTextValue = "";
                 LoadData();
                 exceptionalDrivers = new List<ExceptionalDriverModel>();
+                update_ExceptionalDrivers = new List<ExceptionalDriverModel>();
                 StateHasChanged();
                 StateHasChanged();
                 await Task.Delay(1500);
-                update_ExceptionalDrivers = new List<ExceptionalDriverModel>();
             }
             StateHasChanged();
             StateHasChanged();

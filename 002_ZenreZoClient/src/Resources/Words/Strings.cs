@@ -8,7 +8,7 @@ public static class Strings
 {
     public static string Add = "Добавить";
     public static string Refresh = "Обновить";
-    public static string Reset = "Обновить";
+    public static string Reset = "Сбросить";
     /// <summary>
     /// The leading space is part of the caption text and reaches whatever renders it.
     /// </summary>

@@ -79,7 +79,7 @@ namespace ZenreZo.Client.Pages.SelfEmployment.Components
                         // The header count prefers the payload's own total, then this page's row
                         // count, then 0. For example, a null Total with 12 rows shows 12. The
                         // markup hides the count when it is 0.
-                        totalCreated = selfEmpCreatedDriversResponse.Data?.Total ?? selfEmpCreatedDriversResponse.Data?.SelfEmpDrivers.Count ?? 0;
+                        totalCreated = selfEmpCreatedDriversResponse.Data?.Total ?? selfEmpCreatedDriversResponse.Data?.SelfEmpDrivers?.Count ?? 0;
                         StateHasChanged();
                     }
                 }

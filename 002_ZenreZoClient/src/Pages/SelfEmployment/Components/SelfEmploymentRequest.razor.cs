@@ -423,7 +423,15 @@ namespace ZenreZo.Client.Pages.SelfEmployment.Components
                         await DistictChanged();
                     }
                     else
+                    {
+                        // A failed lookup verifies nobody: the previous person's name and flags
+                        // go, and the error text shows in place of the send button.
+                        wrongPinfl = true;
+                        pinflSelfEmployed = false;
+                        personName = "";
+                        pinfErrorText = response.Message;
                         Notice.Show(response.Message, "");
+                    }
                 }
                 else
                 {
@@ -517,9 +525,11 @@ namespace ZenreZo.Client.Pages.SelfEmployment.Components
                         apiId = selfEmploymentPage.getApiId();
                     var empResponse = await selfEmploymentService.GetEmpCommitent(apiId, EmploymentCreateRequest.pinfl);
                     // Create runs only when the status check succeeded and reports not
-                    // self-employed. Every other outcome lands on the "already self-employed"
-                    // notice.
-                    if (empResponse.IsSuccess && empResponse.Data != null && !empResponse.Data.isSelEmpolyed)
+                    // self-employed. A failed check shows its error; a self-employed pinfl gets the
+                    // "already self-employed" notice.
+                    if (!empResponse.IsSuccess || empResponse.Data == null)
+                        Notice.Error(new Exception(empResponse.Message), "");
+                    else if (!empResponse.Data.isSelEmpolyed)
                     {
                         var createResp = await selfEmploymentService.Create(!string.IsNullOrEmpty(apiId) ? apiId : ApiID, config.IsCreateCommitentAccess, EmploymentCreateRequest);
                         if (createResp.IsSuccess)
