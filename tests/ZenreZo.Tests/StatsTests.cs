@@ -80,17 +80,22 @@ public class StatsTests
     }
 
     [Fact]
-    public async Task The_sum_columns_sort_by_their_own_values()
+    public async Task The_sum_columns_sort_by_their_own_values_and_add_up_past_the_int_range()
     {
         var (app, cut) = await Open();
         using var _ = app;
-        app.Store.Parks.Single(p => p.Domain == "unique").SelfEmploymentPrice = 1_000_000;
+        // Each park's sums fit an int; the summary row's sums across the parks do not.
+        app.Store.Parks.Single(p => p.Domain == "unique").SelfEmploymentPrice = 2_100_000_000;
+        app.Store.Parks.Single(p => p.Domain == "park1").SelfEmploymentPrice = 500_000_000;
         Switch(cut, "Водители и цены");
 
         // Unique Taxi has fewer self-employed drivers than Park One but the larger sum.
         TestApp.Click(cut, () => cut.FindAll("th").First(t => t.TextContent.Contains("Общая сумма")).QuerySelector(".ant-table-column-sorters")!);
         cut.WaitForAssertion(() => Assert.Equal(new[] { "Delivery Park", "Park One", "Unique Taxi" },
             cut.FindAll("tr.ant-table-row").Select(r => r.QuerySelector("td")!.TextContent.Trim())), Wait);
+        var summary = cut.Find(".ant-table-summary").TextContent;
+        Assert.Contains("4,100,000,000 UZS", summary);
+        Assert.Contains("4,100,050,000 UZS", summary);
     }
 
     [Fact]

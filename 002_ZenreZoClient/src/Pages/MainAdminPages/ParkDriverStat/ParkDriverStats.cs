@@ -642,7 +642,7 @@ namespace ZenreZo.Client.Pages.MainAdminPages.ParkDriverStat
             builder.CloseElement();
         }
 
-        private static void AddSummaryTotals(RenderTreeBuilder builder, int count, int sum)
+        private static void AddSummaryTotals(RenderTreeBuilder builder, int count, long sum)
         {
             builder.OpenElement(0, "div");
             builder.AddAttribute(1, "class", "d-flex align-items-center");
@@ -655,7 +655,7 @@ namespace ZenreZo.Client.Pages.MainAdminPages.ParkDriverStat
         /// Uses sequences 10–17 so it cannot collide with the caller's 0–2 or AddError's 20–23 in
         /// the same frame.
         /// </summary>
-        private static void AddCountAndBadge(RenderTreeBuilder builder, int count, int sum)
+        private static void AddCountAndBadge(RenderTreeBuilder builder, int count, long sum)
         {
             builder.OpenElement(10, "div");
             builder.AddAttribute(11, "style", "flex:1;");
@@ -713,11 +713,11 @@ namespace ZenreZo.Client.Pages.MainAdminPages.ParkDriverStat
             // Rows whose cells show an error still count toward these sums.
             AddSummaryCell(builder, 10, b => AddSummaryTotals(b,
                 DataToDisplay.Sum(s => s.Prices.SelfCount),
-                DataToDisplay.Sum(s => s.Prices.SelfSum)));
+                DataToDisplay.Sum(s => (long)s.Prices.SelfSum)));
 
             AddSummaryCell(builder, 20, b => AddSummaryTotals(b,
                 DataToDisplay.Sum(s => s.Prices.CommitentCount),
-                DataToDisplay.Sum(s => s.Prices.CommitentSum)));
+                DataToDisplay.Sum(s => (long)s.Prices.CommitentSum)));
 
             // Empty cell that keeps the grand total aligned under "Общая сумма" by filling the
             // "Общий" column.
@@ -726,10 +726,10 @@ namespace ZenreZo.Client.Pages.MainAdminPages.ParkDriverStat
             builder.AddAttribute(32, "style", "");
             builder.CloseComponent();
 
-            // Enumerable.Sum on int is checked, so a total above int.MaxValue throws
-            // OverflowException during rendering.
+            // The sums across parks are added up as long: Enumerable.Sum on int is checked and
+            // would throw OverflowException during rendering for a total above int.MaxValue.
             AddSummaryCell(builder, 40, b => AddTotalSum(b,
-                DataToDisplay.Sum(s => s.Prices.CommitentSum + s.Prices.SelfSum).ToString(MoneyFormat)));
+                DataToDisplay.Sum(s => (long)s.Prices.CommitentSum + s.Prices.SelfSum).ToString(MoneyFormat)));
         }
 
         private static void AddSummaryCell(RenderTreeBuilder builder, int sequence, RenderFragment content)

@@ -491,11 +491,18 @@ namespace ZenreZo.Client.Pages.MainAdminPages.ParksListPage.Components
                 {
                     _deleteCofirmVisiblity = false;
                     // On success the row is removed from the loaded list instead of reloading the
-                    // page.
+                    // page; the pager total and the tab counts lose the park too.
                     var itemToRemove = Data?.TaxiParks?.FirstOrDefault(f => f.Id == Id);
                     if (itemToRemove != null)
                     {
                         Data?.TaxiParks?.Remove(itemToRemove);
+                        _total--;
+                        Data.Counts.Total--;
+                        if (itemToRemove.IsActive)
+                            Data.Counts.Active--;
+                        if (itemToRemove.Type == TaxiParkType.Taxi)
+                            Data.Counts.Taxi--;
+                        await SendCounts.InvokeAsync(Data.Counts);
                         this.StateHasChanged();
                     }
 
@@ -650,6 +657,10 @@ namespace ZenreZo.Client.Pages.MainAdminPages.ParksListPage.Components
                     // state.
                     if (Data?.TaxiParks != null && Data.TaxiParks.FirstOrDefault(w => w.Id == Id) != null)
                         Data.TaxiParks.FirstOrDefault(w => w.Id == Id).IsActive = !activate;
+                }
+                else
+                {
+                    _ = Task.Run(async () => { await message.Error(res.Error.Message); });
                 }
             }
             catch (Exception ex)

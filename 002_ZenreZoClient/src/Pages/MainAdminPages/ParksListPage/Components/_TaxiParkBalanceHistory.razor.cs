@@ -60,6 +60,7 @@ namespace ZenreZo.Client.Pages.MainAdminPages.ParksListPage.Components
             catch (Exception ex)
             {
                 loading = false;
+                StateHasChanged();
 
                 ErrorModelGenerator.GenerateError(MainLayout, ex);
             }
