@@ -81,6 +81,8 @@ public class DriverTests
         // The saved cell closes when the answer has come, as the notice shows.
         cut.WaitForAssertion(() => Assert.Contains("Изменение успешно сохранено", cut.Markup));
         Assert.Equal(25, Driver(app, 1).FinePercent);
+        cut.WaitForAssertion(() => Assert.Null(Row(cut, "Каримов").QuerySelector("input")));
+        Assert.Contains("25 %", Row(cut, "Каримов").TextContent);
 
         Edit(cut, "Юсупов", 1, "150");
         cut.WaitForAssertion(() => Assert.Contains("5 %", Row(cut, "Юсупов").TextContent));
@@ -122,6 +124,18 @@ public class DriverTests
         Driver(app, 2).DriverId = "gone";
         TestApp.Click(cut, () => Row(cut, "Юсупов").QuerySelectorAll("td")[6].QuerySelector("div")!);
         cut.WaitForAssertion(() => Assert.Contains("Водитель не найден", cut.Markup));
+    }
+
+    [Fact]
+    public void A_list_that_fails_to_load_stops_showing_its_spinner()
+    {
+        using var app = new TestApp();
+        // A row the stand-in cannot read makes its driver list answer with an error page instead of JSON.
+        app.Store.Parks.Single(p => p.Domain == "park1").Drivers.Add(null!);
+        var cut = Open(app);
+
+        cut.WaitForAssertion(() => cut.Find(".ant-table"));
+        cut.WaitForAssertion(() => Assert.Empty(cut.FindAll(".ant-spin-spinning")));
     }
 
     [Fact]

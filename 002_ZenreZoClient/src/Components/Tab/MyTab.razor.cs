@@ -45,8 +45,8 @@ public class MyTab : ComponentBase
     public bool Bordered { get; set; }
 
     /// <summary>
-    /// Multicast delegate. Each MyTabItem appends its own refresh in OnInitialized, and nothing
-    /// shown here removes it.
+    /// Multicast delegate. Each MyTabItem appends its own refresh in OnInitialized and removes it
+    /// in Dispose.
     /// </summary>
     public Action ReloadChild { get; set; }
 
@@ -95,12 +95,12 @@ public class MyTab : ComponentBase
         StateHasChanged();
     }
 
-    public void ActivateTab(object tab)
+    public async Task ActivateTab(object tab)
     {
         ActiveTab = tab;
-        // The returned task is not awaited. An async handler may still be running when the items
-        // refresh.
-        ChangeTab.InvokeAsync(tab);
+        // The handler is awaited, so the items refresh after it has finished and its exception
+        // reaches the click that started it.
+        await ChangeTab.InvokeAsync(tab);
         ReloadChild?.Invoke();
         StateHasChanged();
     }

@@ -10,7 +10,7 @@ namespace ZenreZo.Client.Components.Tab;
 /// One clickable tab. It is active when the ToString of Tab equals the ToString of MyTab.ActiveTab,
 /// so two different values with the same text both count as active.
 /// </summary>
-public class MyTabItem : ComponentBase
+public class MyTabItem : ComponentBase, IDisposable
 {
     public bool IsActive;
 
@@ -135,9 +135,11 @@ public class MyTabItem : ComponentBase
         builder.CloseElement();
     }
 
+    private Action reload;
+
     /// <summary>
     /// Runs once. It computes the initial state, then appends its own refresh to MyTab.ReloadChild
-    /// so that later tab changes update it.
+    /// so that later tab changes update it, until Dispose removes it.
     /// </summary>
     protected override void OnInitialized()
     {
@@ -145,30 +147,35 @@ public class MyTabItem : ComponentBase
         {
             ChangeActive();
             Action action = MyTab.ReloadChild;
-            Action action2 = delegate
+            reload = delegate
             {
                 ChangeActive();
             };
-            MyTab.ReloadChild = (Action)Delegate.Combine(action, action2);
+            MyTab.ReloadChild = (Action)Delegate.Combine(action, reload);
+        }
+    }
+
+    public void Dispose()
+    {
+        if (MyTab != null && reload != null)
+        {
+            MyTab.ReloadChild = (Action)Delegate.Remove(MyTab.ReloadChild, reload);
         }
     }
 
     private void ChangeActive()
     {
-        // If either side is null, IsActive keeps its previous value rather than becoming false.
-        if (MyTab?.ActiveTab != null && Tab != null)
-        {
-            IsActive = MyTab.ActiveTab.ToString() == Tab?.ToString();
-        }
+        // If either side is null, the item is not active.
+        IsActive = MyTab?.ActiveTab != null && Tab != null && MyTab.ActiveTab.ToString() == Tab.ToString();
         StateHasChanged();
     }
 
-    private void ChangeTab()
+    private async Task ChangeTab()
     {
         if (MyTab != null)
         {
             // ActivateTab refreshes every item through ReloadChild, including this one.
-            MyTab.ActivateTab(Tab);
+            await MyTab.ActivateTab(Tab);
             StateHasChanged();
         }
     }

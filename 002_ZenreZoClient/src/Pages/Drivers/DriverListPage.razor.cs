@@ -569,9 +569,11 @@ namespace ZenreZo.Client.Pages.Drivers
             }
             catch (Exception ex)
             {
-                // Errors are only logged here. The page keeps whatever items and counts it had
-                // before.
+                // Errors are logged here. The page keeps whatever items and counts it had before
+                // and leaves its loading state.
                 SentryLogger.Error(ex, "DriverListPage.LoadData");
+                _loading = false;
+                StateHasChanged();
             }
         }
         private void ActiveteTab(object tab)
@@ -621,7 +623,7 @@ namespace ZenreZo.Client.Pages.Drivers
         /// <summary>
         /// Flips the charge lock locally before the request, so the icon changes at once. Every
         /// loaded row with the same DriverId gets the same value, then the new state is sent by
-        /// DriverId.
+        /// DriverId. A refused change flips those rows back.
         /// </summary>
         async Task lockUnlockClicked(DriverInfoModel model)
         {
@@ -645,6 +647,7 @@ namespace ZenreZo.Client.Pages.Drivers
             }
             else
             {
+                this.items.Where(w => w.DriverId == model.DriverId).ToList().ForEach(f => f.IsChargeLocked = !data.IsChargeLocked);
                 Notice.Error(new Exception(result.Message));
             }
 
@@ -667,7 +670,7 @@ namespace ZenreZo.Client.Pages.Drivers
         /// 20, goes back to 20 without a request. The ApiId is sent by the local Id on every
         /// finish, even when unchanged.
         /// </summary>
-        private async void stopEdit()
+        private async Task stopEdit()
         {
             var editedData = items.FirstOrDefault(x => x.Id == editDriverId);
             if (editedData != null)
@@ -728,8 +731,8 @@ namespace ZenreZo.Client.Pages.Drivers
                 }
             }
 
-            // Clearing editDriverId closes the input on the next render, because a cell shows an
-            // input only while editDriverId equals its row's Id.
+            // Clearing editDriverId closes the input on the render that follows the awaited
+            // handler, because a cell shows an input only while editDriverId equals its row's Id.
             editDriverId = 0;
         }
 
@@ -745,13 +748,12 @@ namespace ZenreZo.Client.Pages.Drivers
         EditMode editMode;
 
         /// <summary>
-        /// Sets the self-employed filter to true only when no employment filter is set. Any set
-        /// value, including false from the other option, clears it to null, so a second click on
-        /// either option removes the filter.
+        /// Sets the self-employed filter to true, switching from false if the other option is on.
+        /// A second click on the active option clears it to null, which removes the filter.
         /// </summary>
         private void withSelfEmployment()
         {
-            if (!withEmployment.HasValue)
+            if (withEmployment != true)
                 withEmployment = true;
             else
                 withEmployment = null;
@@ -759,11 +761,11 @@ namespace ZenreZo.Client.Pages.Drivers
         }
         /// <summary>
         /// Same as withSelfEmployment but sets false. When the filter is already true, a click here
-        /// clears it instead of switching to false.
+        /// switches it to false.
         /// </summary>
         private void withoutSelfEmployment()
         {
-            if (!withEmployment.HasValue)
+            if (withEmployment != false)
                 withEmployment = false;
             else
                 withEmployment = null;

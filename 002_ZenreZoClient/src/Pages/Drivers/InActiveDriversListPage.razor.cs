@@ -68,13 +68,13 @@ public partial class InActiveDriversListPage : BaseRazorComponent
 
     private void withSelfEmployment()
     {
-        withEmployment = withEmployment.HasValue ? null : true;
+        withEmployment = withEmployment == true ? null : true;
         ClearAndLoadData();
     }
 
     private void withOutSelfEmployment()
     {
-        withEmployment = withEmployment.HasValue ? null : false;
+        withEmployment = withEmployment == false ? null : false;
         ClearAndLoadData();
     }
 

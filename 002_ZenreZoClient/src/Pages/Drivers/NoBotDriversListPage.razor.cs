@@ -89,18 +89,17 @@ public class NoBotDriversListPage : BaseRazorComponent
 
     private void withSelfEmployment()
     {
-        // Tri-state toggle: if any employment filter is set (true or false), this click clears it
-        // to null rather than switching it to true. Selecting "self-employed" while "not
-        // self-employed" is on therefore turns both off.
-        withEmployment = withEmployment.HasValue ? null : true;
+        // Tri-state toggle: a click on the active "self-employed" filter clears it to null; any
+        // other value, including "not self-employed", switches it to true.
+        withEmployment = withEmployment == true ? null : true;
         ClearAndLoadData();
     }
 
     private void withOutSelfEmployment()
     {
-        // Same rule as the self-employed toggle: any set value goes back to null, and only null
-        // becomes false.
-        withEmployment = withEmployment.HasValue ? null : false;
+        // Same rule as the self-employed toggle: false goes back to null, any other value becomes
+        // false.
+        withEmployment = withEmployment == false ? null : false;
         ClearAndLoadData();
     }
 

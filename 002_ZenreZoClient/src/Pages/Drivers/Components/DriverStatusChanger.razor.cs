@@ -50,10 +50,12 @@ namespace ZenreZo.Client.Pages.Drivers.Components
                 request.Status = selectedProfile?.Status ?? YandexDriverStatus.WARNINGS;
                 request.Comment = selectedProfile?.Comment ?? "";
                 var result = await inactiveDriverService.ChangeDriverState(request);
-                // The dialog closes only on success. Any other result leaves it open with no
-                // message, and only a thrown exception shows a notice.
+                // The dialog closes only on success. Any other result leaves it open and shows
+                // the server's message.
                 if(result.IsSuccess)
                     Close();
+                else
+                    noticeHelper.Show(result.Message);
 
             }
             catch (Exception ex)

@@ -98,8 +98,10 @@ public class MobileTransactions : ComponentBase
         catch (Exception e)
         {
             // An exception escaping an async void method is not observed by any caller, so it is
-            // turned into a warning notice here.
+            // turned into a warning notice here, and the dialog leaves its loading state.
             notice.Error(e, "", NotificationType.Warning);
+            Loading = false;
+            StateHasChanged();
         }
     }
 
