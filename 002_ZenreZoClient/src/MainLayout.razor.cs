@@ -187,9 +187,17 @@ namespace ZenreZo.Client
         }
         private async void loadWalletData()
         {
-            var walletResp = await talnorenApi.Wallets();
-            // A null response list becomes empty, so the table counts 0 rows.
-            wallets = walletResp.Data ?? new();
+            try
+            {
+                var walletResp = await talnorenApi.Wallets();
+                // A null response list becomes empty, so the table counts 0 rows.
+                wallets = walletResp.Data ?? new();
+            }
+            catch (Exception err)
+            {
+                // A failed or timed-out request is shown, not thrown out of this detached task.
+                await InvokeAsync(() => notice.Error(err));
+            }
             isWalletLoading = false;
             // StateHasChanged goes through InvokeAsync because this code runs inside a separately
             // started task.

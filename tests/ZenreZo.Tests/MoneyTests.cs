@@ -99,6 +99,7 @@ public class MoneyTests
         Assert.Contains("+ " + 860000m.ToString("#,##0.00"), cut.Markup);
         Assert.Contains("- " + 1115000m.ToString("#,##0.00"), cut.Markup);
         Assert.Equal(2, cut.FindAll("tr.ant-table-row.danger").Count);
+        Assert.Contains("Депозит: ", cut.Markup);
         Assert.DoesNotContain(".00", cut.FindAll(".o-card").Single(c => c.TextContent.Contains("Количество")).TextContent);
 
         // A filter chosen on page 2 starts again from page 1.
@@ -114,6 +115,16 @@ public class MoneyTests
         await cut.InvokeAsync(() => cut.FindComponents<Client.Components.SearchControl>()[0].Instance.OnSearch!("Мирзаев"));
         cut.WaitForAssertion(() => Assert.Equal(1, Rows(cut)), Timeout);
         Assert.Contains("Мирзаев Зафар", cut.Find("tr.ant-table-row").TextContent);
+    }
+
+    [Fact]
+    public async Task Transactions_hide_the_deposit_from_a_user_without_its_role()
+    {
+        var (app, cut, _) = await Open<TransactionPage>("operator", "operator123");
+        using var disposeApp = app;
+        // The rows load after the deposit; neither the desktop nor the mobile block shows it.
+        cut.WaitForAssertion(() => Assert.NotEmpty(cut.FindAll("tr.ant-table-row")), Timeout);
+        Assert.DoesNotContain("Депозит", cut.Markup);
     }
 
     [Fact]
@@ -146,13 +157,15 @@ public class MoneyTests
         // 102 is no payable driver (no card) and comes from NotFoundData; 999 is unknown.
         cut.WaitForAssertion(() => Assert.Equal(10, Payees(cut)), Timeout);
         Assert.Contains("(7 шт.)", cut.Markup);
+        // The driver named twice in the file shows once, with the first row's amount.
+        Assert.Equal(300000m, cut.FindComponent<Table<SalaryDriverData>>().Instance.DataSource.Single(d => d.ApiId == "113").Amount);
 
         Click(cut, "Подтвердить");
-        cut.WaitForAssertion(() => Assert.Contains("Ожидание: <span style=\"font-weight:600;\">6</span>", cut.Markup), Timeout);
+        cut.WaitForAssertion(() => Assert.Contains("Ожидание: <span style=\"font-weight:600;\">5</span>", cut.Markup), Timeout);
         var session = app.Store.Parks[0].SalarySessions.Last();
         Assert.Equal("01.12.2026-15.12.2026", session.Period);
-        // The driver named twice in the file gets both payouts; the file amounts are sent.
-        Assert.Equal(new[] { 900000m, 650000m, 400000m, 300000m, 200000m, 500000m }, session.Rows.Select(r => r.Amount));
+        // Each driver is paid once, the amount the table showed.
+        Assert.Equal(new[] { 900000m, 650000m, 400000m, 300000m, 500000m }, session.Rows.Select(r => r.Amount));
         Assert.All(session.Rows, r => Assert.Equal(SalaryStatus.Wait, r.Status));
     }
 
@@ -249,6 +262,20 @@ public class MoneyTests
         TestApp.Click(cut, () => cut.FindAll(".my-tab-item").First(t => t.TextContent.Contains("История пополнения депозита")));
         cut.WaitForAssertion(() => Assert.Equal(3, Rows(cut)), Timeout);
         Assert.Contains("Пополнение депозита", cut.Find("tr.ant-table-row").TextContent);
+    }
+
+    [Fact]
+    public async Task Debit_history_stops_loading_when_the_list_fails()
+    {
+        var (app, cut, notices) = await Open<DebitHistoryPage>();
+        using var disposeApp = app;
+        cut.WaitForAssertion(() => Assert.NotEmpty(cut.FindAll("tr.ant-table-row")), Timeout);
+
+        // The stand-in fails the next list: the error shows and the table stops spinning.
+        lock (app.Store) app.Store.Parks[0].Debits = null!;
+        await cut.InvokeAsync(() => cut.FindComponent<DatePicker<DateTime>>().Instance.ValueChanged.InvokeAsync(app.Seeded(2026, 3, 1)));
+        notices.WaitForAssertion(() => Assert.Contains("Ошибка", notices.Markup), Timeout);
+        cut.WaitForAssertion(() => Assert.Empty(cut.FindAll(".ant-spin-spinning")), Timeout);
     }
 }
 

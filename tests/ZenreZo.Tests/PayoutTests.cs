@@ -97,6 +97,19 @@ public class PayoutTests
 
         Assert.Equal(200000m, driver.Balance);
         Assert.Equal(count, park.Transactions.Count);
+
+        // A charge that throws (the stand-in fails after taking the amount) ends the wait as a
+        // refused one does.
+        lock (app.Store) park.Transactions = null!;
+        TestApp.Type(cut, ".ant-modal input.ant-input", "8600 0000 0002 3757");
+        TestApp.Type(cut, ".ant-modal .ant-input-number-input", "1000");
+        TestApp.Click(cut, ".ant-modal button.ant-btn-primary");
+        cut.WaitForAssertion(() =>
+        {
+            Assert.Equal(199000m, driver.Balance);
+            Assert.Empty(cut.FindAll(".loader"));
+            Assert.Contains("Unexpected character", cut.Markup);
+        }, Wait);
     }
 
     [Fact]
@@ -150,6 +163,8 @@ public class PayoutTests
 
         TestApp.Click(cut, () => Button("Перевод"));
         cut.WaitForAssertion(() => Assert.Contains("Подтвердить и перечислить", cut.Markup), Wait);
+        // At most what is still owed can be entered.
+        Assert.Equal(period.Amount - period.Payed, cut.FindComponent<AntDesign.InputNumber<long>>().Instance.Max);
         TestApp.Click(cut, () => cut.FindAll("button").Single(b => b.TextContent.Contains("Подтвердить и перечислить")));
 
         cut.WaitForAssertion(() => Assert.Equal(BankTransactionStatus.Processing, period.Status), Wait);
@@ -161,6 +176,22 @@ public class PayoutTests
         TestApp.Click(cut, ".ant-pagination-item-2");
         var oldest = park.BankPeriods.OrderBy(p => p.DateFrom).First();
         cut.WaitForAssertion(() => Assert.Contains(oldest.DateFrom.ToString("dd MMM yyyy"), cut.Markup), Wait);
+    }
+
+    [Fact]
+    public async Task Deposit_history_modal_stops_loading_when_the_wallets_fail()
+    {
+        var (app, cut) = await Open("/transactions", p => p.Wallets = null!);
+        using var _ = app;
+
+        // The top bar's deposit opens the admin's list of deposit moves.
+        TestApp.Click(cut, () => cut.FindAll("div").First(d => d.HasAttribute("blazor:onclick") && d.TextContent.StartsWith("Депозит:")));
+        cut.WaitForAssertion(() => Assert.Contains("Дата", cut.Find(".ant-modal .ant-table").TextContent), Wait);
+        cut.WaitForAssertion(() =>
+        {
+            Assert.Empty(cut.FindAll(".ant-modal .ant-spin-spinning"));
+            Assert.Contains("Unexpected character", cut.Markup);
+        }, Wait);
     }
 
     [Fact]

@@ -244,7 +244,7 @@ public class BankTransaction : BaseRazorComponent
                     {
                         // The deposit must be strictly above 100000 to enable the transfer.
                         // Otherwise a disabled red button is shown in its place. The deposit is
-                        // read once in OnInitializedAsync and is not refreshed after a send.
+                        // read in OnInitializedAsync and again after each send.
                         if (parkBalance > 100000)
                         {
                             actionBuilder.OpenComponent<Button>(97);
@@ -501,9 +501,9 @@ public class BankTransaction : BaseRazorComponent
     {
         selectedTransaction = model;
         // Assigning through the property, not _amount, is what builds bankDatas for this row
-        // before the modal opens. The default sits one below MustPayed, e.g. MustPayed 250000
-        // gives 249999, a fee of 1999.992 and a total of 251998.992.
-        amount = selectedTransaction.MustPayed - 1;
+        // before the modal opens. The default is the whole amount still owed, e.g. MustPayed
+        // 250000 gives a fee of 2000 and a total of 252000.
+        amount = selectedTransaction.MustPayed;
         _visible = true;
         StateHasChanged();
     }
@@ -596,6 +596,8 @@ public class BankTransaction : BaseRazorComponent
             Notice.Show(res.Message, "", NotificationType.Warning);
         }
 
+        // The send took the amount from the deposit, so the next check and the buttons read it anew.
+        parkBalance = (await talnorenApi.PartnerBalance())?.Data?.Balance ?? 0;
         _visible = false;
         // LoadData is async void and is not awaited. The modal closes and this method returns
         // while the list is still reloading.

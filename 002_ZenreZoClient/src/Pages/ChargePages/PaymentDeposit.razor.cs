@@ -254,6 +254,7 @@ namespace ZenreZo.Client.Pages.ChargePages
                     // Waiting draws the loader overlay; it returns to None below once the balance
                     // is reloaded.
                     chargeState = ChargeState.Waiting;
+                    StateHasChanged();
                     await _message.Success("Деньги успешно попали");
                     await updatePartnerData();
                     await UpdateUserData();
@@ -391,10 +392,8 @@ namespace ZenreZo.Client.Pages.ChargePages
             get => _validateDate;
             set
             {
-                // A null or empty value leaves the previous date in place, but the validity check
-                // still runs.
-                if (!string.IsNullOrEmpty(value))
-                    _validateDate = value;
+                // A cleared field clears the date, and the validity check runs.
+                _validateDate = value;
                 getCardOwner();
             }
         }

@@ -19,6 +19,7 @@ using ZenreZo.Client.Services.AppApi.DriverApi;
 using ZenreZo.Client.Services.FleetApi;
 using ZenreZo.Client.Services.TalnorenApi;
 using ZenreZo.Library.Enums;
+using ZenreZo.Library.Models.ApiModels.BaseModel;
 using ZenreZo.Library.Models.ApiModels.Cards;
 using ZenreZo.Library.Models.ApiModels.Charges;
 using ZenreZo.Library.Models.ApiModels.Fleets;
@@ -317,7 +318,16 @@ namespace ZenreZo.Client.Pages.ChargePages
 
 		private async Task sendCharge(CreateChargeRequest request)
 		{
-			var result = await chargeApi.Charge(request);
+			var result = new BaseResponse<string>();
+			try
+			{
+				result = await chargeApi.Charge(request);
+			}
+			catch (Exception ex)
+			{
+				// A thrown charge (a network failure, say) is refused with its message like a failed one.
+				result.Message = ex.Message;
+			}
 
 			if (result.IsSuccess)
 				Notice.Success("Деньги успешно сняли");
@@ -338,10 +348,18 @@ namespace ZenreZo.Client.Pages.ChargePages
 		{
 			if (selectedProfile == null)
 				return;
-			var data = await fleetApi.Drivers(searchText);
-			driver_profiles = data.Data ?? new List<DriverInfo>();
-			selectedProfile = driver_profiles.FirstOrDefault(d => d.DriverId == selectedProfile.DriverId) ?? selectedProfile;
-			await InvokeAsync(this.StateHasChanged);
+			try
+			{
+				var data = await fleetApi.Drivers(searchText);
+				driver_profiles = data.Data ?? new List<DriverInfo>();
+				selectedProfile = driver_profiles.FirstOrDefault(d => d.DriverId == selectedProfile.DriverId) ?? selectedProfile;
+				await InvokeAsync(this.StateHasChanged);
+			}
+			catch (Exception ex)
+			{
+				// A failed reload (the network gone after a charge, say) is shown, not thrown out of async void.
+				Notice.Error(ex);
+			}
 		}
 
 		protected override void BuildRenderTree(RenderTreeBuilder builder)

@@ -197,11 +197,10 @@ namespace ZenreZo.Client.Pages.ChargePages
 
                 var items = result.Items?.Where(w => string.IsNullOrEmpty(w.ApiId) == false).ToList() ?? new List<SalaryDriverData>();
 
-                // Inner join on Id: a file Id that appears twice yields two payouts for the same
-                // driver, each with its own file amount. For example, rows "A"=100 and "A"=50 send
-                // 100 and 50. The amount always comes from the file, and rows with zero or
-                // negative amounts are dropped.
-                var sendItems = items.Join(excelDatas, d => d.ApiId, ex => ex.Id, (d, ex) => new SalaryDriverData()
+                // Inner join on Id, one payout per driver: the first loaded row of an Id and the
+                // first file row of that Id, whose amount the table shows. For example, rows
+                // "A"=100 and "A"=50 send 100 once. Rows with zero or negative amounts are dropped.
+                var sendItems = items.DistinctBy(d => d.ApiId).Join(excelDatas.DistinctBy(ex => ex.Id), d => d.ApiId, ex => ex.Id, (d, ex) => new SalaryDriverData()
                 {
                     Amount = (decimal)ex.Amount,
                     ApiId = d.ApiId,
@@ -438,16 +437,23 @@ namespace ZenreZo.Client.Pages.ChargePages
 
         /// <summary>
         /// The row is reset locally to Wait with its invoice and note cleared, so the history table
-        /// shows the change without a reload. The markup offers this only for Error and Cancel
-        /// rows.
+        /// shows the change without a reload; a refused update restores it. The markup offers this
+        /// only for Error and Cancel rows.
         /// </summary>
         private async void reply(SalaryDriverData data)
         {
+            var (status, invoiceId, note) = (data.Status, data.InvoiceId, data.Note);
             data.Status = SalaryStatus.Wait;
             data.InvoiceId = "";
             data.Note = "";
 
-            await salaryApi.UpdateSalary(data);
+            var response = await salaryApi.UpdateSalary(data);
+            // A refused update puts the row back as it was and shows the server's message.
+            if (!response.IsSuccess)
+            {
+                (data.Status, data.InvoiceId, data.Note) = (status, invoiceId, note);
+                Notice.Show(response.Message, "", NotificationType.Error);
+            }
 
             StateHasChanged();
         }

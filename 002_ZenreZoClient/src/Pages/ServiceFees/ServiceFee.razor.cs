@@ -181,6 +181,7 @@ public partial class ServiceFee : BaseRazorComponent
         {
             _loading = false;
             Notice.Error(ex);
+            StateHasChanged();
         }
     }
 

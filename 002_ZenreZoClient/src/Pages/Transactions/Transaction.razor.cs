@@ -128,13 +128,17 @@ namespace ZenreZo.Client.Pages.Transactions
             builder.OpenElement(30, "div");
             builder.AddAttribute(31, "class", "mobile-visible flex-column");
             builder.AddAttribute(32, "style", "gap:6px;");
-            builder.OpenElement(33, "div");
-            builder.AddAttribute(34, "class", "d-flex align-items-center justify-content-end");
-            builder.AddAttribute(35, "style", "color:black; align-items:center;");
-            builder.AddContent(36, "Депозит: ");
-            AddBalance(builder, 37);
-            builder.AddContent(38, " сум");
-            builder.CloseElement();
+            // The mobile deposit block needs the same "viewDepositBalance" role as the desktop one.
+            if (isHasRole("viewDepositBalance"))
+            {
+                builder.OpenElement(33, "div");
+                builder.AddAttribute(34, "class", "d-flex align-items-center justify-content-end");
+                builder.AddAttribute(35, "style", "color:black; align-items:center;");
+                builder.AddContent(36, "Депозит: ");
+                AddBalance(builder, 37);
+                builder.AddContent(38, " сум");
+                builder.CloseElement();
+            }
             builder.OpenComponent<Collapse>(39);
             builder.AddAttribute(40, "Accordion", true);
             builder.AddAttribute(41, "Style", "width:100%; border-radius:10px; background-color:white;");

@@ -93,7 +93,7 @@ namespace ZenreZo.Library.Models.ApiModels.Transactions
 
         public DateTime? FinishedDate { get; set; }
 
-        public long MustPayed => Amount - Payed + 1;
+        public long MustPayed => Amount - Payed;
     }
 
     /// <summary>

@@ -40,11 +40,11 @@ namespace ZenreZo.Client.Services.AppApi.DriverApi
         }
 
         /// <summary>
-        /// The token is sent in the query string, not in a POST body.
+        /// The token is sent in the query string, escaped, not in a POST body.
         /// </summary>
         public async Task<BaseResponse<TempId>> GetTempIds(string token)
         {
-            var result = JsonConvert.DeserializeObject<BaseResponse<TempId>>(await _apiService.GetData($"api/card/GetTempIds?token={token}", HttpMethod.Get))!;
+            var result = JsonConvert.DeserializeObject<BaseResponse<TempId>>(await _apiService.GetData($"api/card/GetTempIds?token={Uri.EscapeDataString(token)}", HttpMethod.Get))!;
             return result ?? new BaseResponse<TempId>();
         }
     }
