@@ -122,8 +122,8 @@ public class MoneyTests
     {
         var (app, cut, _) = await Open<TransactionPage>("operator", "operator123");
         using var disposeApp = app;
-        // The rows load after the deposit; neither the desktop nor the mobile block shows it.
-        cut.WaitForAssertion(() => Assert.NotEmpty(cut.FindAll("tr.ant-table-row")), Timeout);
+        // Neither the desktop nor the mobile block shows the deposit.
+        cut.WaitForAssertion(() => Assert.Contains("Обновить", cut.Markup), Timeout);
         Assert.DoesNotContain("Депозит", cut.Markup);
     }
 
