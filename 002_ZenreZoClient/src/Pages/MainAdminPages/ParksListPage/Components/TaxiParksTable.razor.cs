@@ -709,7 +709,7 @@ namespace ZenreZo.Client.Pages.MainAdminPages.ParksListPage.Components
                     await localStorage.SetToken(parkLogin.token);
                     await UpdateUserData();
                     StaticDatas.SetPark(taxiPark.Name ?? "");
-                    navManager.NavigateTo("/drivers/" + taxiPark.Name, false, false);
+                    navManager.NavigateTo("/drivers/" + Uri.EscapeDataString(taxiPark.Name ?? ""), false, false);
                     _lastClickedRow = null;
                     await localStorage.SetTokenExpireDate(parkLogin.expiryDate);
 

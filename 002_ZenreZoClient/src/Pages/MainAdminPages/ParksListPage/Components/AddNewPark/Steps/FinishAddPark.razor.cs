@@ -57,7 +57,7 @@ namespace ZenreZo.Client.Pages.MainAdminPages.ParksListPage.Components.AddNewPar
                 // when "/drivers/{Name}" loads.
                 await local.SetToken(park.token);
                 StaticDatas.SetPark(Name ?? "");
-                await JSRuntime.InvokeVoidAsync("openUrlInNewTab", "/drivers/" + Name);
+                await JSRuntime.InvokeVoidAsync("openUrlInNewTab", "/drivers/" + Uri.EscapeDataString(Name ?? ""));
             }
             catch (Exception ex)
             {
