@@ -17,9 +17,9 @@ namespace ZenreZo.Library.Models.ApiModels.AlvilorAdmin
         /// <summary>
         /// Sets only the domain. ImagePaths and Message stay null.
         /// </summary>
-        public TelegramPostRequest(string domianName)
+        public TelegramPostRequest(string domainName)
         {
-            DomainName = domianName;
+            DomainName = domainName;
         }
 
         public string DomainName { get; set; }
