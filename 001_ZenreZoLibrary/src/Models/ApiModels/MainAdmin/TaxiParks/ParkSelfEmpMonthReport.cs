@@ -22,7 +22,7 @@ namespace ZenreZo.Library.Models.ApiModels.MainAdmin.TaxiParks
         public bool IsError { get; set; }
         public string SignDate { get; set; }
         public DateTime Month { get; set; }
-        public MonthEcellData MonthData { get; set; } = new MonthEcellData();
+        public MonthExcelData MonthData { get; set; } = new MonthExcelData();
 
     }
 
@@ -48,7 +48,7 @@ namespace ZenreZo.Library.Models.ApiModels.MainAdmin.TaxiParks
     /// </summary>
     public class ParkSelfEmpMonthLyReportExcel
     {
-        public Dictionary<string, MonthEcellData> MonthData { get; set; }
+        public Dictionary<string, MonthExcelData> MonthData { get; set; }
         public string Name { get; set; } = "";
         public string Tin { get; set; } = "";
         public string CompanyName { get; set; } = "";
@@ -60,7 +60,7 @@ namespace ZenreZo.Library.Models.ApiModels.MainAdmin.TaxiParks
     /// <summary>
     /// Per-month cells. The prices are already formatted text.
     /// </summary>
-    public class MonthEcellData
+    public class MonthExcelData
     {
         public int ActiveDrivers { get; set; }
         public int SelfEmployment { get; set; }
