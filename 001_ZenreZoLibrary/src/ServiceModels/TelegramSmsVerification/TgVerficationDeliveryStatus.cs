@@ -12,9 +12,7 @@ namespace ZenreZo.Library.ServiceModels.TelegramSmsVerification
         /// Converts the seconds since the epoch to local time.
         /// </summary>
         public DateTime updateDate { get {
-                DateTime dt = new DateTime(1970, 1, 1, 0, 0, 0, 0);
-                dt = dt.AddSeconds(updated_at);
-                return dt.ToLocalTime();
+                return new DateTime(1970, 1, 1, 0, 0, 0, 0).AddSeconds(updated_at).ToLocalTime();
             } }
 
         public string status { get; set; } = "";
