@@ -301,12 +301,12 @@ public class InfoPage : BaseRazorComponent
             refreshAccessCategories();
         }
 
-        private string Format2(int value)
+        private string FormatPercent(int value)
         {
             return $"{value}%";
         }
 
-        private string Parse2(string value)
+        private string ParsePercent(string value)
         {
             return value.Replace("%", "");
         }
@@ -1587,9 +1587,9 @@ public class InfoPage : BaseRazorComponent
         {
             builder.OpenRegion(sequence);
             builder.OpenComponent<InputNumber<int>>(0);
-            // Format2 turns 15 into "15%", and Parse2 turns "15%" back into "15".
-            builder.AddAttribute(1, "Formatter", new Func<int, string>(Format2));
-            builder.AddAttribute(2, "Parser", new Func<string, string>(Parse2));
+            // FormatPercent turns 15 into "15%", and ParsePercent turns "15%" back into "15".
+            builder.AddAttribute(1, "Formatter", new Func<int, string>(FormatPercent));
+            builder.AddAttribute(2, "Parser", new Func<string, string>(ParsePercent));
             builder.AddAttribute(3, "DefaultValue", 0);
             builder.AddAttribute(4, "Min", 0);
             builder.AddAttribute(5, "Max", 100);
