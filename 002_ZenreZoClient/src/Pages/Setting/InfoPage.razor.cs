@@ -66,7 +66,7 @@ public class InfoPage : BaseRazorComponent
         List<IdNameModel> categories = new List<IdNameModel>();
         List<IdNameModel> accessCategories = new List<IdNameModel>();
         List<WorkRule> workRules = new List<WorkRule>();
-        bool _exceptionalDriver = false;
+        bool _exceptionalDriversVisible = false;
         bool _visible = false;
         bool _transactionVisible = false;
         bool _contractsVisible = false;
@@ -519,7 +519,7 @@ public class InfoPage : BaseRazorComponent
         /// <summary>
         /// Drives the save button's loading state in the exceptions modal.
         /// </summary>
-        bool exeptupdLoad = false;
+        bool exceptionalDriversSaving = false;
 
         /// <summary>
         /// Sends only the queued rows and does nothing if none are queued. The queue is emptied
@@ -528,7 +528,7 @@ public class InfoPage : BaseRazorComponent
         /// </summary>
         private async void updateExceptionalDrivers()
         {
-            exeptupdLoad = true;
+            exceptionalDriversSaving = true;
             StateHasChanged();
             try
             {
@@ -554,8 +554,8 @@ public class InfoPage : BaseRazorComponent
             }
             finally
             {
-                _exceptionalDriver = false;
-                exeptupdLoad = false;
+                _exceptionalDriversVisible = false;
+                exceptionalDriversSaving = false;
                 StateHasChanged();
             }
 
@@ -571,7 +571,7 @@ public class InfoPage : BaseRazorComponent
         /// </summary>
         private async Task hideOpen_exceptionalDriver(bool isOpen)
         {
-            _exceptionalDriver = isOpen;
+            _exceptionalDriversVisible = isOpen;
             if (isOpen)
             {
                 searchTextValue = "";
@@ -586,11 +586,11 @@ public class InfoPage : BaseRazorComponent
             StateHasChanged();
         }
 
-        bool _newdrivers = false;
+        bool _exceptionalDriversLoading = false;
 
         /// <summary>
-        /// Skipped while the initial page load is still running. _newdrivers drives the table's
-        /// loading state, and finally clears it on every path.
+        /// Skipped while the initial page load is still running. _exceptionalDriversLoading drives
+        /// the table's loading state, and finally clears it on every path.
         /// </summary>
         protected override async void LoadData()
         {
@@ -598,7 +598,7 @@ public class InfoPage : BaseRazorComponent
             {
                 if (!loading)
                 {
-                    _newdrivers = true;
+                    _exceptionalDriversLoading = true;
                     var result = await driverExceptionalService.Get(_pageSkip, _pageSize, searchTextValue);
 
                     if (result.IsSuccess)
@@ -636,7 +636,7 @@ public class InfoPage : BaseRazorComponent
             }
             finally
             {
-                _newdrivers = false;
+                _exceptionalDriversLoading = false;
                 StateHasChanged();
             }
         }
@@ -922,9 +922,9 @@ public class InfoPage : BaseRazorComponent
 
                 pageBuilder.OpenComponent<Modal>(666);
                 pageBuilder.AddAttribute(667, "Title", "Исключительные водители");
-                pageBuilder.AddAttribute(668, "Visible", _exceptionalDriver);
+                pageBuilder.AddAttribute(668, "Visible", _exceptionalDriversVisible);
                 pageBuilder.AddAttribute(669, "Width", (OneOf<string, double>)1400d);
-                pageBuilder.AddAttribute(670, "ConfirmLoading", exeptupdLoad);
+                pageBuilder.AddAttribute(670, "ConfirmLoading", exceptionalDriversSaving);
                 pageBuilder.AddAttribute(671, "OnOk", EventCallback.Factory.Create<MouseEventArgs>(this, updateExceptionalDrivers));
                 // Cancel only hides the modal. Queued changes are not sent.
                 pageBuilder.AddAttribute(672, "OnCancel", EventCallback.Factory.Create<MouseEventArgs>(this, e => hideOpen_exceptionalDriver(false)));
@@ -1422,7 +1422,7 @@ public class InfoPage : BaseRazorComponent
             builder.AddAttribute(694, "Total", _total);
             builder.AddAttribute(695, "PageIndex", _pageIndex);
             builder.AddAttribute(696, "PageSize", _pageSize);
-            builder.AddAttribute(697, "Loading", _newdrivers);
+            builder.AddAttribute(697, "Loading", _exceptionalDriversLoading);
             builder.AddAttribute(698, "OnPageIndexChange", EventCallback.Factory.Create<PaginationEventArgs>(this, PageIndexChanged));
             // Page size changes are routed to the same handler as page changes.
             builder.AddAttribute(699, "OnPageSizeChange", EventCallback.Factory.Create<PaginationEventArgs>(this, PageIndexChanged));
