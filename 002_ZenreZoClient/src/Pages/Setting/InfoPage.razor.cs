@@ -67,7 +67,7 @@ public class InfoPage : BaseRazorComponent
         List<IdNameModel> accessCategories = new List<IdNameModel>();
         List<WorkRule> workRules = new List<WorkRule>();
         bool _exceptionalDriversVisible = false;
-        bool _visible = false;
+        bool _categoryListVisible = false;
         bool _transactionVisible = false;
         bool _contractsVisible = false;
         bool loading = false;
@@ -278,7 +278,7 @@ public class InfoPage : BaseRazorComponent
         {
             // Remembered so that HandleOk knows which rule type the chosen categories belong to.
             currentCategorytype = type;
-            _visible = true;
+            _categoryListVisible = true;
             StateHasChanged();
         }
 
@@ -336,7 +336,7 @@ public class InfoPage : BaseRazorComponent
         {
             partnerModel.BalanceRuleList.AddRange(selectedRows.ToList().Select(s =>
                 new PartnerBalanceRuleModel { CategoryId = s.Id, Name = s.Name, Type = currentCategorytype }).ToList());
-            _visible = false;
+            _categoryListVisible = false;
             selectedRows = new List<IdNameModel>();
             refreshAccessCategories();
             StateHasChanged();
@@ -344,7 +344,7 @@ public class InfoPage : BaseRazorComponent
 
         private void HandleCancel(MouseEventArgs e)
         {
-            _visible = false;
+            _categoryListVisible = false;
             selectedRows = new List<IdNameModel>();
             StateHasChanged();
         }
@@ -890,7 +890,7 @@ public class InfoPage : BaseRazorComponent
 
                 pageBuilder.OpenComponent<Modal>(544);
                 pageBuilder.AddAttribute(545, "Title", "Выберите категории");
-                pageBuilder.AddAttribute(546, "Visible", _visible);
+                pageBuilder.AddAttribute(546, "Visible", _categoryListVisible);
                 pageBuilder.AddAttribute(547, "OnOk", EventCallback.Factory.Create<MouseEventArgs>(this, HandleOk));
                 pageBuilder.AddAttribute(548, "OnCancel", EventCallback.Factory.Create<MouseEventArgs>(this, HandleCancel));
                 pageBuilder.AddAttribute(549, "CloseIcon", closeIcon);
