@@ -617,8 +617,8 @@ namespace ZenreZo.Client.Pages.Drivers
             }
         }
 
-        private string Format2(int value) => $"{value}%";
-        private string Parse2(string value) => value.Replace("%", "");
+        private string FormatPercent(int value) => $"{value}%";
+        private string ParsePercent(string value) => value.Replace("%", "");
 
         /// <summary>
         /// Flips the charge lock locally before the request, so the icon changes at once. Every
