@@ -418,8 +418,8 @@ namespace ZenreZo.Client.Pages.SelfEmployment.Components
                         // districtId stays at the 0 that RegionChanged just set, and the operator
                         // must pick it by hand. The matched district's villages are loaded here, as
                         // the districtId setter does for a district picked by hand.
-                        var myDistinctId = districtList.FirstOrDefault(f => f.nsCode == personData?.ns11Code)?.id ?? 0;
-                        EmploymentCreateRequest.districtId = myDistinctId != 0 ? myDistinctId : EmploymentCreateRequest.districtId;
+                        var matchedDistrictId = districtList.FirstOrDefault(f => f.nsCode == personData?.ns11Code)?.id ?? 0;
+                        EmploymentCreateRequest.districtId = matchedDistrictId != 0 ? matchedDistrictId : EmploymentCreateRequest.districtId;
                         await DistictChanged();
                     }
                     else
