@@ -19,10 +19,10 @@ namespace ZenreZo.Client.Pages.Drivers.Components
         public EventCallback<InActiveDriverModel.InactiveDriver> OnClose { get; set; }
         [Parameter]
         public InActiveDriverModel.InactiveDriver? selectedProfile { get; set; }
-        List<SelectItem<YandexDriverStatus>> Enums = new List<SelectItem<YandexDriverStatus>>();
+        List<SelectItem<YandexDriverStatus>> Statuses = new List<SelectItem<YandexDriverStatus>>();
         protected override async void OnInitialized()
         {
-            Enums = Enum.GetValues(typeof(YandexDriverStatus))
+            Statuses = Enum.GetValues(typeof(YandexDriverStatus))
               .Cast<YandexDriverStatus>()
               .Select(d => new SelectItem<YandexDriverStatus> { Value = d, Label = d.ToDescription(), Icon = GetSvgIcon(d) })
               .ToList();
