@@ -70,12 +70,9 @@ public class MobileTransactions : ComponentBase
 
             StateHasChanged();
 
-            var start = model.DateFrom;
-            var end = model.DateTo;
-
             // The selected period's DateFrom and DateTo bound the request. A driver without an id
             // is sent as an empty string, not null.
-            var result = await fleetApi.Transactions(driverInfo.DriverId ?? "", start, end);
+            var result = await fleetApi.Transactions(driverInfo.DriverId ?? "", model.DateFrom, model.DateTo);
             if (!result.IsSuccess)
             {
                 notice.Show(result.Message, "", NotificationType.Warning);
