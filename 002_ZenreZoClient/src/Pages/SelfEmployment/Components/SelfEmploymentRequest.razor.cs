@@ -189,7 +189,7 @@ namespace ZenreZo.Client.Pages.SelfEmployment.Components
             builder.OpenComponent<Select<int, SelfEmploymentDistricts>>(75);
             builder.AddAttribute(76, "DataSource", districtList);
             // The district select stays disabled until a region is chosen (non-zero). The village
-            // select at 202 follows the same rule for the district.
+            // select below follows the same rule for the district.
             builder.AddAttribute(77, "Disabled", EmploymentCreateRequest.regionId == 0);
             builder.AddAttribute(78, "ValueName", "id");
             builder.AddAttribute(79, "LabelName", "nameRu");
@@ -372,7 +372,7 @@ namespace ZenreZo.Client.Pages.SelfEmployment.Components
             {
                 Notice.Error(ex, "");
             }
-            // Same as 330, for the districtId setter.
+            // Same as in RegionChanged, for the districtId setter.
             this.InvokeAsync(base.StateHasChanged);
         }
 
@@ -391,7 +391,7 @@ namespace ZenreZo.Client.Pages.SelfEmployment.Components
 
                 // The bank lookup runs only when the value has exactly 14 characters. A shorter
                 // value clears the name, flags and error text, which hides the person line and the
-                // send button. A value longer than 14 is ignored at 355 and the previous pinfl is
+                // send button. A value longer than 14 is ignored above and the previous pinfl is
                 // kept.
                 if (EmploymentCreateRequest.pinfl.Length == 14)
                 {
