@@ -27,17 +27,17 @@ namespace ZenreZo.Client.Services.AlvilorAdmin
                 {
                     try
                     {
-                        var app = Files[i];
+                        var browserFile = Files[i];
                         // A file larger than 3 MB (the limit the dialogs check) makes this throw,
                         // so one oversized image fails the whole upload before any request is sent.
-                        var file = new StreamContent(app.OpenReadStream(maxAllowedSize: 3 * 1024 * 1024));
+                        var file = new StreamContent(browserFile.OpenReadStream(maxAllowedSize: 3 * 1024 * 1024));
                         // The quotes are part of the form field name, so the server receives the
                         // part under the quoted name "files"; every file shares that name.
-                        formData.Add(file, "\"files\"", app.Name);
+                        formData.Add(file, "\"files\"", browserFile.Name);
                     }
-                    catch (Exception m)
+                    catch (Exception ex)
                     {
-                        SentryLogger.Error(m);
+                        SentryLogger.Error(ex);
                         throw new Exception("Ошибка при загрузке изображения");
                     }
                 }
@@ -45,9 +45,9 @@ namespace ZenreZo.Client.Services.AlvilorAdmin
                 var content = await result.Content.ReadAsStringAsync();
                 return JsonConvert.DeserializeObject<BaseResponse<List<string>>>(content) ?? new BaseResponse<List<string>>();
             }
-            catch (Exception v)
+            catch (Exception ex)
             {
-                SentryLogger.Error(v);
+                SentryLogger.Error(ex);
                 // The per-file error thrown above is also caught here, so every failure reaches
                 // the caller with this generic message.
                 throw new Exception("Произошла неизвестная ошибка");

@@ -32,13 +32,13 @@ namespace ZenreZo.Client.Services.MainAdminServices
             {
                 // A missing cookie becomes an empty string, which deserializes to null and so
                 // gives a default LoginInfo.
-                var d = await GetCookie(Keys.loginData) ?? "";
+                var json = await GetCookie(Keys.loginData) ?? "";
                 // Malformed JSON throws and is caught below, also yielding a default LoginInfo.
-                return JsonConvert.DeserializeObject<LoginInfo>(d) ?? new LoginInfo();
+                return JsonConvert.DeserializeObject<LoginInfo>(json) ?? new LoginInfo();
             }
-            catch (Exception m)
+            catch (Exception ex)
             {
-                SentryLogger.Error(m);
+                SentryLogger.Error(ex);
                 return new LoginInfo();
             }
         }
@@ -46,12 +46,12 @@ namespace ZenreZo.Client.Services.MainAdminServices
         {
             try
             {
-                var d = await GetCookie(Keys.taxiParkProfits) ?? "";
-                return JsonConvert.DeserializeObject<List<TaxiParkProfits>>(d) ?? new List<TaxiParkProfits>();
+                var json = await GetCookie(Keys.taxiParkProfits) ?? "";
+                return JsonConvert.DeserializeObject<List<TaxiParkProfits>>(json) ?? new List<TaxiParkProfits>();
             }
-            catch (Exception m)
+            catch (Exception ex)
             {
-                SentryLogger.Error(m);
+                SentryLogger.Error(ex);
                 return new List<TaxiParkProfits>();
             }
         }
@@ -64,9 +64,9 @@ namespace ZenreZo.Client.Services.MainAdminServices
                 // The profit list lives for 60 minutes from each write.
                 await SetCookie(Keys.taxiParkProfits, data, 60);
             }
-            catch (Exception m)
+            catch (Exception ex)
             {
-                SentryLogger.Error(m);
+                SentryLogger.Error(ex);
 
             }
         }
