@@ -59,12 +59,12 @@ namespace ZenreZo.Client.Services.MainAdminServices.ApiServices
                 throw new Exception(ErrorModelGenerator.ConvertErrorModelToString("Ошибка", error(ex), ErrorType.PopUp));
             }
         }
-        public async Task<bool> dbcreated(string request)
+        public async Task<bool> dbcreated(string name)
         {
             try
             {
                 var responseBaseModel = new AdminApiBaseResponseModel<bool>();
-                var response = await httpService.Get($"/api/Settings/dbcreated?name={Uri.EscapeDataString(request)}", 45);
+                var response = await httpService.Get($"/api/Settings/dbcreated?name={Uri.EscapeDataString(name)}", 45);
 
                 await ErrorModelGenerator.CheckResponse(response);
 
@@ -135,12 +135,12 @@ namespace ZenreZo.Client.Services.MainAdminServices.ApiServices
         /// <summary>
         /// Unlike getParkSettings, an empty name is still sent to the server.
         /// </summary>
-        public async Task<FinishParkResponse> Finish(string request)
+        public async Task<FinishParkResponse> Finish(string name)
         {
             try
             {
                 var responseBaseModel = new AdminApiBaseResponseModel<FinishParkResponse>();
-                var response = await httpService.Get($"/api/Settings/Finish?name={Uri.EscapeDataString(request)}", 45);
+                var response = await httpService.Get($"/api/Settings/Finish?name={Uri.EscapeDataString(name)}", 45);
 
                 await ErrorModelGenerator.CheckResponse(response);
 

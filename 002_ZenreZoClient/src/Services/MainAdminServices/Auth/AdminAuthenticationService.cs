@@ -33,8 +33,8 @@ namespace ZenreZo.Client.Services.MainAdminServices.Auth
                 Console.WriteLine(result);
                 if (result.IsSuccessStatusCode)
                 {
-                    var response = await result.Content.ReadAsStringAsync();
-                    var data = JsonConvert.DeserializeObject<LoginResponse>(response);
+                    var content = await result.Content.ReadAsStringAsync();
+                    var data = JsonConvert.DeserializeObject<LoginResponse>(content);
                     // If the body does not deserialize, the token, role and expiry are null, but
                     // the cookie is still written and the user is still notified.
                     LoginInfo loginData = new()
@@ -44,11 +44,11 @@ namespace ZenreZo.Client.Services.MainAdminServices.Auth
                         userRole = data?.role,
                         expiryTime = data?.expiryTime
                     };
-                    string logindata = JsonConvert.SerializeObject(loginData);
+                    string loginJson = JsonConvert.SerializeObject(loginData);
                     // The login cookie lasts 120 minutes regardless of expiryTime. The next line
                     // casts the provider to AuthStateProvider, so another registration makes it
                     // throw, and that error is rethrown below.
-                    await cookieService.SetCookie(Keys.loginData, logindata, 120);
+                    await cookieService.SetCookie(Keys.loginData, loginJson, 120);
                     ((AuthStateProvider)_AUTHStateProvider).NotifyUserAuthentication(loginData.token ?? "");
                     return data ?? new LoginResponse();
                 }
