@@ -21,7 +21,6 @@ namespace ZenreZo.Client.Services.AlvilorAdmin
         {
             try
             {
-                var data = new BaseResponse<List<string>>();
                 using var formData = new MultipartFormDataContent();
                 for (var i = 0; i < Files.Count; i++)
                 {
@@ -57,9 +56,7 @@ namespace ZenreZo.Client.Services.AlvilorAdmin
 
         public async Task<bool> SendMessage(TelegramPostRequest request)
         {
-            var response = _apiService.GetData("/api/AlvilorAdmin/SendPost", HttpMethod.Post, request, asMainAdmin: request.TaxiParkId != Guid.Empty);
-
-            var content = await response;
+            var content = await _apiService.GetData("/api/AlvilorAdmin/SendPost", HttpMethod.Post, request, asMainAdmin: request.TaxiParkId != Guid.Empty);
 
             // An empty or unreadable body gives false, the same as a server refusal.
             return JsonConvert.DeserializeObject<BaseResponse<bool>>(content)?.Data ?? false;
@@ -74,9 +71,7 @@ namespace ZenreZo.Client.Services.AlvilorAdmin
 
         public async Task<List<TelegramPostsDTO>> GetMessages()
         {
-            var response = _apiService.GetData("/api/AlvilorAdmin/GetMessages", HttpMethod.Get, null);
-
-            var content = await response;
+            var content = await _apiService.GetData("/api/AlvilorAdmin/GetMessages", HttpMethod.Get, null);
 
             return JsonConvert.DeserializeObject<BaseResponse<List<TelegramPostsDTO>>>(content)?.Data ?? new List<TelegramPostsDTO>();
         }

@@ -36,7 +36,6 @@ namespace ZenreZo.Client.Services.MainAdminServices.ApiServices
                 {
                     return new ParkStateResponse();
                 }
-                var responseBaseModel = new AdminApiBaseResponseModel<ParkStateResponse>();
                 var response = await httpService.Get($"/api/Settings/parkState?name={Uri.EscapeDataString(name)}", 45);
 
                 // Must stay before the body is read, so that error responses surface as
@@ -63,7 +62,6 @@ namespace ZenreZo.Client.Services.MainAdminServices.ApiServices
         {
             try
             {
-                var responseBaseModel = new AdminApiBaseResponseModel<bool>();
                 var response = await httpService.Get($"/api/Settings/dbcreated?name={Uri.EscapeDataString(name)}", 45);
 
                 await ErrorModelGenerator.CheckResponse(response);
@@ -89,7 +87,6 @@ namespace ZenreZo.Client.Services.MainAdminServices.ApiServices
         {
             try
             {
-                var responseBaseModel = new AdminApiBaseResponseModel<bool>();
                 var response = await httpService.Post<AppConfigureRequest>($"/api/Settings/configurePark", request);
 
                 await ErrorModelGenerator.CheckResponse(response);
@@ -112,7 +109,6 @@ namespace ZenreZo.Client.Services.MainAdminServices.ApiServices
         {
             try
             {
-                var responseBaseModel = new AdminApiBaseResponseModel<bool>();
                 var response = await httpService.Post<TransactionConfigure>($"/api/Settings/configureTransactions", request);
 
                 await ErrorModelGenerator.CheckResponse(response);
@@ -139,7 +135,6 @@ namespace ZenreZo.Client.Services.MainAdminServices.ApiServices
         {
             try
             {
-                var responseBaseModel = new AdminApiBaseResponseModel<FinishParkResponse>();
                 var response = await httpService.Get($"/api/Settings/Finish?name={Uri.EscapeDataString(name)}", 45);
 
                 await ErrorModelGenerator.CheckResponse(response);
