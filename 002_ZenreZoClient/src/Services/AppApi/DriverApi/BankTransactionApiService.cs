@@ -19,14 +19,12 @@ namespace ZenreZo.Client.Services.AppApi.DriverApi
 
         public async Task<BaseResponse<bool>> LoadInitData()
         {
-            var result = JsonConvert.DeserializeObject<BaseResponse<bool>>(await _apiService.GetData("api/bankTrans/LoadInitData", HttpMethod.Get))!;
-            return result ?? new BaseResponse<bool>();
+            return JsonConvert.DeserializeObject<BaseResponse<bool>>(await _apiService.GetData("api/bankTrans/LoadInitData", HttpMethod.Get)) ?? new BaseResponse<bool>();
         }
 
         public async Task<BaseResponse<List<BankTransactionModel>>> List(int skip, int take)
         {
-            var result = JsonConvert.DeserializeObject<BaseResponse<List<BankTransactionModel>>>(await _apiService.GetData($"api/bankTrans/List?skip={skip}&take={take}", HttpMethod.Get))!;
-            return result ?? new BaseResponse<List<BankTransactionModel>>();
+            return JsonConvert.DeserializeObject<BaseResponse<List<BankTransactionModel>>>(await _apiService.GetData($"api/bankTrans/List?skip={skip}&take={take}", HttpMethod.Get)) ?? new BaseResponse<List<BankTransactionModel>>();
         }
 
         /// <summary>
@@ -41,8 +39,7 @@ namespace ZenreZo.Client.Services.AppApi.DriverApi
                 Model = model,
                 WithPartner = withPartner
             };
-            var result = JsonConvert.DeserializeObject<BaseResponse<bool>>(await _apiService.GetData("api/bankTrans/Send", HttpMethod.Post, content))!;
-            return result ?? new BaseResponse<bool>();
+            return JsonConvert.DeserializeObject<BaseResponse<bool>>(await _apiService.GetData("api/bankTrans/Send", HttpMethod.Post, content)) ?? new BaseResponse<bool>();
         }
     }
 }

@@ -20,14 +20,12 @@ namespace ZenreZo.Client.Services.AppApi.DriverApi
 
         public async Task<BaseResponse<List<BankCard>>> List(string driverId)
         {
-            var result = JsonConvert.DeserializeObject<BaseResponse<List<BankCard>>>(await _apiService.GetData($"api/card/List?driverId={driverId}", HttpMethod.Get))!;
-            return result ?? new BaseResponse<List<BankCard>>();
+            return JsonConvert.DeserializeObject<BaseResponse<List<BankCard>>>(await _apiService.GetData($"api/card/List?driverId={driverId}", HttpMethod.Get)) ?? new BaseResponse<List<BankCard>>();
         }
 
         public async Task<BaseResponse<bool>> Create(CreateCardRequest request)
         {
-            var result = JsonConvert.DeserializeObject<BaseResponse<bool>>(await _apiService.GetData("api/card/Create", HttpMethod.Post, request))!;
-            return result ?? new BaseResponse<bool>();
+            return JsonConvert.DeserializeObject<BaseResponse<bool>>(await _apiService.GetData("api/card/Create", HttpMethod.Post, request)) ?? new BaseResponse<bool>();
         }
 
         /// <summary>
@@ -35,8 +33,7 @@ namespace ZenreZo.Client.Services.AppApi.DriverApi
         /// </summary>
         public async Task<BaseResponse<bool>> Delete(int id)
         {
-            var result = JsonConvert.DeserializeObject<BaseResponse<bool>>(await _apiService.GetData($"api/card/Delete?id={id}", HttpMethod.Get))!;
-            return result ?? new BaseResponse<bool>();
+            return JsonConvert.DeserializeObject<BaseResponse<bool>>(await _apiService.GetData($"api/card/Delete?id={id}", HttpMethod.Get)) ?? new BaseResponse<bool>();
         }
 
         /// <summary>
@@ -44,8 +41,7 @@ namespace ZenreZo.Client.Services.AppApi.DriverApi
         /// </summary>
         public async Task<BaseResponse<TempId>> GetTempIds(string token)
         {
-            var result = JsonConvert.DeserializeObject<BaseResponse<TempId>>(await _apiService.GetData($"api/card/GetTempIds?token={Uri.EscapeDataString(token)}", HttpMethod.Get))!;
-            return result ?? new BaseResponse<TempId>();
+            return JsonConvert.DeserializeObject<BaseResponse<TempId>>(await _apiService.GetData($"api/card/GetTempIds?token={Uri.EscapeDataString(token)}", HttpMethod.Get)) ?? new BaseResponse<TempId>();
         }
     }
 }

@@ -19,14 +19,12 @@ namespace ZenreZo.Client.Services.AppApi.DriverApi
 
         public async Task<BaseResponse<bool>> IsAccess(string driverId)
         {
-            var result = JsonConvert.DeserializeObject<BaseResponse<bool>>(await _apiService.GetData($"api/charge/IsAccess?driverId={driverId}", HttpMethod.Get))!;
-            return result ?? new BaseResponse<bool>();
+            return JsonConvert.DeserializeObject<BaseResponse<bool>>(await _apiService.GetData($"api/charge/IsAccess?driverId={driverId}", HttpMethod.Get)) ?? new BaseResponse<bool>();
         }
 
         public async Task<BaseResponse<string>> Charge(CreateChargeRequest request)
         {
-            var result = JsonConvert.DeserializeObject<BaseResponse<string>>(await _apiService.GetData("api/charge/Charge", HttpMethod.Post, request))!;
-            return result ?? new BaseResponse<string>();
+            return JsonConvert.DeserializeObject<BaseResponse<string>>(await _apiService.GetData("api/charge/Charge", HttpMethod.Post, request)) ?? new BaseResponse<string>();
         }
 
         /// <summary>
@@ -35,14 +33,12 @@ namespace ZenreZo.Client.Services.AppApi.DriverApi
         /// </summary>
         public async Task<BaseResponse<FillDepositResponse>> FillDepositCreate(FillDepositCreateRequest request)
         {
-            var result = JsonConvert.DeserializeObject<BaseResponse<FillDepositResponse>>(await _apiService.GetData("api/charge/FillDepositCreate", HttpMethod.Post, request))!;
-            return result ?? new BaseResponse<FillDepositResponse>();
+            return JsonConvert.DeserializeObject<BaseResponse<FillDepositResponse>>(await _apiService.GetData("api/charge/FillDepositCreate", HttpMethod.Post, request)) ?? new BaseResponse<FillDepositResponse>();
         }
 
         public async Task<BaseResponse<string>> FillDepositConfirm(FillDepositConfirmResponse request)
         {
-            var result = JsonConvert.DeserializeObject<BaseResponse<string>>(await _apiService.GetData("api/charge/FillDepositConfirm", HttpMethod.Post, request))!;
-            return result ?? new BaseResponse<string>();
+            return JsonConvert.DeserializeObject<BaseResponse<string>>(await _apiService.GetData("api/charge/FillDepositConfirm", HttpMethod.Post, request)) ?? new BaseResponse<string>();
         }
     }
 }

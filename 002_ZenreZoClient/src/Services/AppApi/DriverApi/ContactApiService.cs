@@ -19,8 +19,7 @@ namespace ZenreZo.Client.Services.AppApi.DriverApi
 
         public async Task<BaseResponse<bool>> Update(UpdateRequest model)
         {
-            var result = JsonConvert.DeserializeObject<BaseResponse<bool>>(await _apiService.GetData("api/contact/Update", HttpMethod.Post, model))!;
-            return result ?? new BaseResponse<bool>();
+            return JsonConvert.DeserializeObject<BaseResponse<bool>>(await _apiService.GetData("api/contact/Update", HttpMethod.Post, model)) ?? new BaseResponse<bool>();
         }
 
         /// <summary>
@@ -29,14 +28,12 @@ namespace ZenreZo.Client.Services.AppApi.DriverApi
         /// </summary>
         public async Task<BaseResponse<bool>> AddPinfl(string driverId, string pinfl)
         {
-            var result = JsonConvert.DeserializeObject<BaseResponse<bool>>(await _apiService.GetData($"api/contact/AddPinfl?driverId={driverId}&pinfl={pinfl}", HttpMethod.Get))!;
-            return result ?? new BaseResponse<bool>();
+            return JsonConvert.DeserializeObject<BaseResponse<bool>>(await _apiService.GetData($"api/contact/AddPinfl?driverId={driverId}&pinfl={pinfl}", HttpMethod.Get)) ?? new BaseResponse<bool>();
         }
 
         public async Task<BaseResponse<bool>> ChangePinfl(string driverId, string pinfl)
         {
-            var result = JsonConvert.DeserializeObject<BaseResponse<bool>>(await _apiService.GetData($"api/contact/ChangePinfl?driverId={driverId}&pinfl={pinfl}", HttpMethod.Get))!;
-            return result ?? new BaseResponse<bool>();
+            return JsonConvert.DeserializeObject<BaseResponse<bool>>(await _apiService.GetData($"api/contact/ChangePinfl?driverId={driverId}&pinfl={pinfl}", HttpMethod.Get)) ?? new BaseResponse<bool>();
         }
 
         /// <summary>
@@ -44,14 +41,12 @@ namespace ZenreZo.Client.Services.AppApi.DriverApi
         /// </summary>
         public async Task<BaseResponse<bool>> RefreshSMSLimit(string driverId)
         {
-            var result = JsonConvert.DeserializeObject<BaseResponse<bool>>(await _apiService.GetData($"api/contact/RefreshSMSLimit?driverId={driverId}", HttpMethod.Get))!;
-            return result ?? new BaseResponse<bool>();
+            return JsonConvert.DeserializeObject<BaseResponse<bool>>(await _apiService.GetData($"api/contact/RefreshSMSLimit?driverId={driverId}", HttpMethod.Get)) ?? new BaseResponse<bool>();
         }
 
         public async Task<BaseResponse<List<ContactList>>> List(string driverId)
         {
-            var result = JsonConvert.DeserializeObject<BaseResponse<List<ContactList>>>(await _apiService.GetData($"api/contact/List?driverId={driverId}", HttpMethod.Get))!;
-            return result ?? new BaseResponse<List<ContactList>>();
+            return JsonConvert.DeserializeObject<BaseResponse<List<ContactList>>>(await _apiService.GetData($"api/contact/List?driverId={driverId}", HttpMethod.Get)) ?? new BaseResponse<List<ContactList>>();
         }
     }
 }

@@ -36,8 +36,7 @@ namespace ZenreZo.Client.Services.AppApi.DriverApi
                 WithCommitent = withCommitent
             };
 
-            var result = JsonConvert.DeserializeObject<BaseResponse<DriverPageInfo>>(await _apiService.GetData("api/driver/Drivers", HttpMethod.Post, request))!;
-            return result ?? new BaseResponse<DriverPageInfo>();
+            return JsonConvert.DeserializeObject<BaseResponse<DriverPageInfo>>(await _apiService.GetData("api/driver/Drivers", HttpMethod.Post, request)) ?? new BaseResponse<DriverPageInfo>();
         }
 
         /// <summary>
@@ -56,8 +55,7 @@ namespace ZenreZo.Client.Services.AppApi.DriverApi
                 WithCommitent = withCommitent
             };
 
-            var result = JsonConvert.DeserializeObject<BaseResponse<DriverPageInfo>>(await _apiService.GetData("api/Driver/DriversNoBot", HttpMethod.Post, request))!;
-            return result ?? new BaseResponse<DriverPageInfo>();
+            return JsonConvert.DeserializeObject<BaseResponse<DriverPageInfo>>(await _apiService.GetData("api/Driver/DriversNoBot", HttpMethod.Post, request)) ?? new BaseResponse<DriverPageInfo>();
         }
 
         /// <summary>
@@ -65,14 +63,12 @@ namespace ZenreZo.Client.Services.AppApi.DriverApi
         /// </summary>
         public async Task<BaseResponse<DriverDetailInfoModel>> Detail(int id)
         {
-            var result = JsonConvert.DeserializeObject<BaseResponse<DriverDetailInfoModel>>(await _apiService.GetData($"api/driver/Detail?id={id}", HttpMethod.Get))!;
-            return result ?? new BaseResponse<DriverDetailInfoModel>();
+            return JsonConvert.DeserializeObject<BaseResponse<DriverDetailInfoModel>>(await _apiService.GetData($"api/driver/Detail?id={id}", HttpMethod.Get)) ?? new BaseResponse<DriverDetailInfoModel>();
         }
 
         public async Task<BaseResponse<List<DriverTransactions>>> GetTransactionsById(string driverId)
         {
-            var result = JsonConvert.DeserializeObject<BaseResponse<List<DriverTransactions>>>(await _apiService.GetData($"api/driver/GetTransactionsById?driverId={driverId}", HttpMethod.Get))!;
-            return result ?? new BaseResponse<List<DriverTransactions>>();
+            return JsonConvert.DeserializeObject<BaseResponse<List<DriverTransactions>>>(await _apiService.GetData($"api/driver/GetTransactionsById?driverId={driverId}", HttpMethod.Get)) ?? new BaseResponse<List<DriverTransactions>>();
         }
 
         /// <summary>
@@ -81,20 +77,17 @@ namespace ZenreZo.Client.Services.AppApi.DriverApi
         /// </summary>
         public async Task<BaseResponse<bool>> Lock(DriverLockRequest driver)
         {
-            var result = JsonConvert.DeserializeObject<BaseResponse<bool>>(await _apiService.GetData("api/driver/Lock", HttpMethod.Put, driver))!;
-            return result ?? new BaseResponse<bool>();
+            return JsonConvert.DeserializeObject<BaseResponse<bool>>(await _apiService.GetData("api/driver/Lock", HttpMethod.Put, driver)) ?? new BaseResponse<bool>();
         }
 
         public async Task<BaseResponse<bool>> Fine(DriverFineRequest driver)
         {
-            var result = JsonConvert.DeserializeObject<BaseResponse<bool>>(await _apiService.GetData("api/driver/Fine", HttpMethod.Put, driver))!;
-            return result ?? new BaseResponse<bool>();
+            return JsonConvert.DeserializeObject<BaseResponse<bool>>(await _apiService.GetData("api/driver/Fine", HttpMethod.Put, driver)) ?? new BaseResponse<bool>();
         }
 
         public async Task<BaseResponse<bool>> ApiId(DriverApiIdRequest driver)
         {
-            var result = JsonConvert.DeserializeObject<BaseResponse<bool>>(await _apiService.GetData("api/driver/ApiId", HttpMethod.Put, driver))!;
-            return result ?? new BaseResponse<bool>();
+            return JsonConvert.DeserializeObject<BaseResponse<bool>>(await _apiService.GetData("api/driver/ApiId", HttpMethod.Put, driver)) ?? new BaseResponse<bool>();
         }
     }
 }

@@ -27,8 +27,7 @@ namespace ZenreZo.Client.Services.AppApi.DriverApi
                 Skip = skip,
                 Take = take
             };
-            var result = JsonConvert.DeserializeObject<BaseResponse<List<ExceptionalDriverModel>>>(await _apiService.GetData("api/DriverExceptional/GetDrivers", HttpMethod.Post, request))!;
-            return result ?? new BaseResponse<List<ExceptionalDriverModel>>();
+            return JsonConvert.DeserializeObject<BaseResponse<List<ExceptionalDriverModel>>>(await _apiService.GetData("api/DriverExceptional/GetDrivers", HttpMethod.Post, request)) ?? new BaseResponse<List<ExceptionalDriverModel>>();
         }
 
         /// <summary>
@@ -36,8 +35,7 @@ namespace ZenreZo.Client.Services.AppApi.DriverApi
         /// </summary>
         public async Task<BaseResponse<bool>> Update(List<ExceptionalDriverModel> request)
         {
-            var result = JsonConvert.DeserializeObject<BaseResponse<bool>>(await _apiService.GetData("api/DriverExceptional/Update", HttpMethod.Post, request))!;
-            return result ?? new BaseResponse<bool>();
+            return JsonConvert.DeserializeObject<BaseResponse<bool>>(await _apiService.GetData("api/DriverExceptional/Update", HttpMethod.Post, request)) ?? new BaseResponse<bool>();
         }
     }
 }

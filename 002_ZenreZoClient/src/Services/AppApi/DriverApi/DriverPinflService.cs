@@ -35,8 +35,7 @@ namespace ZenreZo.Client.Services.AppApi.DriverApi
                 WithTotal = withTotal
             };
 
-            var result = JsonConvert.DeserializeObject<BaseResponse<SelfDriverPageInfo>>(await _apiService.GetData("api/Pinfls/GetPinfls", HttpMethod.Post, request))!;
-            return result ?? new BaseResponse<SelfDriverPageInfo>();
+            return JsonConvert.DeserializeObject<BaseResponse<SelfDriverPageInfo>>(await _apiService.GetData("api/Pinfls/GetPinfls", HttpMethod.Post, request)) ?? new BaseResponse<SelfDriverPageInfo>();
         }
 
 
@@ -45,8 +44,7 @@ namespace ZenreZo.Client.Services.AppApi.DriverApi
         /// </summary>
         public async Task<BaseResponse<bool>> AddPinfl(string driverId, string pinfl)
         {
-            var result = JsonConvert.DeserializeObject<BaseResponse<bool>>(await _apiService.GetData($"api/Pinfls/AddPinfl?driverId={driverId}&pinfl={pinfl}", HttpMethod.Get))!;
-            return result ?? new BaseResponse<bool>();
+            return JsonConvert.DeserializeObject<BaseResponse<bool>>(await _apiService.GetData($"api/Pinfls/AddPinfl?driverId={driverId}&pinfl={pinfl}", HttpMethod.Get)) ?? new BaseResponse<bool>();
         }
     }
 }

@@ -19,8 +19,7 @@ namespace ZenreZo.Client.Services.AppApi.DriverApi
 
         public async Task<BaseResponse<EmploymentCountData>> DriverCounts()
         {
-            var result = JsonConvert.DeserializeObject<BaseResponse<EmploymentCountData>>(await _apiService.GetData("api/DriverSelfData/DriverCounts", HttpMethod.Get))!;
-            return result ?? new BaseResponse<EmploymentCountData>();
+            return JsonConvert.DeserializeObject<BaseResponse<EmploymentCountData>>(await _apiService.GetData("api/DriverSelfData/DriverCounts", HttpMethod.Get)) ?? new BaseResponse<EmploymentCountData>();
         }
 
         /// <summary>
@@ -39,8 +38,7 @@ namespace ZenreZo.Client.Services.AppApi.DriverApi
                 WithCommitent = withCommitent
             };
 
-            var result = JsonConvert.DeserializeObject<BaseResponse<SelfDriverPageInfo>>(await _apiService.GetData("api/DriverSelfData/Drivers", HttpMethod.Post, request))!;
-            return result ?? new BaseResponse<SelfDriverPageInfo>();
+            return JsonConvert.DeserializeObject<BaseResponse<SelfDriverPageInfo>>(await _apiService.GetData("api/DriverSelfData/Drivers", HttpMethod.Post, request)) ?? new BaseResponse<SelfDriverPageInfo>();
         }
 
         /// <summary>
@@ -53,8 +51,7 @@ namespace ZenreZo.Client.Services.AppApi.DriverApi
                 Date = dt
             };
 
-            var result = JsonConvert.DeserializeObject<BaseResponse<SelfCommitentPriceResponse>>(await _apiService.GetData("api/DriverSelfData/Prices", HttpMethod.Post, request))!;
-            return result ?? new BaseResponse<SelfCommitentPriceResponse>();
+            return JsonConvert.DeserializeObject<BaseResponse<SelfCommitentPriceResponse>>(await _apiService.GetData("api/DriverSelfData/Prices", HttpMethod.Post, request)) ?? new BaseResponse<SelfCommitentPriceResponse>();
         }
 
         /// <summary>
@@ -71,8 +68,7 @@ namespace ZenreZo.Client.Services.AppApi.DriverApi
                 Search = search ?? ""
             };
 
-            var result = JsonConvert.DeserializeObject<BaseResponse<List<ActiveCommitent>?>>(await _apiService.GetData("api/DriverSelfData/GetActiveDrivers", HttpMethod.Post, request))!;
-            return result ?? new BaseResponse<List<ActiveCommitent>?>();
+            return JsonConvert.DeserializeObject<BaseResponse<List<ActiveCommitent>?>>(await _apiService.GetData("api/DriverSelfData/GetActiveDrivers", HttpMethod.Post, request)) ?? new BaseResponse<List<ActiveCommitent>?>();
         }
 
         /// <summary>
@@ -89,8 +85,7 @@ namespace ZenreZo.Client.Services.AppApi.DriverApi
                 Search = search ?? ""
             };
 
-            var result = JsonConvert.DeserializeObject<BaseResponse<SelfEmpCreatedDriversInfo>>(await _apiService.GetData("api/DriverSelfData/GetCreatedSelfEmploymetns", HttpMethod.Post, request))!;
-            return result ?? new BaseResponse<SelfEmpCreatedDriversInfo>();
+            return JsonConvert.DeserializeObject<BaseResponse<SelfEmpCreatedDriversInfo>>(await _apiService.GetData("api/DriverSelfData/GetCreatedSelfEmploymetns", HttpMethod.Post, request)) ?? new BaseResponse<SelfEmpCreatedDriversInfo>();
         }
     }
 }

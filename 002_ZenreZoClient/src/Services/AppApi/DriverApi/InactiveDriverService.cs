@@ -23,8 +23,7 @@ namespace ZenreZo.Client.Services.AppApi.DriverApi
         /// </summary>
         public async Task<BaseResponse<bool>> ChangeDriverState(ChangeDriverStateRequest request)
         {
-            var result = JsonConvert.DeserializeObject<BaseResponse<bool>>(await _apiService.GetData("api/InactiveDriver/ChangeDriverState", HttpMethod.Put, request))!;
-            return result ?? new BaseResponse<bool>();
+            return JsonConvert.DeserializeObject<BaseResponse<bool>>(await _apiService.GetData("api/InactiveDriver/ChangeDriverState", HttpMethod.Put, request)) ?? new BaseResponse<bool>();
         }
 
         /// <summary>
@@ -44,8 +43,7 @@ namespace ZenreZo.Client.Services.AppApi.DriverApi
                 ActiveUntil = activeUntil
             };
 
-            var result = JsonConvert.DeserializeObject<BaseResponse<InactiveDriverList>>(await _apiService.GetData("api/InactiveDriver/Drivers", HttpMethod.Post, request))!;
-            return result ?? new BaseResponse<InactiveDriverList>();
+            return JsonConvert.DeserializeObject<BaseResponse<InactiveDriverList>>(await _apiService.GetData("api/InactiveDriver/Drivers", HttpMethod.Post, request)) ?? new BaseResponse<InactiveDriverList>();
         }
     }
 }
