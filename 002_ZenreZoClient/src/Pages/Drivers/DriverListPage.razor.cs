@@ -555,7 +555,7 @@ namespace ZenreZo.Client.Pages.Drivers
                 // driver API, so the header reads "filtered of all".
                 allDriversCount = (await fleetApi.DriverCount()).Data;
 
-                var result = await driverApi.DriverCount(_pageSkip, _pageSize, searchTextValue, true, withEmployment, withCommitent);
+                var result = await driverApi.Drivers(_pageSkip, _pageSize, searchTextValue, true, withEmployment, withCommitent);
 
                
                 // The employment counts shown next to the filters come from this same response, so

@@ -20,11 +20,11 @@ namespace ZenreZo.Client.Services.AppApi.DriverApi
         }
 
         /// <summary>
-        /// Despite its name, this posts a full list request (skip, take, search and flags) to
+        /// Posts a full list request (skip, take, search and flags) to
         /// api/driver/Drivers. A null search is sent as an empty string. With the defaults it
         /// requests skip 0, take 50.
         /// </summary>
-        public async Task<BaseResponse<DriverPageInfo>> DriverCount(int skip = 0, int take = 50, string? search = null, bool withTotal = true, bool? withEmployment = null, bool withCommitent = false)
+        public async Task<BaseResponse<DriverPageInfo>> Drivers(int skip = 0, int take = 50, string? search = null, bool withTotal = true, bool? withEmployment = null, bool withCommitent = false)
         {
             var request = new RequestDriverList
             {
@@ -40,7 +40,7 @@ namespace ZenreZo.Client.Services.AppApi.DriverApi
         }
 
         /// <summary>
-        /// Builds the same request as DriverCount, field for field, and differs only in the target
+        /// Builds the same request as Drivers, field for field, and differs only in the target
         /// endpoint. Keep the two in step when RequestDriverList changes.
         /// </summary>
         public async Task<BaseResponse<DriverPageInfo>> DriversNoBot(int skip = 0, int take = 50, string? search = null, bool withTotal = true, bool? withEmployment = null, bool withCommitent = false)
