@@ -64,7 +64,7 @@ public partial class SelfEmploymentPage : BaseRazorComponent
 
     async Task LoadPrices()
     {
-        var response = await driverSelfService.Count(selectedDate);
+        var response = await driverSelfService.Prices(selectedDate);
         if (response.IsSuccess && response.Data != null)
             prices = response.Data;
         else

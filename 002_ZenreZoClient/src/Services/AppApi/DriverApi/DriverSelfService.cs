@@ -44,7 +44,7 @@ namespace ZenreZo.Client.Services.AppApi.DriverApi
         /// <summary>
         /// Only Date is set. Paging and search on the shared request type keep their defaults.
         /// </summary>
-        public async Task<BaseResponse<SelfCommitentPriceResponse>> Count(DateTime dt)
+        public async Task<BaseResponse<SelfCommitentPriceResponse>> Prices(DateTime dt)
         {
             var request = new SelfCommitentPriceRequest
             {
