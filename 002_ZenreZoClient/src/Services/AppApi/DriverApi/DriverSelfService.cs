@@ -19,8 +19,7 @@ namespace ZenreZo.Client.Services.AppApi.DriverApi
 
         public async Task<BaseResponse<EmploymentCountData>> DriverCounts()
         {
-            var result = JsonConvert.DeserializeObject<BaseResponse<EmploymentCountData>>(await _apiService.GetData("api/DriverSelfData/DriverCounts", HttpMethod.Get))!;
-            return result ?? new BaseResponse<EmploymentCountData>();
+            return JsonConvert.DeserializeObject<BaseResponse<EmploymentCountData>>(await _apiService.GetData("api/DriverSelfData/DriverCounts", HttpMethod.Get)) ?? new BaseResponse<EmploymentCountData>();
         }
 
         /// <summary>
@@ -39,22 +38,20 @@ namespace ZenreZo.Client.Services.AppApi.DriverApi
                 WithCommitent = withCommitent
             };
 
-            var result = JsonConvert.DeserializeObject<BaseResponse<SelfDriverPageInfo>>(await _apiService.GetData("api/DriverSelfData/Drivers", HttpMethod.Post, request))!;
-            return result ?? new BaseResponse<SelfDriverPageInfo>();
+            return JsonConvert.DeserializeObject<BaseResponse<SelfDriverPageInfo>>(await _apiService.GetData("api/DriverSelfData/Drivers", HttpMethod.Post, request)) ?? new BaseResponse<SelfDriverPageInfo>();
         }
 
         /// <summary>
         /// Only Date is set. Paging and search on the shared request type keep their defaults.
         /// </summary>
-        public async Task<BaseResponse<SelfCommitentPriceResponse>> Count(DateTime dt)
+        public async Task<BaseResponse<SelfCommitentPriceResponse>> Prices(DateTime dt)
         {
             var request = new SelfCommitentPriceRequest
             {
                 Date = dt
             };
 
-            var result = JsonConvert.DeserializeObject<BaseResponse<SelfCommitentPriceResponse>>(await _apiService.GetData("api/DriverSelfData/Prices", HttpMethod.Post, request))!;
-            return result ?? new BaseResponse<SelfCommitentPriceResponse>();
+            return JsonConvert.DeserializeObject<BaseResponse<SelfCommitentPriceResponse>>(await _apiService.GetData("api/DriverSelfData/Prices", HttpMethod.Post, request)) ?? new BaseResponse<SelfCommitentPriceResponse>();
         }
 
         /// <summary>
@@ -71,8 +68,7 @@ namespace ZenreZo.Client.Services.AppApi.DriverApi
                 Search = search ?? ""
             };
 
-            var result = JsonConvert.DeserializeObject<BaseResponse<List<ActiveCommitent>?>>(await _apiService.GetData("api/DriverSelfData/GetActiveDrivers", HttpMethod.Post, request))!;
-            return result ?? new BaseResponse<List<ActiveCommitent>?>();
+            return JsonConvert.DeserializeObject<BaseResponse<List<ActiveCommitent>?>>(await _apiService.GetData("api/DriverSelfData/GetActiveDrivers", HttpMethod.Post, request)) ?? new BaseResponse<List<ActiveCommitent>?>();
         }
 
         /// <summary>
@@ -89,8 +85,7 @@ namespace ZenreZo.Client.Services.AppApi.DriverApi
                 Search = search ?? ""
             };
 
-            var result = JsonConvert.DeserializeObject<BaseResponse<SelfEmpCreatedDriversInfo>>(await _apiService.GetData("api/DriverSelfData/GetCreatedSelfEmploymetns", HttpMethod.Post, request))!;
-            return result ?? new BaseResponse<SelfEmpCreatedDriversInfo>();
+            return JsonConvert.DeserializeObject<BaseResponse<SelfEmpCreatedDriversInfo>>(await _apiService.GetData("api/DriverSelfData/GetCreatedSelfEmploymetns", HttpMethod.Post, request)) ?? new BaseResponse<SelfEmpCreatedDriversInfo>();
         }
     }
 }
