@@ -326,8 +326,8 @@ public class BankTransaction : BaseRazorComponent
         builder.AddAttribute(175, "Min", 0L);
         // With no row selected, the input's upper bound collapses to 0.
         builder.AddAttribute(176, "Max", selectedTransaction?.MustPayed ?? 0L);
-        builder.AddAttribute(177, "Formatter", new Func<long, string>(Format1));
-        builder.AddAttribute(178, "Parser", new Func<string, string>(Parse1));
+        builder.AddAttribute(177, "Formatter", new Func<long, string>(FormatAmount));
+        builder.AddAttribute(178, "Parser", new Func<string, string>(ParseAmount));
         builder.AddAttribute(179, "Style", "width:100%; border-radius:10px;border: 1px solid #CACACA; background: #F5F5F5; color: #CACACA; font-size: 18px; font-weight: 700; ");
         builder.AddAttribute(180, "Value", amount);
         // Writes through the property so each edit rebuilds the split table.
@@ -661,12 +661,12 @@ public class BankTransaction : BaseRazorComponent
     /// <summary>
     /// Adds group separators to whole numbers, e.g. 1234567 shows as 1,234,567.
     /// </summary>
-    private string Format1(long value) => value.ToString("#,##0") ?? "";
+    private string FormatAmount(long value) => value.ToString("#,##0") ?? "";
     /// <summary>
-    /// Strips a dollar sign with an optional space and every comma, so text produced by Format1
+    /// Strips a dollar sign with an optional space and every comma, so text produced by FormatAmount
     /// parses back. For example, "1,234,567" becomes "1234567".
     /// </summary>
-    private string Parse1(string value) => Regex.Replace(value, @"\$\s?|(,*)", "");
+    private string ParseAmount(string value) => Regex.Replace(value, @"\$\s?|(,*)", "");
 
     /// <summary>
     /// One row of the split table. Amount is the share of the entered sum, and Percent is shown as
