@@ -260,16 +260,16 @@ namespace ZenreZo.Client.Pages.ChargePages
 
 		private bool isCorrectBankCardData()
 		{
-			long bankNmbr = 0;
+			long cardNumber = 0;
 
 			if (!string.IsNullOrEmpty(_cardnumber))
-				long.TryParse(_cardnumber.Replace(" ", ""), out bankNmbr);
+				long.TryParse(_cardnumber.Replace(" ", ""), out cardNumber);
 
 			// Stripping spaces and parsing to a long, then counting digits, accepts only an
 			// all-digit 16-digit number. For example, "8600 1234 5678 9012" becomes
 			// 8600123456789012, which has 16 digits. Any non-digit makes the parse fail, leaving
 			// 0, whose length is 1. A number starting with 0 loses that digit and is rejected.
-			if (bankNmbr.ToString().Length == 16)
+			if (cardNumber.ToString().Length == 16)
 				return true;
 			else
 				return false;
