@@ -274,7 +274,7 @@ namespace ZenreZo.Client.Pages.ChargePages
             {
                 var file = e.File;
 
-                byte[] fileData = await ConvertToBase64(file);
+                byte[] fileData = await ReadFileBytes(file);
 
 
                 var response = await salaryApi.ExcelData(fileData);
@@ -361,7 +361,7 @@ namespace ZenreZo.Client.Pages.ChargePages
             }
         }
 
-        public async Task<byte[]> ConvertToBase64(IBrowserFile selectedFile)
+        public async Task<byte[]> ReadFileBytes(IBrowserFile selectedFile)
         {
             try
             {
