@@ -440,7 +440,7 @@ namespace ZenreZo.Client.Pages.ChargePages
         /// shows the change without a reload; a refused update restores it. The markup offers this
         /// only for Error and Cancel rows.
         /// </summary>
-        private async void reply(SalaryDriverData data)
+        private async void resend(SalaryDriverData data)
         {
             var (status, invoiceId, note) = (data.Status, data.InvoiceId, data.Note);
             data.Status = SalaryStatus.Wait;
