@@ -80,11 +80,11 @@ namespace ZenreZo.Client.Pages.ChargePages
             }
             set
             {
-                int r;
-                // An unparsable value leaves r at 0, and the status becomes whatever SalaryStatus
-                // has at 0.
-                int.TryParse(value, out r);
-                salaryStatus = (SalaryStatus)(byte)r;
+                int statusValue;
+                // An unparsable value leaves statusValue at 0, and the status becomes whatever
+                // SalaryStatus has at 0.
+                int.TryParse(value, out statusValue);
+                salaryStatus = (SalaryStatus)(byte)statusValue;
                 LoadData();
             }
         }
@@ -103,10 +103,10 @@ namespace ZenreZo.Client.Pages.ChargePages
             }
             set
             {
-                int val;
+                int filterValue;
                 // An unparsable value gives 0, which is FilterMode.All.
-                int.TryParse(value, out val);
-                _filter = (FilterMode)(byte)val;
+                int.TryParse(value, out filterValue);
+                _filter = (FilterMode)(byte)filterValue;
                 // No reload is needed; the table reads uploadDatas, which filters on each render.
                 StateHasChanged();
             }
@@ -145,7 +145,7 @@ namespace ZenreZo.Client.Pages.ChargePages
                 }
                 else
                 {
-                    var r = await salaryApi.Histories(new HistoryRequest()
+                    var historyResponse = await salaryApi.Histories(new HistoryRequest()
                     {
                         SessionValue = sessionId,
                         Skip = _pageSkip,
@@ -157,7 +157,7 @@ namespace ZenreZo.Client.Pages.ChargePages
                     if (load != loads)
                         return;
 
-                    result = r.Data ?? new SalaryListResult();
+                    result = historyResponse.Data ?? new SalaryListResult();
 
                     // Pagination uses the filtered total, not the overall Total shown in the
                     // header.
@@ -166,10 +166,10 @@ namespace ZenreZo.Client.Pages.ChargePages
             }
             else
             {
-                var r = await salaryApi.ForSalary();
+                var salaryResponse = await salaryApi.ForSalary();
                 if (load != loads)
                     return;
-                result = r.Data ?? new SalaryListResult();
+                result = salaryResponse.Data ?? new SalaryListResult();
                 _total = result.TotalForFilter;
             }
             StateHasChanged();
