@@ -448,7 +448,7 @@ namespace ZenreZo.Client.Pages.Transactions
 
             // By default the type is null and both successful and canceled transactions are
             // requested. This covers "-1", null and any unknown value.
-            TransactionType? statusType = null;
+            TransactionType? transactionType = null;
             var statusList = new List<TransactionStatus>
         {
             TransactionStatus.Succese,
@@ -459,7 +459,7 @@ namespace ZenreZo.Client.Pages.Transactions
             // status only.
             if (selectedTransactionType == ((int)TransactionType.Payment).ToString())
             {
-                statusType = TransactionType.Payment;
+                transactionType = TransactionType.Payment;
                 statusList = new List<TransactionStatus>
             {
                 TransactionStatus.Succese
@@ -468,7 +468,7 @@ namespace ZenreZo.Client.Pages.Transactions
             }
             else if (selectedTransactionType == ((int)TransactionType.ManualPayment).ToString())
             {
-                statusType = TransactionType.ManualPayment;
+                transactionType = TransactionType.ManualPayment;
                 statusList = new List<TransactionStatus>
             {
                 TransactionStatus.Succese
@@ -476,7 +476,7 @@ namespace ZenreZo.Client.Pages.Transactions
             }
             else if (selectedTransactionType == ((int)TransactionType.Charge).ToString())
             {
-                statusType = TransactionType.Charge;
+                transactionType = TransactionType.Charge;
                 statusList = new List<TransactionStatus>
             {
                 TransactionStatus.Succese
@@ -493,7 +493,7 @@ namespace ZenreZo.Client.Pages.Transactions
             }
             else if (selectedTransactionType == ((int)TransactionType.DepositCharge).ToString())
             {
-                statusType = TransactionType.DepositCharge;
+                transactionType = TransactionType.DepositCharge;
                 statusList = new List<TransactionStatus>
             {
                 TransactionStatus.Succese
@@ -514,7 +514,7 @@ namespace ZenreZo.Client.Pages.Transactions
                 Skip = _pageSkip,
                 Take = _pageSize,
                 Statuses = statusList,
-                Type = statusType
+                Type = transactionType
             };
             var load = ++loads;
             var response = await transactionApi.List(request);
