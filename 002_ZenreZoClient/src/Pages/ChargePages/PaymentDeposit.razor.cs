@@ -186,7 +186,7 @@ namespace ZenreZo.Client.Pages.ChargePages
                     // The card is checked first because the holder name, the phone for the SMS and
                     // the token all come from this response. The token goes into the create
                     // request.
-                    var cardCheck = await talnorenApi.Check(_cardnumber.Replace(" ", "").ToString(), getValidateDate());
+                    var cardCheck = await talnorenApi.Check(_cardnumber.Replace(" ", ""), getValidateDate());
 
                     if (cardCheck.IsSuccess && cardCheck.Data != null)
                     {
@@ -194,7 +194,7 @@ namespace ZenreZo.Client.Pages.ChargePages
                         confirmPhone = getConfirmPhoneFormat(cardCheck.Data.Phone);
                         var result = await chargeApi.FillDepositCreate(new FillDepositCreateRequest
                         {
-                            CardNumber = _cardnumber.Replace(" ", "").ToString(),
+                            CardNumber = _cardnumber.Replace(" ", ""),
                             ExpireDate = getValidateDate(),
                             Amount = (int)Amount,
                             Token = cardCheck.Data.Token

@@ -141,7 +141,7 @@ namespace ZenreZo.Client.Pages.ChargePages
 						}
 						isLoadingCharge = true;
 						var dataResult = await talnorenApi.Check(
-								_cardnumber.Replace(" ","").ToString(),
+								_cardnumber.Replace(" ",""),
 								_validate.Value);
 
 
@@ -227,7 +227,7 @@ namespace ZenreZo.Client.Pages.ChargePages
 				{
 					_validate ??= DateTime.MinValue;
 
-					var dataResult = await talnorenApi.Check(_cardnumber.Replace(" ", "").ToString(), _validate.Value);
+					var dataResult = await talnorenApi.Check(_cardnumber.Replace(" ", ""), _validate.Value);
 
 					if(dataResult.IsSuccess)
 					{
