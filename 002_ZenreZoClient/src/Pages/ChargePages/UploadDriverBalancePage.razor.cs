@@ -272,9 +272,7 @@ namespace ZenreZo.Client.Pages.ChargePages
         {
             try
             {
-                var file = e.File;
-
-                byte[] fileData = await ReadFileBytes(file);
+                byte[] fileData = await ReadFileBytes(e.File);
 
 
                 var response = await salaryApi.ExcelData(fileData);
