@@ -376,7 +376,7 @@ namespace ZenreZo.Client.Pages.ChargePages
             {
                 Notice.Error(new Exception("Произошла ошибка при анализе файла."), "");
                 Console.WriteLine("Error converting file to Base64: " + ex.Message);
-                return Array.Empty<byte>(); ;
+                return Array.Empty<byte>();
             }
         }
         /// <summary>
@@ -542,7 +542,7 @@ namespace ZenreZo.Client.Pages.ChargePages
                     ApiId = s.Id,
                     Name = s.Name,
                     Amount = (decimal)s.Amount,
-                }).ToList(); ;
+                }).ToList();
             }
 
             return new List<SalaryDriverData>();
