@@ -8,8 +8,8 @@ public static class Contstats
     public static class ADMIN_STEP_ADD_NEW_PARK
     {
         /// <summary>After the park is created: its database is set up (Step1AddPark).</summary>
-        public const int _2 = 1;
+        public const int SETUP_DATABASE = 1;
         /// <summary>The charge / not-charge rules of the park's categories.</summary>
-        public const int _7 = 7;
+        public const int CHARGE_NOT_CHARGE_TRANSACTIONS = 7;
     }
 }

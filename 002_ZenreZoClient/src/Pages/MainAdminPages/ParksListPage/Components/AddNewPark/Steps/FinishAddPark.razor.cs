@@ -83,9 +83,9 @@ namespace ZenreZo.Client.Pages.MainAdminPages.ParksListPage.Components.AddNewPar
 
                 await local.SetToken(park.token);
 
-                // The park's token is saved before switching to step _7, so that step starts with it
-                // in local storage.
-                await ChangeStep.InvokeAsync(Contstats.ADMIN_STEP_ADD_NEW_PARK._7);
+                // The park's token is saved before switching to the charge / not-charge step, so
+                // that step starts with it in local storage.
+                await ChangeStep.InvokeAsync(Contstats.ADMIN_STEP_ADD_NEW_PARK.CHARGE_NOT_CHARGE_TRANSACTIONS);
             }
             catch (Exception ex)
             {
