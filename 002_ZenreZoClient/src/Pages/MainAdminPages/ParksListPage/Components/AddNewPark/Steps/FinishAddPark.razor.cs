@@ -85,7 +85,7 @@ namespace ZenreZo.Client.Pages.MainAdminPages.ParksListPage.Components.AddNewPar
 
                 // The park's token is saved before switching to the charge / not-charge step, so
                 // that step starts with it in local storage.
-                await ChangeStep.InvokeAsync(Contstats.ADMIN_STEP_ADD_NEW_PARK.CHARGE_NOT_CHARGE_TRANSACTIONS);
+                await ChangeStep.InvokeAsync(Constants.ADMIN_STEP_ADD_NEW_PARK.CHARGE_NOT_CHARGE_TRANSACTIONS);
             }
             catch (Exception ex)
             {

@@ -51,7 +51,7 @@ namespace ZenreZo.Client.Pages.MainAdminPages.ParksListPage.Components.AddNewPar
                 if (createResult.Success)
                 {
                     // The step changes first, then the parent receives the request.
-                    await ChangeStep.InvokeAsync(Contstats.ADMIN_STEP_ADD_NEW_PARK.SETUP_DATABASE);
+                    await ChangeStep.InvokeAsync(Constants.ADMIN_STEP_ADD_NEW_PARK.SETUP_DATABASE);
                     await CreateParkModal.InvokeAsync(CreateParkRequest);
 
                     // The field is replaced rather than cleared, so the object already passed to

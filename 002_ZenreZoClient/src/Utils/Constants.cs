@@ -3,7 +3,7 @@ namespace ZenreZo.Client.Utils;
 /// <summary>
 /// Stage numbers of the add-park wizard (AddTaxiPark.CurrentStep).
 /// </summary>
-public static class Contstats
+public static class Constants
 {
     public static class ADMIN_STEP_ADD_NEW_PARK
     {
