@@ -14,6 +14,7 @@ using OneOf;
 using ZenreZo.Client.Pages.BasePage;
 using ZenreZo.Client.Pages.MainAdminPages.ParksListPage.Components.AddNewPark.Steps;
 using ZenreZo.Client.Services.MainAdminServices.ApiServices;
+using ZenreZo.Client.Utils;
 using ZenreZo.Library.Models.ApiModels.Config;
 using ZenreZo.Library.Models.ApiModels.MainAdmin.Settings;
 using ZenreZo.Library.Models.ApiModels.MainAdmin.TaxiParks;
@@ -77,7 +78,7 @@ public class AddTaxiPark : BaseRazorComponent
         }
 
         // Steps 4, 5 and 7 are shown without the step indicator.
-        if (CurrentStep != 5 && CurrentStep != 4 && CurrentStep != 7)
+        if (CurrentStep != 5 && CurrentStep != 4 && CurrentStep != Constants.ADMIN_STEP_ADD_NEW_PARK.CHARGE_NOT_CHARGE_TRANSACTIONS)
         {
             content.OpenComponent<AddParkSteps>(11);
             content.AddAttribute(12, "CurrentStep", CurrentStep);
@@ -92,7 +93,7 @@ public class AddTaxiPark : BaseRazorComponent
                 content.AddAttribute(15, "CreateParkModal", EventCallback.Factory.Create<TaxiParkCreateModal>(this, GetNewPark));
                 content.CloseComponent();
                 break;
-            case 1:
+            case Constants.ADMIN_STEP_ADD_NEW_PARK.SETUP_DATABASE:
                 content.OpenComponent<Step1AddPark>(16);
                 content.AddAttribute(17, "ChangeStep", EventCallback.Factory.Create<int>(this, ChangeStep));
                 content.AddAttribute(18, "domainName", domain);
@@ -120,7 +121,7 @@ public class AddTaxiPark : BaseRazorComponent
                 content.AddAttribute(29, "ParkName", Name);
                 content.CloseComponent();
                 break;
-            case 7:
+            case Constants.ADMIN_STEP_ADD_NEW_PARK.CHARGE_NOT_CHARGE_TRANSACTIONS:
                 content.OpenComponent<ChargeNotChargeTransactions>(30);
                 content.CloseComponent();
                 break;
@@ -157,7 +158,7 @@ public class AddTaxiPark : BaseRazorComponent
                 switch (response.ConfigStep)
                 {
                     case TaxiParkConfigStep.Normal:
-                        CurrentStep = 1;
+                        CurrentStep = Constants.ADMIN_STEP_ADD_NEW_PARK.SETUP_DATABASE;
                         break;
                     case TaxiParkConfigStep.SettingDb:
                         CurrentStep = 2;
