@@ -24,7 +24,7 @@ namespace ZenreZo.Client.Components.Icons;
 /// </summary>
 public class IconSelfEmployment : ComponentBase
 {
-    private bool vis = false;
+    private bool modalVisible = false;
 
     private bool loading = false;
 
@@ -91,10 +91,10 @@ public class IconSelfEmployment : ComponentBase
             "<path d=\"M355.256 479.843C345.122 483.576 322.989 495.576 309.789 504.376C239.122 551.843 195.522 625.176 187.122 710.643C184.989 732.91 185.789 741.71 190.456 747.976C197.656 757.31 175.789 756.643 465.122 756.376L727.122 755.976L730.722 753.176C740.456 745.976 742.056 738.11 739.389 710.643C729.922 613.176 672.856 529.71 586.856 487.176C565.122 476.376 564.989 476.376 546.189 483.71C514.056 496.243 495.522 499.71 463.256 499.71C430.856 499.71 410.189 495.71 379.522 483.31C365.256 477.576 362.456 477.176 355.256 479.843ZM373.922 527.176C386.189 531.976 406.322 537.176 423.256 539.976C467.522 547.176 516.589 541.576 560.056 524.51C564.056 522.91 564.989 523.31 577.922 530.643C621.789 555.443 657.922 595.043 677.789 640.51C686.989 661.176 696.589 697.31 696.589 710.91V713.976H463.256H229.922V710.91C229.922 705.176 234.189 682.643 237.522 671.31C254.456 612.11 293.522 562.376 347.256 531.443C354.989 526.91 361.789 523.31 362.589 523.31C363.256 523.31 368.456 525.043 373.922 527.176Z\" fill=\"black\"></path>");
         builder.CloseElement();
 
-        // The modal stays in the render tree beside the svg at all times; only the vis flag shows
-        // or hides it.
+        // The modal stays in the render tree beside the svg at all times; only the modalVisible
+        // flag shows or hides it.
         builder.OpenComponent<Modal>(14);
-        builder.AddAttribute(15, "Visible", vis);
+        builder.AddAttribute(15, "Visible", modalVisible);
         builder.AddAttribute(16, "Closable", true);
         builder.AddAttribute(17, "OnCancel", EventCallback.Factory.Create<MouseEventArgs>(this, e => OpenCloseModal(false)));
         builder.AddAttribute(18, "OnOk", EventCallback.Factory.Create<MouseEventArgs>(this, e => OpenCloseModal(false)));
@@ -164,9 +164,9 @@ public class IconSelfEmployment : ComponentBase
     /// <summary>
     /// Both Ok and Cancel call this to close the modal, and it re-renders straight away.
     /// </summary>
-    private void OpenCloseModal(bool viss)
+    private void OpenCloseModal(bool visible)
     {
-        vis = viss;
+        modalVisible = visible;
         StateHasChanged();
     }
 }
