@@ -18,17 +18,17 @@ public static class StringFormater
             FieldInfo field = Tab.GetType().GetField(Tab.ToString());
             if (field != null)
             {
-                DescriptionAttribute[] array = field.GetCustomAttributes(typeof(DescriptionAttribute), inherit: false) as DescriptionAttribute[];
-                if (array != null && array.Length != 0)
+                DescriptionAttribute[] descriptions = field.GetCustomAttributes(typeof(DescriptionAttribute), inherit: false) as DescriptionAttribute[];
+                if (descriptions != null && descriptions.Length != 0)
                 {
-                    return array[0].Description;
+                    return descriptions[0].Description;
                 }
             }
         }
         return Tab?.ToString() ?? "Unkown";
     }
 
-    public static string GetData(DateTime? date)
+    public static string GetDate(DateTime? date)
     {
         if (date.HasValue)
         {
