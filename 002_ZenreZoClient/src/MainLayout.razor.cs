@@ -52,7 +52,7 @@ namespace ZenreZo.Client
         /// Static, so the last load time is shared by every instance of the layout. LoadUserData
         /// skips the reload while it is under one minute old.
         /// </summary>
-        private static DateTime uploadData = DateTime.MinValue;
+        private static DateTime userDataLoadedAt = DateTime.MinValue;
         protected override async Task OnInitializedAsync()
         {
             _loading = true;
@@ -98,7 +98,7 @@ namespace ZenreZo.Client
         {
             // Reloads when there is no user data yet, the last load is over a minute old, or
             // forceReload is set.
-            if ((userData == null || uploadData.AddMinutes(1) < DateTime.Now) || forceReload == true)
+            if ((userData == null || userDataLoadedAt.AddMinutes(1) < DateTime.Now) || forceReload == true)
                 try
                 {
                     var authState = await Authen.GetAuthenticationStateAsync();
@@ -116,7 +116,7 @@ namespace ZenreZo.Client
 
                         userData = apiResp.Data;
                     }
-                    uploadData = DateTime.Now;
+                    userDataLoadedAt = DateTime.Now;
 
                     if (UserDataChanged != null) UserDataChanged();
 
