@@ -95,8 +95,7 @@ public class AuthStateProvider : AuthenticationStateProvider
         }
         catch (Exception ex)
         {
-            var erre=$"Error NotifyAuthenticationStateChanged: {ex}";
-            Console.WriteLine(erre);
+            Console.WriteLine($"Error NotifyAuthenticationStateChanged: {ex}");
         }
     }
 

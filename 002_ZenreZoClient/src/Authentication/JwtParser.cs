@@ -20,9 +20,7 @@ public static class JwtParser
 
         var claimsIdentity = new ClaimsIdentity(token.Claims);
 
-        var claimList = claimsIdentity.Claims;
-
-        foreach (var claim in claimList) 
+        foreach (var claim in claimsIdentity.Claims) 
         {
             claims.Add(new Claim(claim.Type.ToString(), claim.Value));
         }

@@ -74,8 +74,7 @@ public class ClientTopNavBar : BaseRazorComponent
 
         if (!string.IsNullOrWhiteSpace(url) && url.Contains("."))
         {
-            var subdomain = url.Split('.')[0];
-            url = subdomain;
+            url = url.Split('.')[0];
         }
 
         SentryLogger.domain = url;

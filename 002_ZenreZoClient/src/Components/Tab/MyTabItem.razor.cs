@@ -146,12 +146,11 @@ public class MyTabItem : ComponentBase, IDisposable
         if (MyTab != null)
         {
             ChangeActive();
-            Action action = MyTab.ReloadChild;
             reload = delegate
             {
                 ChangeActive();
             };
-            MyTab.ReloadChild = (Action)Delegate.Combine(action, reload);
+            MyTab.ReloadChild = (Action)Delegate.Combine(MyTab.ReloadChild, reload);
         }
     }
 
