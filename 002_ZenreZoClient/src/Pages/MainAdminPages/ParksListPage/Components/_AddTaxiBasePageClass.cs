@@ -17,7 +17,7 @@ public class _AddTaxiBasePageClass : ComponentBase
     [Inject] public TaxiParkService? taxiParkService { get; set; }
     [Inject] public NavigationManager? NavManager { get; set; }
 
-    public async Task Step2(string taxiParkName, string domain)
+    public async Task InitializeService(string taxiParkName, string domain)
     {
         // Step 1 stays visible for the whole countdown. The site opens and is marked initialised
         // only afterwards.

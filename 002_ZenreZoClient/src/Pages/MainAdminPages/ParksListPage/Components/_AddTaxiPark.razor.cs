@@ -83,7 +83,7 @@ public partial class _AddTaxiPark
                     CurrentStep = -1;
                     break;
                 case 0:
-                    await Step2(model.Name, model.Domain);
+                    await InitializeService(model.Name, model.Domain);
                     break;
                 case 1:
                     configModal = new();
