@@ -71,7 +71,7 @@ namespace ZenreZo.Client.Pages.MainAdminPages.ParksListPage.Components
         [Inject] private NavigationManager navManager { get; set; }
         [Inject] private CookieService cookieService { get; set; }
         [Inject] private IMessageService message { get; set; }
-        [Inject] private TaxiParkService taxiPark { get; set; }
+        [Inject] private TaxiParkService taxiParkService { get; set; }
 
         #endregion
 
@@ -486,7 +486,7 @@ namespace ZenreZo.Client.Pages.MainAdminPages.ParksListPage.Components
                 // it runs.
                 _taxiParkToBeDeleted = Id;
                 _deleting = true;
-                var res = await taxiPark.DeleteTaxiPark(Id);
+                var res = await taxiParkService.DeleteTaxiPark(Id);
                 if (res.Success)
                 {
                     _deleteCofirmVisiblity = false;
@@ -608,7 +608,7 @@ namespace ZenreZo.Client.Pages.MainAdminPages.ParksListPage.Components
                 request.query = query;
                 #endregion
 
-                var data = await taxiPark.GetParkList(request);
+                var data = await taxiParkService.GetParkList(request);
                 if (!data.Success)
                 {
                     // On an unsuccessful reply Data, _total and the counts keep their previous
@@ -648,7 +648,7 @@ namespace ZenreZo.Client.Pages.MainAdminPages.ParksListPage.Components
                 // activate carries the row's current IsActive, so the request and the local row
                 // both get its negation. An active park (true) is sent false and is shown off
                 // after success.
-                var res = await taxiPark.ChangeStatus(new DisableEnableTaxiPark(Id, !activate));
+                var res = await taxiParkService.ChangeStatus(new DisableEnableTaxiPark(Id, !activate));
                 if (res.Success)
                 {
                     _ = Task.Run(async () => { await message.Success("Успешно"); });
@@ -693,7 +693,7 @@ namespace ZenreZo.Client.Pages.MainAdminPages.ParksListPage.Components
                     try
                     {
 
-                        parkLogin = await this.taxiPark.GetToken(taxiPark.Domain ?? "");
+                        parkLogin = await this.taxiParkService.GetToken(taxiPark.Domain ?? "");
                     }
                     catch (Exception ex)
                     {

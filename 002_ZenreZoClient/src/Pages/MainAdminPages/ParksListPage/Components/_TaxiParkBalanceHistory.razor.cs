@@ -10,7 +10,7 @@ namespace ZenreZo.Client.Pages.MainAdminPages.ParksListPage.Components
     public partial class _TaxiParkBalanceHistory
     {
         [CascadingParameter] public MainLayout MainLayout { get; set; }
-        [Inject] TaxiParkService taxiPark { get; set; }
+        [Inject] TaxiParkService taxiParkService { get; set; }
         public bool Visible { get; set; } = false;
         public string Title = string.Empty;
         DateTime? perviousData = null;
@@ -49,7 +49,7 @@ namespace ZenreZo.Client.Pages.MainAdminPages.ParksListPage.Components
                 loading = true;
                 StateHasChanged();
 
-                Balance = await taxiPark.GetBalanceHistory(taxiParkModel.Id);
+                Balance = await taxiParkService.GetBalanceHistory(taxiParkModel.Id);
                 // Sets the date the day headers are compared against: the first entry's added_on,
                 // now for a null result, null for an empty list.
                 perviousData = Balance == null ? DateTime.Now : Balance.FirstOrDefault()?.added_on;

@@ -15,7 +15,7 @@ namespace ZenreZo.Client.Pages.MainAdminPages.ParksListPage.Components
     public class _TaxiParkDriverTransactions : ComponentBase
     {
         [Inject]
-        private TaxiParkService taxiPark {  get; set; }
+        private TaxiParkService taxiParkService {  get; set; }
         [CascadingParameter] public MainLayout MainLayout { get; set; } 
         private string Title = string.Empty;
         private bool Visible;
@@ -187,7 +187,7 @@ namespace ZenreZo.Client.Pages.MainAdminPages.ParksListPage.Components
                 // Otherwise its elements are passed on as they are, and they may be null.
                 var start = selectedRange != null && selectedRange.Length > 0 ? selectedRange[0] : lastMonthStartDate;
                 var end = selectedRange != null && selectedRange.Length > 0 ? selectedRange[1] : LastMonthEndDate;
-                var temp = await taxiPark.GetDriverTransactions(TaxiPark?.Id ?? Guid.NewGuid(), start, end);
+                var temp = await taxiParkService.GetDriverTransactions(TaxiPark?.Id ?? Guid.NewGuid(), start, end);
                 // data is replaced only after a successful call. On failure the previously shown
                 // totals stay in place.
                 data = temp;
