@@ -237,11 +237,11 @@ public class ParksListPage : BaseRazorComponent, IDisposable
         }
         else if (tab is ParkTypes)
         {
-            ParkTypes park = (ParkTypes)tab;
-            if (parkType != park)
+            ParkTypes selectedType = (ParkTypes)tab;
+            if (parkType != selectedType)
             {
-                parkType = park;
-                taxiParksTable?.TabParkTypeChanged(park);
+                parkType = selectedType;
+                taxiParksTable?.TabParkTypeChanged(selectedType);
             }
         }
         StateHasChanged();

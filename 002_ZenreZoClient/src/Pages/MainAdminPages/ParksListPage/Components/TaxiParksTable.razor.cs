@@ -637,7 +637,7 @@ namespace ZenreZo.Client.Pages.MainAdminPages.ParksListPage.Components
 
 
 
-        private async Task ChangeState(Guid Id, bool activate)
+        private async Task ChangeState(Guid Id, bool isActive)
         {
             try
             {
@@ -645,10 +645,10 @@ namespace ZenreZo.Client.Pages.MainAdminPages.ParksListPage.Components
                 // Clearing the pending id first closes the open confirm before the request runs,
                 // whatever its outcome.
                 _disableTaxipark = Guid.Empty;
-                // activate carries the row's current IsActive, so the request and the local row
+                // isActive carries the row's current IsActive, so the request and the local row
                 // both get its negation. An active park (true) is sent false and is shown off
                 // after success.
-                var res = await taxiParkService.ChangeStatus(new DisableEnableTaxiPark(Id, !activate));
+                var res = await taxiParkService.ChangeStatus(new DisableEnableTaxiPark(Id, !isActive));
                 if (res.Success)
                 {
                     _ = Task.Run(async () => { await message.Success("Успешно"); });
@@ -656,7 +656,7 @@ namespace ZenreZo.Client.Pages.MainAdminPages.ParksListPage.Components
                     // filters and search stay as they were. On failure the row keeps its old
                     // state.
                     if (Data?.TaxiParks != null && Data.TaxiParks.FirstOrDefault(w => w.Id == Id) != null)
-                        Data.TaxiParks.FirstOrDefault(w => w.Id == Id).IsActive = !activate;
+                        Data.TaxiParks.FirstOrDefault(w => w.Id == Id).IsActive = !isActive;
                 }
                 else
                 {
@@ -754,15 +754,15 @@ namespace ZenreZo.Client.Pages.MainAdminPages.ParksListPage.Components
             _pageIndex = 1;
             await GetParks(0, _pageSize, searchText);
         }
-        public async Task TabParkTypeChanged(ParkTypes status)
+        public async Task TabParkTypeChanged(ParkTypes parkType)
         {
              // OnlyTaxi has three states: null means every park, true means taxi parks only, false
              // means all other types.
-             if(status == ParkTypes.All)
+             if(parkType == ParkTypes.All)
             {
                 request.OnlyTaxi = null;
             }
-            else if (status==ParkTypes.Taxi)
+            else if (parkType==ParkTypes.Taxi)
             {
                 request.OnlyTaxi =true;
             }
