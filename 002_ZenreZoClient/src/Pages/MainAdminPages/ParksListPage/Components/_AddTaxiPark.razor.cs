@@ -28,7 +28,7 @@ public partial class _AddTaxiPark
 
     [Parameter] public bool Visisblity { get; set; }
     [Parameter] public EventCallback<bool> modalState { get; set; }
-    [Parameter] public EventCallback<(Guid id, bool isf)> NewTaxiPark { get; set; }
+    [Parameter] public EventCallback<(Guid id, bool setupFinished)> NewTaxiPark { get; set; }
     [Parameter] public bool isUpdate { get; set; }
     private Form<TaxiParkCreateModal> _form = new();
     private ConfigForm _formConfig = new();

@@ -52,10 +52,10 @@ namespace ZenreZo.Client.Pages.MainAdminPages.ParksListPage.Components.AddNewPar
         {
             try
             {
-                LoginResponse park = await parkService.GetToken(Name ?? "");
+                LoginResponse tokenResponse = await parkService.GetToken(Name ?? "");
                 // The token and selected park are stored before the tab opens, so they are already set
                 // when "/drivers/{Name}" loads.
-                await local.SetToken(park.token);
+                await local.SetToken(tokenResponse.token);
                 StaticDatas.SetPark(Name ?? "");
                 await JSRuntime.InvokeVoidAsync("openUrlInNewTab", "/drivers/" + Uri.EscapeDataString(Name ?? ""));
             }
@@ -79,9 +79,9 @@ namespace ZenreZo.Client.Pages.MainAdminPages.ParksListPage.Components.AddNewPar
             StateHasChanged();
             try
             {
-                LoginResponse park = await parkService.GetToken(Name ?? "");
+                LoginResponse tokenResponse = await parkService.GetToken(Name ?? "");
 
-                await local.SetToken(park.token);
+                await local.SetToken(tokenResponse.token);
 
                 // The park's token is saved before switching to step _7, so that step starts with it
                 // in local storage.

@@ -79,11 +79,11 @@ namespace ZenreZo.Client.Pages.MainAdminPages.ParksListPage.Components.AddNewPar
             // active leaves Type as it is.
             if (tab is TaxiParkType)
             {
-                TaxiParkType selectedFile = (TaxiParkType)tab;
-                if (activeFilter != selectedFile)
+                TaxiParkType selectedType = (TaxiParkType)tab;
+                if (activeFilter != selectedType)
                 {
-                    activeFilter = selectedFile;
-                    CreateParkRequest.Type = selectedFile;
+                    activeFilter = selectedType;
+                    CreateParkRequest.Type = selectedType;
                 }
             }
             StateHasChanged();
