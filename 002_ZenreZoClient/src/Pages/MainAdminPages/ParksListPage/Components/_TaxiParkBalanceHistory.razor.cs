@@ -13,7 +13,7 @@ namespace ZenreZo.Client.Pages.MainAdminPages.ParksListPage.Components
         [Inject] TaxiParkService taxiParkService { get; set; }
         public bool Visible { get; set; } = false;
         public string Title = string.Empty;
-        DateTime? perviousData = null;
+        DateTime? previousDate = null;
         public List<TalnoRenWalletHistory> Balance { get; set; } = new();
         private string openedBalanceId = string.Empty;
         public bool loading = false;
@@ -28,12 +28,12 @@ namespace ZenreZo.Client.Pages.MainAdminPages.ParksListPage.Components
             StateHasChanged();
         }
 
-        private void ToogleBalance(string item, bool isOpen)
+        private void ToogleBalance(string balanceId, bool isOpen)
         {
             _isBeforeOpened = true;
             // Only one entry is expanded at a time; a null id is stored as an empty string, so no
             // entry matches and all collapse.
-            this.openedBalanceId = item ?? "";
+            this.openedBalanceId = balanceId ?? "";
             this.isOpen = isOpen;
             StateHasChanged();
         }
@@ -52,7 +52,7 @@ namespace ZenreZo.Client.Pages.MainAdminPages.ParksListPage.Components
                 Balance = await taxiParkService.GetBalanceHistory(taxiParkModel.Id);
                 // Sets the date the day headers are compared against: the first entry's added_on,
                 // now for a null result, null for an empty list.
-                perviousData = Balance == null ? DateTime.Now : Balance.FirstOrDefault()?.added_on;
+                previousDate = Balance == null ? DateTime.Now : Balance.FirstOrDefault()?.added_on;
                 Title = taxiParkModel.Name;
                 loading = false;
                 StateHasChanged();

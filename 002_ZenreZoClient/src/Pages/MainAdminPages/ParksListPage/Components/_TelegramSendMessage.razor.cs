@@ -216,18 +216,18 @@ public class _TelegramSendMessage : ComponentBase
                     Files.AddRange(uploadedFiles);
                 }
             }
-            catch (Exception res)
+            catch (Exception ex)
             {
                 _message.Error(ErrorModelGenerator.errorMessage);
 
-                SentryLogger.Error(res, "DriverInfoPage.ActiveDateChanged");
+                SentryLogger.Error(ex, "DriverInfoPage.ActiveDateChanged");
             }
         }
-        catch (Exception res)
+        catch (Exception ex)
         {
             _message.Error("Произошла ошибка при загрузке изображения.");
 
-            SentryLogger.Error(res);
+            SentryLogger.Error(ex);
 
         }
         finally
@@ -249,11 +249,11 @@ public class _TelegramSendMessage : ComponentBase
     {
         StateHasChanged();
     }
-    private bool CheckFileType(IBrowserFile e)
+    private bool CheckFileType(IBrowserFile file)
     {
         // Lowercasing lets ".PNG" match. A name without an extension gives an empty string and is
         // rejected.
-        var extension = Path.GetExtension(e.Name).ToLower();
+        var extension = Path.GetExtension(file.Name).ToLower();
         if (allowedExtensions.Contains(extension))
         {
             return true;
