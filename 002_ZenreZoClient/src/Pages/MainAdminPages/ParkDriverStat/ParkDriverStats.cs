@@ -269,11 +269,11 @@ namespace ZenreZo.Client.Pages.MainAdminPages.ParkDriverStat
         {
             if (tab is StatsTab)
             {
-                var t = (StatsTab)tab;
-                if (activeFilter != t)
+                var selectedTab = (StatsTab)tab;
+                if (activeFilter != selectedTab)
                 {
 
-                    activeFilter = t;
+                    activeFilter = selectedTab;
 
                 }
             }
