@@ -31,123 +31,123 @@ namespace ZenreZo.Client.Pages.MainAdminPages.ParksListPage.Components
         /// Each sequence number must stay fixed for its position in the tree, because Blazor
         /// matches elements between renders by these numbers.
         /// </summary>
-        protected override void BuildRenderTree(RenderTreeBuilder __builder)
+        protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
-            __builder.OpenComponent<AntDesign.Modal>(0);
-            __builder.AddAttribute(1, "Title", (object)(Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(this.Title)));
-            __builder.AddAttribute(2, "Visible", (object)(Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(this.Visible)));
+            builder.OpenComponent<AntDesign.Modal>(0);
+            builder.AddAttribute(1, "Title", (object)(Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(this.Title)));
+            builder.AddAttribute(2, "Visible", (object)(Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(this.Visible)));
             // OnOk and OnCancel both go to HandleOk, so the OK button, the cancel button and the
             // close icon all just hide the dialog.
-            __builder.AddAttribute(3, "OnOk", (object)(Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, new System.Action(this.HandleOk)))));
-            __builder.AddAttribute(4, "OnCancel", (object)(Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, new System.Action(this.HandleOk)))));
-            __builder.AddAttribute(5, "MaxBodyHeight", (object)(Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck("70vh")));
-            __builder.AddAttribute(6, "BodyStyle", "padding:0px;");
-            __builder.AddAttribute(7, "Closable", (object)(Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(true)));
-            __builder.AddAttribute(8, "ChildContent", (RenderFragment)((__builder2) =>
+            builder.AddAttribute(3, "OnOk", (object)(Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, new System.Action(this.HandleOk)))));
+            builder.AddAttribute(4, "OnCancel", (object)(Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, new System.Action(this.HandleOk)))));
+            builder.AddAttribute(5, "MaxBodyHeight", (object)(Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck("70vh")));
+            builder.AddAttribute(6, "BodyStyle", "padding:0px;");
+            builder.AddAttribute(7, "Closable", (object)(Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(true)));
+            builder.AddAttribute(8, "ChildContent", (RenderFragment)((content) =>
             {
-                __builder2.OpenElement(9, "div");
-                __builder2.AddAttribute(10, "style", "display:flex; flex-direction: column; height: 40vh; align-items: center; margin:20px;");
+                content.OpenElement(9, "div");
+                content.AddAttribute(10, "style", "display:flex; flex-direction: column; height: 40vh; align-items: center; margin:20px;");
                 // This attribute marks the element for the component's scoped stylesheet. Without
                 // it, the scoped rules do not match.
-                __builder2.AddAttribute(11, "b-pd4g01e59a");
-                __builder2.OpenElement(12, "div");
-                __builder2.AddAttribute(13, "style", "display:flex; flex-direction:column; width:100%; padding:8px; gap:6px; border-radius:10px");
-                __builder2.AddAttribute(14, "class", "card-shadow");
-                __builder2.AddAttribute(15, "b-pd4g01e59a");
-                __builder2.AddMarkupContent(16, "<span b-pd4g01e59a>\r\n                Пожалуйста, выберите дата интервала поиска\r\n            </span>\r\n            ");
+                content.AddAttribute(11, "b-pd4g01e59a");
+                content.OpenElement(12, "div");
+                content.AddAttribute(13, "style", "display:flex; flex-direction:column; width:100%; padding:8px; gap:6px; border-radius:10px");
+                content.AddAttribute(14, "class", "card-shadow");
+                content.AddAttribute(15, "b-pd4g01e59a");
+                content.AddMarkupContent(16, "<span b-pd4g01e59a>\r\n                Пожалуйста, выберите дата интервала поиска\r\n            </span>\r\n            ");
                 // OnOk, ValueChanged and OnChange all rerun Search for the stored fleet. A single
                 // range change can therefore start more than one request.
-                __builder2.OpenComponent<AntDesign.RangePicker<DateTime?[]?>>(17);
-                __builder2.AddAttribute(18, "Value", (object)(Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(this.selectedRange)));
-                __builder2.AddAttribute(19, "DefaultPickerValue", (object)(Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(this.selectedRange)));
-                __builder2.AddAttribute(20, "OnOk", (object)(Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(Microsoft.AspNetCore.Components.EventCallback.Factory.Create((object)this, new System.Func<object, System.Threading.Tasks.Task>((e) =>
+                content.OpenComponent<AntDesign.RangePicker<DateTime?[]?>>(17);
+                content.AddAttribute(18, "Value", (object)(Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(this.selectedRange)));
+                content.AddAttribute(19, "DefaultPickerValue", (object)(Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(this.selectedRange)));
+                content.AddAttribute(20, "OnOk", (object)(Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(Microsoft.AspNetCore.Components.EventCallback.Factory.Create((object)this, new System.Func<object, System.Threading.Tasks.Task>((e) =>
                {
                    return this.Search(TaxiPark);
                })))));
-                __builder2.AddAttribute(21, "ValueChanged", (object)(Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<DateTime?[]?>(this, new System.Func<DateTime?[]?, System.Threading.Tasks.Task>((e) =>
+                content.AddAttribute(21, "ValueChanged", (object)(Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<DateTime?[]?>(this, new System.Func<DateTime?[]?, System.Threading.Tasks.Task>((e) =>
                {
                    this.selectedRange = e;
                    return this.Search(TaxiPark);
                })))));
-                __builder2.AddAttribute(22, "OnChange", (object)(Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<AntDesign.DateRangeChangedEventArgs>(((object)this), new System.Func<AntDesign.DateRangeChangedEventArgs, System.Threading.Tasks.Task>((e) =>
+                content.AddAttribute(22, "OnChange", (object)(Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<AntDesign.DateRangeChangedEventArgs>(((object)this), new System.Func<AntDesign.DateRangeChangedEventArgs, System.Threading.Tasks.Task>((e) =>
                 {
                     return this.Search(this.TaxiPark);
                 })))));
-                __builder2.CloseComponent();
-                __builder2.CloseElement();
-                __builder2.AddMarkupContent(23, "\r\n        ");
-                __builder2.OpenElement(24, "div");
-                __builder2.AddAttribute(25, "style", "flex: 1; display: flex; justify-content:center;  align-items:center; width:100%;");
-                __builder2.AddAttribute(26, "b-pd4g01e59a");
-                __builder2.OpenComponent<AntDesign.Spin>(27);
+                content.CloseComponent();
+                content.CloseElement();
+                content.AddMarkupContent(23, "\r\n        ");
+                content.OpenElement(24, "div");
+                content.AddAttribute(25, "style", "flex: 1; display: flex; justify-content:center;  align-items:center; width:100%;");
+                content.AddAttribute(26, "b-pd4g01e59a");
+                content.OpenComponent<AntDesign.Spin>(27);
                 // While loading is true, the spinner covers both cards with the "Загрузка..." tip.
-                __builder2.AddAttribute(28, "Spinning", (object)(Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(this.loading)));
-                __builder2.AddAttribute(29, "Tip", "Загрузка...");
-                __builder2.AddAttribute(30, "ChildContent", (RenderFragment)((__builder3) =>
+                content.AddAttribute(28, "Spinning", (object)(Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(this.loading)));
+                content.AddAttribute(29, "Tip", "Загрузка...");
+                content.AddAttribute(30, "ChildContent", (RenderFragment)((spinContent) =>
                 {
-                    __builder3.OpenElement(31, "div");
-                    __builder3.AddAttribute(32, "style", "display: grid; grid-template-columns: 1fr 1fr; justify-content: center; align-items: center; gap: 10px;");
-                    __builder3.AddAttribute(33, "b-pd4g01e59a");
-                    __builder3.OpenElement(34, "div");
-                    __builder3.AddAttribute(35, "style", "display:flex; flex-direction:column; justify-content:center; border-radius:10px; padding:10px;");
-                    __builder3.AddAttribute(36, "class", "card-shadow");
-                    __builder3.AddAttribute(37, "b-pd4g01e59a");
-                    __builder3.AddMarkupContent(38, "<span style=\"color:#D9D9D9; font-size:18px; text-align:center;\" b-pd4g01e59a>\r\n                            Списания\r\n                        </span>\r\n\r\n                        ");
-                    __builder3.OpenElement(39, "span");
-                    __builder3.AddAttribute(40, "style", "font-size:24px; font-weight:600; text-align:center;");
-                    __builder3.AddAttribute(41, "b-pd4g01e59a");
-                    __builder3.AddContent(42, data.ChargeAmountToDisplay);
-                    __builder3.CloseElement();
-                    __builder3.AddMarkupContent(43, "\r\n\r\n                        ");
-                    __builder3.AddMarkupContent(44, "<span style=\"color:#D9D9D9; font-size:18px; text-align:center;\" b-pd4g01e59a>\r\n                            Комиссия\r\n                        </span>\r\n                        ");
-                    __builder3.OpenElement(45, "span");
-                    __builder3.AddAttribute(46, "style", "font-size:20px; font-weight:500");
-                    __builder3.AddAttribute(47, "b-pd4g01e59a");
-                    __builder3.AddMarkupContent(48, "<span style=\"color:#D9D9D9\" b-pd4g01e59a>Up:</span> ");
-                    __builder3.AddContent(49, data.ChargeCommissionUpToDisplay);
-                    __builder3.CloseElement();
-                    __builder3.AddMarkupContent(50, "\r\n                        ");
-                    __builder3.OpenElement(51, "span");
-                    __builder3.AddAttribute(52, "style", "font-size:20px; font-weight:500");
-                    __builder3.AddAttribute(53, "b-pd4g01e59a");
-                    __builder3.AddMarkupContent(54, "<span style=\"color:#D9D9D9\" b-pd4g01e59a> Down:</span>  ");
-                    __builder3.AddContent(55, data.ChargeCommissionDownToDisplay);
-                    __builder3.CloseElement();
-                    __builder3.CloseElement();
-                    __builder3.AddMarkupContent(56, "\r\n\r\n                    ");
-                    __builder3.OpenElement(57, "div");
-                    __builder3.AddAttribute(58, "style", "display:flex; flex-direction:column; justify-content:center; border-radius:10px; padding:10px;");
-                    __builder3.AddAttribute(59, "class", "card-shadow");
-                    __builder3.AddAttribute(60, "b-pd4g01e59a");
-                    __builder3.AddMarkupContent(61, "<span style=\"color:#D9D9D9; font-size:18px; text-align:center;\" b-pd4g01e59a>\r\n                            Пополнение\r\n                        </span>\r\n\r\n                        ");
-                    __builder3.OpenElement(62, "span");
-                    __builder3.AddAttribute(63, "style", "font-size:24px; font-weight:600; text-align:center;");
-                    __builder3.AddAttribute(64, "b-pd4g01e59a");
-                    __builder3.AddContent(65, data.FillAmountToDisplay);
-                    __builder3.CloseElement();
-                    __builder3.AddMarkupContent(66, "\r\n                        ");
-                    __builder3.AddMarkupContent(67, "<span style=\"color:#D9D9D9; font-size:18px; text-align:center;\" b-pd4g01e59a>\r\n                            Комиссия\r\n                        </span>\r\n                        ");
-                    __builder3.OpenElement(68, "span");
-                    __builder3.AddAttribute(69, "style", "font-size:20px; font-weight:500");
-                    __builder3.AddAttribute(70, "b-pd4g01e59a");
-                    __builder3.AddMarkupContent(71, "<span style=\"color:#D9D9D9\" b-pd4g01e59a>Up:</span> ");
-                    __builder3.AddContent(72, data.FillCommissionUpToDisplay);
-                    __builder3.CloseElement();
-                    __builder3.AddMarkupContent(73, "\r\n                        ");
-                    __builder3.OpenElement(74, "span");
-                    __builder3.AddAttribute(75, "style", "font-size:20px; font-weight:500");
-                    __builder3.AddAttribute(76, "b-pd4g01e59a");
-                    __builder3.AddMarkupContent(77, "<span style=\"color:#D9D9D9\" b-pd4g01e59a> Down:</span> ");
-                    __builder3.AddContent(78, data.FillCommissionDownToDisplay);
-                    __builder3.CloseElement();
-                    __builder3.CloseElement();
-                    __builder3.CloseElement();
+                    spinContent.OpenElement(31, "div");
+                    spinContent.AddAttribute(32, "style", "display: grid; grid-template-columns: 1fr 1fr; justify-content: center; align-items: center; gap: 10px;");
+                    spinContent.AddAttribute(33, "b-pd4g01e59a");
+                    spinContent.OpenElement(34, "div");
+                    spinContent.AddAttribute(35, "style", "display:flex; flex-direction:column; justify-content:center; border-radius:10px; padding:10px;");
+                    spinContent.AddAttribute(36, "class", "card-shadow");
+                    spinContent.AddAttribute(37, "b-pd4g01e59a");
+                    spinContent.AddMarkupContent(38, "<span style=\"color:#D9D9D9; font-size:18px; text-align:center;\" b-pd4g01e59a>\r\n                            Списания\r\n                        </span>\r\n\r\n                        ");
+                    spinContent.OpenElement(39, "span");
+                    spinContent.AddAttribute(40, "style", "font-size:24px; font-weight:600; text-align:center;");
+                    spinContent.AddAttribute(41, "b-pd4g01e59a");
+                    spinContent.AddContent(42, data.ChargeAmountToDisplay);
+                    spinContent.CloseElement();
+                    spinContent.AddMarkupContent(43, "\r\n\r\n                        ");
+                    spinContent.AddMarkupContent(44, "<span style=\"color:#D9D9D9; font-size:18px; text-align:center;\" b-pd4g01e59a>\r\n                            Комиссия\r\n                        </span>\r\n                        ");
+                    spinContent.OpenElement(45, "span");
+                    spinContent.AddAttribute(46, "style", "font-size:20px; font-weight:500");
+                    spinContent.AddAttribute(47, "b-pd4g01e59a");
+                    spinContent.AddMarkupContent(48, "<span style=\"color:#D9D9D9\" b-pd4g01e59a>Up:</span> ");
+                    spinContent.AddContent(49, data.ChargeCommissionUpToDisplay);
+                    spinContent.CloseElement();
+                    spinContent.AddMarkupContent(50, "\r\n                        ");
+                    spinContent.OpenElement(51, "span");
+                    spinContent.AddAttribute(52, "style", "font-size:20px; font-weight:500");
+                    spinContent.AddAttribute(53, "b-pd4g01e59a");
+                    spinContent.AddMarkupContent(54, "<span style=\"color:#D9D9D9\" b-pd4g01e59a> Down:</span>  ");
+                    spinContent.AddContent(55, data.ChargeCommissionDownToDisplay);
+                    spinContent.CloseElement();
+                    spinContent.CloseElement();
+                    spinContent.AddMarkupContent(56, "\r\n\r\n                    ");
+                    spinContent.OpenElement(57, "div");
+                    spinContent.AddAttribute(58, "style", "display:flex; flex-direction:column; justify-content:center; border-radius:10px; padding:10px;");
+                    spinContent.AddAttribute(59, "class", "card-shadow");
+                    spinContent.AddAttribute(60, "b-pd4g01e59a");
+                    spinContent.AddMarkupContent(61, "<span style=\"color:#D9D9D9; font-size:18px; text-align:center;\" b-pd4g01e59a>\r\n                            Пополнение\r\n                        </span>\r\n\r\n                        ");
+                    spinContent.OpenElement(62, "span");
+                    spinContent.AddAttribute(63, "style", "font-size:24px; font-weight:600; text-align:center;");
+                    spinContent.AddAttribute(64, "b-pd4g01e59a");
+                    spinContent.AddContent(65, data.FillAmountToDisplay);
+                    spinContent.CloseElement();
+                    spinContent.AddMarkupContent(66, "\r\n                        ");
+                    spinContent.AddMarkupContent(67, "<span style=\"color:#D9D9D9; font-size:18px; text-align:center;\" b-pd4g01e59a>\r\n                            Комиссия\r\n                        </span>\r\n                        ");
+                    spinContent.OpenElement(68, "span");
+                    spinContent.AddAttribute(69, "style", "font-size:20px; font-weight:500");
+                    spinContent.AddAttribute(70, "b-pd4g01e59a");
+                    spinContent.AddMarkupContent(71, "<span style=\"color:#D9D9D9\" b-pd4g01e59a>Up:</span> ");
+                    spinContent.AddContent(72, data.FillCommissionUpToDisplay);
+                    spinContent.CloseElement();
+                    spinContent.AddMarkupContent(73, "\r\n                        ");
+                    spinContent.OpenElement(74, "span");
+                    spinContent.AddAttribute(75, "style", "font-size:20px; font-weight:500");
+                    spinContent.AddAttribute(76, "b-pd4g01e59a");
+                    spinContent.AddMarkupContent(77, "<span style=\"color:#D9D9D9\" b-pd4g01e59a> Down:</span> ");
+                    spinContent.AddContent(78, data.FillCommissionDownToDisplay);
+                    spinContent.CloseElement();
+                    spinContent.CloseElement();
+                    spinContent.CloseElement();
                 }));
-                __builder2.CloseComponent();
-                __builder2.CloseElement();
-                __builder2.CloseElement();
+                content.CloseComponent();
+                content.CloseElement();
+                content.CloseElement();
             }));
-            __builder.CloseComponent();
+            builder.CloseComponent();
         }
         /// <summary>
         /// The picker defaults to the whole previous calendar month, so a Search made before any
