@@ -187,10 +187,9 @@ namespace ZenreZo.Client.Pages.MainAdminPages.ParksListPage.Components
                 // Otherwise its elements are passed on as they are, and they may be null.
                 var start = selectedRange != null && selectedRange.Length > 0 ? selectedRange[0] : lastMonthStartDate;
                 var end = selectedRange != null && selectedRange.Length > 0 ? selectedRange[1] : LastMonthEndDate;
-                var temp = await taxiParkService.GetDriverTransactions(TaxiPark?.Id ?? Guid.NewGuid(), start, end);
                 // data is replaced only after a successful call. On failure the previously shown
                 // totals stay in place.
-                data = temp;
+                data = await taxiParkService.GetDriverTransactions(TaxiPark?.Id ?? Guid.NewGuid(), start, end);
                 loading = false;
                 StateHasChanged();
             }

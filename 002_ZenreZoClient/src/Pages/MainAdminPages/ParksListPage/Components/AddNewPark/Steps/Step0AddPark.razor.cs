@@ -46,7 +46,6 @@ namespace ZenreZo.Client.Pages.MainAdminPages.ParksListPage.Components.AddNewPar
                
 
                 var createResult = await taxiParkService.CreateTaxiPark(CreateParkRequest);
-                var TaxiParkId = createResult.Data?.Id;
 
                 if (createResult.Success)
                 {
