@@ -71,7 +71,7 @@ namespace ZenreZo.Client.Pages.MainAdminPages.ParksListPage.Components
         [Inject] private NavigationManager navManager { get; set; }
         [Inject] private CookieService cookieService { get; set; }
         [Inject] private IMessageService message { get; set; }
-        [Inject] private TaxiParkService taxiPark { get; set; }
+        [Inject] private TaxiParkService taxiParkService { get; set; }
 
         #endregion
 
@@ -486,7 +486,7 @@ namespace ZenreZo.Client.Pages.MainAdminPages.ParksListPage.Components
                 // it runs.
                 _taxiParkToBeDeleted = Id;
                 _deleting = true;
-                var res = await taxiPark.DeleteTaxiPark(Id);
+                var res = await taxiParkService.DeleteTaxiPark(Id);
                 if (res.Success)
                 {
                     _deleteCofirmVisiblity = false;
@@ -608,7 +608,7 @@ namespace ZenreZo.Client.Pages.MainAdminPages.ParksListPage.Components
                 request.query = query;
                 #endregion
 
-                var data = await taxiPark.GetParkList(request);
+                var data = await taxiParkService.GetParkList(request);
                 if (!data.Success)
                 {
                     // On an unsuccessful reply Data, _total and the counts keep their previous
@@ -637,7 +637,7 @@ namespace ZenreZo.Client.Pages.MainAdminPages.ParksListPage.Components
 
 
 
-        private async Task ChangeState(Guid Id, bool activate)
+        private async Task ChangeState(Guid Id, bool isActive)
         {
             try
             {
@@ -645,10 +645,10 @@ namespace ZenreZo.Client.Pages.MainAdminPages.ParksListPage.Components
                 // Clearing the pending id first closes the open confirm before the request runs,
                 // whatever its outcome.
                 _disableTaxipark = Guid.Empty;
-                // activate carries the row's current IsActive, so the request and the local row
+                // isActive carries the row's current IsActive, so the request and the local row
                 // both get its negation. An active park (true) is sent false and is shown off
                 // after success.
-                var res = await taxiPark.ChangeStatus(new DisableEnableTaxiPark(Id, !activate));
+                var res = await taxiParkService.ChangeStatus(new DisableEnableTaxiPark(Id, !isActive));
                 if (res.Success)
                 {
                     _ = Task.Run(async () => { await message.Success("Успешно"); });
@@ -656,7 +656,7 @@ namespace ZenreZo.Client.Pages.MainAdminPages.ParksListPage.Components
                     // filters and search stay as they were. On failure the row keeps its old
                     // state.
                     if (Data?.TaxiParks != null && Data.TaxiParks.FirstOrDefault(w => w.Id == Id) != null)
-                        Data.TaxiParks.FirstOrDefault(w => w.Id == Id).IsActive = !activate;
+                        Data.TaxiParks.FirstOrDefault(w => w.Id == Id).IsActive = !isActive;
                 }
                 else
                 {
@@ -693,7 +693,7 @@ namespace ZenreZo.Client.Pages.MainAdminPages.ParksListPage.Components
                     try
                     {
 
-                        parkLogin = await this.taxiPark.GetToken(taxiPark.Domain ?? "");
+                        parkLogin = await this.taxiParkService.GetToken(taxiPark.Domain ?? "");
                     }
                     catch (Exception ex)
                     {
@@ -754,15 +754,15 @@ namespace ZenreZo.Client.Pages.MainAdminPages.ParksListPage.Components
             _pageIndex = 1;
             await GetParks(0, _pageSize, searchText);
         }
-        public async Task TabParkTypeChanged(ParkTypes status)
+        public async Task TabParkTypeChanged(ParkTypes parkType)
         {
              // OnlyTaxi has three states: null means every park, true means taxi parks only, false
              // means all other types.
-             if(status == ParkTypes.All)
+             if(parkType == ParkTypes.All)
             {
                 request.OnlyTaxi = null;
             }
-            else if (status==ParkTypes.Taxi)
+            else if (parkType==ParkTypes.Taxi)
             {
                 request.OnlyTaxi =true;
             }

@@ -28,7 +28,7 @@ public partial class _AddTaxiPark
 
     [Parameter] public bool Visisblity { get; set; }
     [Parameter] public EventCallback<bool> modalState { get; set; }
-    [Parameter] public EventCallback<(Guid id, bool isf)> NewTaxiPark { get; set; }
+    [Parameter] public EventCallback<(Guid id, bool setupFinished)> NewTaxiPark { get; set; }
     [Parameter] public bool isUpdate { get; set; }
     private Form<TaxiParkCreateModal> _form = new();
     private ConfigForm _formConfig = new();
@@ -83,7 +83,7 @@ public partial class _AddTaxiPark
                     CurrentStep = -1;
                     break;
                 case 0:
-                    await Step2(model.Name, model.Domain);
+                    await InitializeService(model.Name, model.Domain);
                     break;
                 case 1:
                     configModal = new();
