@@ -771,7 +771,7 @@ public class InfoPage : BaseRazorComponent
                     pageBuilder.OpenElement(469, "div");
                     pageBuilder.AddAttribute(470, "class", "mobile");
                     pageBuilder.OpenComponent<MyTab>(472);
-                    pageBuilder.AddAttribute(473, "ActiveTab", (object)activeFilter);
+                    pageBuilder.AddAttribute(473, "ActiveTab", activeFilter);
                     pageBuilder.AddAttribute(474, "ChangeTab", EventCallback.Factory.Create<object>(this, ActiveteTab));
                     pageBuilder.AddAttribute(475, "Rectangular", true);
                     pageBuilder.AddAttribute(476, "Style", "width:100%");
@@ -779,11 +779,11 @@ public class InfoPage : BaseRazorComponent
                     pageBuilder.AddAttribute(478, "MyTabItemm", (RenderFragment)(tabBuilder =>
                     {
                         tabBuilder.OpenComponent<MyTabItem>(479);
-                        tabBuilder.AddAttribute(480, "Tab", (object)AboutCompanyTabs.About);
+                        tabBuilder.AddAttribute(480, "Tab", AboutCompanyTabs.About);
                         tabBuilder.AddAttribute(481, "Style", "font-size:14px;");
                         tabBuilder.CloseComponent();
                         tabBuilder.OpenComponent<MyTabItem>(483);
-                        tabBuilder.AddAttribute(484, "Tab", (object)AboutCompanyTabs.Transaction);
+                        tabBuilder.AddAttribute(484, "Tab", AboutCompanyTabs.Transaction);
                         tabBuilder.AddAttribute(485, "Style", "font-size:14px;");
                         tabBuilder.CloseComponent();
                     }));

@@ -426,16 +426,16 @@ namespace ZenreZo.Client.Pages.MainAdminPages.ParkDriverStat
         private void AddStatsTab(RenderTreeBuilder builder)
         {
             builder.OpenComponent<MyTab>(0);
-            builder.AddAttribute(1, "ActiveTab", (object)activeFilter);
+            builder.AddAttribute(1, "ActiveTab", activeFilter);
             builder.AddAttribute(2, "ChangeTab", EventCallback.Factory.Create<object>(this, ActiveteTab));
             builder.AddAttribute(3, "Rectangular", true);
             builder.AddAttribute(4, "MyTabItemm", (RenderFragment)(tabs =>
             {
                 tabs.OpenComponent<MyTabItem>(0);
-                tabs.AddAttribute(1, "Tab", (object)StatsTab.Month);
+                tabs.AddAttribute(1, "Tab", StatsTab.Month);
                 tabs.CloseComponent();
                 tabs.OpenComponent<MyTabItem>(2);
-                tabs.AddAttribute(3, "Tab", (object)StatsTab.ParkDriverPriceStats);
+                tabs.AddAttribute(3, "Tab", StatsTab.ParkDriverPriceStats);
                 tabs.CloseComponent();
             }));
             builder.CloseComponent();

@@ -83,14 +83,14 @@ namespace ZenreZo.Client.Pages.MainAdminPages.ParksListPage.Components
             builder.OpenElement(0, "div");
             builder.AddAttribute(1, "class", "between-space-table");
             builder.OpenComponent<Table<GetTaxiParkItem>>(2);
-            builder.AddAttribute(3, "DataSource", (object)(IEnumerable<GetTaxiParkItem>)Data?.TaxiParks);
+            builder.AddAttribute(3, "DataSource", (IEnumerable<GetTaxiParkItem>)Data?.TaxiParks);
             builder.AddAttribute(4, "Loading", _loading);
             builder.AddAttribute(5, "Responsive", true);
-            builder.AddAttribute(6, "Total", (object)_total);
-            builder.AddAttribute(7, "PageIndex", (object)_pageIndex);
-            builder.AddAttribute(8, "PageSize", (object)_pageSize);
+            builder.AddAttribute(6, "Total", _total);
+            builder.AddAttribute(7, "PageIndex", _pageIndex);
+            builder.AddAttribute(8, "PageSize", _pageSize);
             builder.AddAttribute(9, "ScrollY", "55vh");
-            builder.AddAttribute(11, "Size", (object)TableSize.Small);
+            builder.AddAttribute(11, "Size", TableSize.Small);
             builder.AddAttribute(12, "OnPageSizeChange", EventCallback.Factory.Create<PaginationEventArgs>(this, PageChanged));
             builder.AddAttribute(13, "OnPageIndexChange", EventCallback.Factory.Create<PaginationEventArgs>(this, PageChanged));
             // Inactive parks get the back-red row class.
@@ -98,7 +98,7 @@ namespace ZenreZo.Client.Pages.MainAdminPages.ParksListPage.Components
             builder.AddAttribute(15, "ChildContent", new RenderFragment<GetTaxiParkItem>(context => columns =>
             {
                 columns.OpenComponent<PropertyColumn<GetTaxiParkItem, string>>(16);
-                columns.AddAttribute(17, "Property", (object)(Expression<Func<GetTaxiParkItem, string>>)(c => c.Name));
+                columns.AddAttribute(17, "Property", (Expression<Func<GetTaxiParkItem, string>>)(c => c.Name));
                 columns.AddAttribute(18, "Title", "Название таксопарка");
                 columns.AddAttribute(19, "ChildContent", new RenderFragment(cell =>
                 {
@@ -119,7 +119,7 @@ namespace ZenreZo.Client.Pages.MainAdminPages.ParksListPage.Components
                     RenderFragment balanceError = cell =>
                     {
                         cell.OpenComponent<Tooltip>(24);
-                        cell.AddAttribute(25, "Placement", (object)Placement.Bottom);
+                        cell.AddAttribute(25, "Placement", Placement.Bottom);
                         cell.AddAttribute(26, "Title", context?.Error?.errorMessage);
                         cell.AddAttribute(27, "Class", "max-width-limit");
                         cell.AddAttribute(28, "ChildContent", new RenderFragment(tooltip =>
@@ -134,20 +134,20 @@ namespace ZenreZo.Client.Pages.MainAdminPages.ParksListPage.Components
 
                     columns.OpenComponent<PropertyColumn<GetTaxiParkItem, decimal?>>(33);
                     columns.AddAttribute(34, "Title", "Баланс");
-                    columns.AddAttribute(35, "Property", (object)(Expression<Func<GetTaxiParkItem, decimal?>>)(c => c.Balance));
+                    columns.AddAttribute(35, "Property", (Expression<Func<GetTaxiParkItem, decimal?>>)(c => c.Balance));
                     columns.AddAttribute(36, "ChildContent", balanceError);
                     columns.CloseComponent();
 
                     columns.OpenComponent<PropertyColumn<GetTaxiParkItem, decimal?>>(37);
                     columns.AddAttribute(38, "Title", "Overdraft");
-                    columns.AddAttribute(39, "Property", (object)(Expression<Func<GetTaxiParkItem, decimal?>>)(c => c.OverDraft));
+                    columns.AddAttribute(39, "Property", (Expression<Func<GetTaxiParkItem, decimal?>>)(c => c.OverDraft));
                     columns.AddAttribute(40, "ChildContent", balanceError);
                     columns.CloseComponent();
                 }
                 else
                 {
                     columns.OpenComponent<PropertyColumn<GetTaxiParkItem, decimal?>>(41);
-                    columns.AddAttribute(42, "Property", (object)(Expression<Func<GetTaxiParkItem, decimal?>>)(c => c.Balance));
+                    columns.AddAttribute(42, "Property", (Expression<Func<GetTaxiParkItem, decimal?>>)(c => c.Balance));
                     columns.AddAttribute(43, "Title", "Баланс");
                     columns.AddAttribute(44, "ChildContent", new RenderFragment(cell =>
                     {
@@ -159,19 +159,19 @@ namespace ZenreZo.Client.Pages.MainAdminPages.ParksListPage.Components
                     columns.CloseComponent();
 
                     columns.OpenComponent<PropertyColumn<GetTaxiParkItem, decimal?>>(48);
-                    columns.AddAttribute(49, "Property", (object)(Expression<Func<GetTaxiParkItem, decimal?>>)(c => c.OverDraft));
+                    columns.AddAttribute(49, "Property", (Expression<Func<GetTaxiParkItem, decimal?>>)(c => c.OverDraft));
                     columns.AddAttribute(50, "Title", "Overdraft");
                     columns.AddAttribute(51, "ChildContent", new RenderFragment(cell => cell.AddContent(52, context.OverDraftToDisplay)));
                     columns.CloseComponent();
                 }
 
                 columns.OpenComponent<PropertyColumn<GetTaxiParkItem, string>>(53);
-                columns.AddAttribute(54, "Property", (object)(Expression<Func<GetTaxiParkItem, string>>)(c => c.Sender_account));
+                columns.AddAttribute(54, "Property", (Expression<Func<GetTaxiParkItem, string>>)(c => c.Sender_account));
                 columns.AddAttribute(55, "Title", "Счет отправителя");
                 columns.CloseComponent();
 
                 columns.OpenComponent<PropertyColumn<GetTaxiParkItem, decimal?>>(56);
-                columns.AddAttribute(57, "Property", (object)(Expression<Func<GetTaxiParkItem, decimal?>>)(c => c.Debt));
+                columns.AddAttribute(57, "Property", (Expression<Func<GetTaxiParkItem, decimal?>>)(c => c.Debt));
                 columns.AddAttribute(58, "Title", "Долг");
                 columns.AddAttribute(59, "ChildContent", new RenderFragment(cell =>
                 {
@@ -195,7 +195,7 @@ namespace ZenreZo.Client.Pages.MainAdminPages.ParksListPage.Components
                 columns.CloseComponent();
 
                 columns.OpenComponent<PropertyColumn<GetTaxiParkItem, decimal?>>(69);
-                columns.AddAttribute(70, "Property", (object)(Expression<Func<GetTaxiParkItem, decimal?>>)(c => c.Debt));
+                columns.AddAttribute(70, "Property", (Expression<Func<GetTaxiParkItem, decimal?>>)(c => c.Debt));
                 columns.AddAttribute(71, "Title", "Строка подключения");
                 columns.AddAttribute(72, "ChildContent", new RenderFragment(cell =>
                 {
@@ -206,7 +206,7 @@ namespace ZenreZo.Client.Pages.MainAdminPages.ParksListPage.Components
                 columns.CloseComponent();
 
                 columns.OpenComponent<PropertyColumn<GetTaxiParkItem, decimal?>>(75);
-                columns.AddAttribute(76, "Property", (object)(Expression<Func<GetTaxiParkItem, decimal?>>)(c => c.Debt));
+                columns.AddAttribute(76, "Property", (Expression<Func<GetTaxiParkItem, decimal?>>)(c => c.Debt));
                 columns.AddAttribute(77, "Title", "Дата добавления");
                 columns.AddAttribute(78, "ChildContent", new RenderFragment(cell =>
                 {
@@ -217,7 +217,7 @@ namespace ZenreZo.Client.Pages.MainAdminPages.ParksListPage.Components
                 columns.CloseComponent();
 
                 columns.OpenComponent<PropertyColumn<GetTaxiParkItem, decimal?>>(81);
-                columns.AddAttribute(82, "Property", (object)(Expression<Func<GetTaxiParkItem, decimal?>>)(c => c.Debt));
+                columns.AddAttribute(82, "Property", (Expression<Func<GetTaxiParkItem, decimal?>>)(c => c.Debt));
                 columns.AddAttribute(83, "Title", "Подписан");
                 columns.AddAttribute(84, "ChildContent", new RenderFragment(cell =>
                 {
@@ -234,19 +234,19 @@ namespace ZenreZo.Client.Pages.MainAdminPages.ParksListPage.Components
                 columns.CloseComponent();
 
                 columns.OpenComponent<PropertyColumn<GetTaxiParkItem, decimal?>>(88);
-                columns.AddAttribute(89, "Property", (object)(Expression<Func<GetTaxiParkItem, decimal?>>)(c => c.Debt));
+                columns.AddAttribute(89, "Property", (Expression<Func<GetTaxiParkItem, decimal?>>)(c => c.Debt));
                 columns.AddAttribute(90, "Title", "Действие");
                 columns.AddAttribute(91, "ChildContent", new RenderFragment(cell =>
                 {
                     cell.OpenComponent<DropdownButton>(92);
                     cell.AddAttribute(93, "Class", "btn-add");
                     cell.AddAttribute(94, "OverlayClassName", "card-shadow");
-                    cell.AddAttribute(95, "ButtonsClass", (object)(OneOf<string, (string, string)>)"btn-add");
+                    cell.AddAttribute(95, "ButtonsClass", (OneOf<string, (string, string)>)"btn-add");
                     cell.AddAttribute(96, "ChildContent", new RenderFragment(button => button.AddContent(97, "Действия")));
                     cell.AddAttribute(98, "Overlay", new RenderFragment(overlay =>
                     {
                         overlay.OpenComponent<Menu>(99);
-                        overlay.AddAttribute(100, "Mode", (object)MenuMode.Inline);
+                        overlay.AddAttribute(100, "Mode", MenuMode.Inline);
                         overlay.AddAttribute(101, "ChildContent", new RenderFragment(menu =>
                         {
                             // Delete is offered only to super admins.
@@ -256,7 +256,7 @@ namespace ZenreZo.Client.Pages.MainAdminPages.ParksListPage.Components
                                 menu.AddAttribute(103, "ChildContent", new RenderFragment(item =>
                                 {
                                     item.OpenComponent<Popconfirm>(104);
-                                    item.AddAttribute(105, "Placement", (object)Placement.Bottom);
+                                    item.AddAttribute(105, "Placement", Placement.Bottom);
                                     item.AddAttribute(106, "Title", "Вы уверены, что хотите удалить этот таксопарк?");
                                     item.AddAttribute(107, "Visible", _deleteCofirmVisiblity);
                                     item.AddAttribute(108, "OnConfirm", EventCallback.Factory.Create<MouseEventArgs>(this, () => Delete(context.Id)));
@@ -290,7 +290,7 @@ namespace ZenreZo.Client.Pages.MainAdminPages.ParksListPage.Components
                                 menu.AddAttribute(123, "ChildContent", new RenderFragment(item =>
                                 {
                                     item.OpenComponent<Popconfirm>(124);
-                                    item.AddAttribute(125, "Placement", (object)Placement.Bottom);
+                                    item.AddAttribute(125, "Placement", Placement.Bottom);
                                     item.AddAttribute(126, "Title", context.Status == TaxiParkStatus.Active ? "Вы хотите отключить?" : "Вы хотите включить?");
                                     // Only the row whose id matches _disableTaxipark shows its
                                     // confirm, so one id field serves every row; Guid.Empty means
@@ -430,9 +430,9 @@ namespace ZenreZo.Client.Pages.MainAdminPages.ParksListPage.Components
             {
                 pager.OpenComponent<Pagination>(205);
                 pager.AddAttribute(206, "Class", context.Item4 + " my-custom-pagination");
-                pager.AddAttribute(207, "Total", (object)context.Item3);
-                pager.AddAttribute(208, "PageSize", (object)context.Item1);
-                pager.AddAttribute(209, "Current", (object)context.Item2);
+                pager.AddAttribute(207, "Total", context.Item3);
+                pager.AddAttribute(208, "PageSize", context.Item1);
+                pager.AddAttribute(209, "Current", context.Item2);
                 pager.AddAttribute(210, "OnChange", EventCallback.Factory.Create<PaginationEventArgs>(this, context.Item5));
                 pager.CloseComponent();
             }));

@@ -34,15 +34,15 @@ namespace ZenreZo.Client.Pages.MainAdminPages.ParksListPage.Components
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
             builder.OpenComponent<AntDesign.Modal>(0);
-            builder.AddAttribute(1, "Title", (object)(Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(this.Title)));
-            builder.AddAttribute(2, "Visible", (object)(Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(this.Visible)));
+            builder.AddAttribute(1, "Title", this.Title);
+            builder.AddAttribute(2, "Visible", this.Visible);
             // OnOk and OnCancel both go to HandleOk, so the OK button, the cancel button and the
             // close icon all just hide the dialog.
-            builder.AddAttribute(3, "OnOk", (object)(Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, new System.Action(this.HandleOk)))));
-            builder.AddAttribute(4, "OnCancel", (object)(Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, new System.Action(this.HandleOk)))));
-            builder.AddAttribute(5, "MaxBodyHeight", (object)(Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck("70vh")));
+            builder.AddAttribute(3, "OnOk", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, new System.Action(this.HandleOk)));
+            builder.AddAttribute(4, "OnCancel", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, new System.Action(this.HandleOk)));
+            builder.AddAttribute(5, "MaxBodyHeight", "70vh");
             builder.AddAttribute(6, "BodyStyle", "padding:0px;");
-            builder.AddAttribute(7, "Closable", (object)(Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(true)));
+            builder.AddAttribute(7, "Closable", true);
             builder.AddAttribute(8, "ChildContent", (RenderFragment)((content) =>
             {
                 content.OpenElement(9, "div");
@@ -58,21 +58,21 @@ namespace ZenreZo.Client.Pages.MainAdminPages.ParksListPage.Components
                 // OnOk, ValueChanged and OnChange all rerun Search for the stored fleet. A single
                 // range change can therefore start more than one request.
                 content.OpenComponent<AntDesign.RangePicker<DateTime?[]?>>(17);
-                content.AddAttribute(18, "Value", (object)(Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(this.selectedRange)));
-                content.AddAttribute(19, "DefaultPickerValue", (object)(Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(this.selectedRange)));
-                content.AddAttribute(20, "OnOk", (object)(Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(Microsoft.AspNetCore.Components.EventCallback.Factory.Create((object)this, new System.Func<object, System.Threading.Tasks.Task>((e) =>
+                content.AddAttribute(18, "Value", this.selectedRange);
+                content.AddAttribute(19, "DefaultPickerValue", this.selectedRange);
+                content.AddAttribute(20, "OnOk", Microsoft.AspNetCore.Components.EventCallback.Factory.Create(this, new System.Func<object, System.Threading.Tasks.Task>((e) =>
                {
                    return this.Search(TaxiPark);
-               })))));
-                content.AddAttribute(21, "ValueChanged", (object)(Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<DateTime?[]?>(this, new System.Func<DateTime?[]?, System.Threading.Tasks.Task>((e) =>
+               })));
+                content.AddAttribute(21, "ValueChanged", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<DateTime?[]?>(this, new System.Func<DateTime?[]?, System.Threading.Tasks.Task>((e) =>
                {
                    this.selectedRange = e;
                    return this.Search(TaxiPark);
-               })))));
-                content.AddAttribute(22, "OnChange", (object)(Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<AntDesign.DateRangeChangedEventArgs>(((object)this), new System.Func<AntDesign.DateRangeChangedEventArgs, System.Threading.Tasks.Task>((e) =>
+               })));
+                content.AddAttribute(22, "OnChange", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<AntDesign.DateRangeChangedEventArgs>(this, new System.Func<AntDesign.DateRangeChangedEventArgs, System.Threading.Tasks.Task>((e) =>
                 {
                     return this.Search(this.TaxiPark);
-                })))));
+                })));
                 content.CloseComponent();
                 content.CloseElement();
                 content.AddMarkupContent(23, "\r\n        ");
@@ -81,7 +81,7 @@ namespace ZenreZo.Client.Pages.MainAdminPages.ParksListPage.Components
                 content.AddAttribute(26, "b-pd4g01e59a");
                 content.OpenComponent<AntDesign.Spin>(27);
                 // While loading is true, the spinner covers both cards with the "Загрузка..." tip.
-                content.AddAttribute(28, "Spinning", (object)(Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(this.loading)));
+                content.AddAttribute(28, "Spinning", this.loading);
                 content.AddAttribute(29, "Tip", "Загрузка...");
                 content.AddAttribute(30, "ChildContent", (RenderFragment)((spinContent) =>
                 {
