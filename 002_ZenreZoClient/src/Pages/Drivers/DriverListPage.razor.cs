@@ -53,7 +53,7 @@ namespace ZenreZo.Client.Pages.Drivers
         protected override void BuildRenderTree(RenderTreeBuilder __builder)
         {
             __builder.OpenComponent<RoleDirector>(0);
-            __builder.AddAttribute(1, "Role", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::ZenreZo.Library.Enums.RoleEnums>(RoleEnums.driver));
+            __builder.AddAttribute(1, "Role", RoleEnums.driver);
             __builder.AddAttribute(2, "Page", (global::Microsoft.AspNetCore.Components.RenderFragment)((__builder2) => {
                 // Nothing inside the role wrapper renders until userData is available, because the
                 // columns and filters below read its settings.
@@ -63,24 +63,24 @@ namespace ZenreZo.Client.Pages.Drivers
                     __builder2.AddAttribute(4, "class", "tab-wrapper");
                     __builder2.AddAttribute(5, "b-dtgbk1zmgo");
                     __builder2.OpenComponent<global::ZenreZo.Client.Components.Tab.MyTab>(6);
-                    __builder2.AddAttribute(7, "ActiveTab", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<object>(activeTab));
-                    __builder2.AddAttribute(8, "ChangeTab", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::Microsoft.AspNetCore.Components.EventCallback<object>>(global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<object>(this, ActiveteTab)));
+                    __builder2.AddAttribute(7, "ActiveTab", activeTab);
+                    __builder2.AddAttribute(8, "ChangeTab", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<object>(this, ActiveteTab));
                     __builder2.AddAttribute(9, "Rectangular", true);
                     __builder2.AddAttribute(10, "WrapperClass", "my-custom-mobile-tab");
                     __builder2.AddAttribute(11, "Style", "width:100%;");
                     __builder2.AddAttribute(12, "MyTabItemm", (global::Microsoft.AspNetCore.Components.RenderFragment)((__builder3) => {
                         __builder3.OpenComponent<global::ZenreZo.Client.Components.Tab.MyTabItem>(13);
-                        __builder3.AddAttribute(14, "Tab", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<object>(DriversTabs.BotDriver));
+                        __builder3.AddAttribute(14, "Tab", DriversTabs.BotDriver);
                         __builder3.AddAttribute(15, "Style", "font-size:14px;");
                         __builder3.CloseComponent();
                         __builder3.AddMarkupContent(16, "\r\n                         ");
                         __builder3.OpenComponent<global::ZenreZo.Client.Components.Tab.MyTabItem>(17);
-                        __builder3.AddAttribute(18, "Tab", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<object>(DriversTabs.NoBot));
+                        __builder3.AddAttribute(18, "Tab", DriversTabs.NoBot);
                         __builder3.AddAttribute(19, "Style", "font-size:14px;");
                         __builder3.CloseComponent();
                         __builder3.AddMarkupContent(20, "\r\n                         ");
                         __builder3.OpenComponent<global::ZenreZo.Client.Components.Tab.MyTabItem>(21);
-                        __builder3.AddAttribute(22, "Tab", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<object>(DriversTabs.InActive));
+                        __builder3.AddAttribute(22, "Tab", DriversTabs.InActive);
                         __builder3.AddAttribute(23, "Style", "font-size:14px;");
                         __builder3.CloseComponent();
                     }
@@ -96,10 +96,10 @@ namespace ZenreZo.Client.Pages.Drivers
                         __builder2.AddAttribute(27, "b-dtgbk1zmgo");
                         __builder2.AddMarkupContent(28, "<div b-dtgbk1zmgo>Не активен до : </div>\r\n                        ");
                         __builder2.OpenComponent<global::AntDesign.DatePicker<global::System.DateTime>>(29);
-                        __builder2.AddAttribute(30, "Value", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::System.DateTime>(activeUntil));
-                        __builder2.AddAttribute(31, "ValueChanged", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::Microsoft.AspNetCore.Components.EventCallback<global::System.DateTime>>(global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::System.DateTime>(this, ActiveDateChanged)));
+                        __builder2.AddAttribute(30, "Value", activeUntil);
+                        __builder2.AddAttribute(31, "ValueChanged", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::System.DateTime>(this, ActiveDateChanged));
                         __builder2.AddAttribute(32, "Style", "box-shadow: 0px 0px 10px 0px #0000001A; border-radius:10px; height:42px");
-                        __builder2.AddAttribute(33, "AllowClear", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(false));
+                        __builder2.AddAttribute(33, "AllowClear", false);
                         __builder2.CloseComponent();
                         __builder2.CloseElement();
                     }
@@ -216,7 +216,7 @@ namespace ZenreZo.Client.Pages.Drivers
                                 __builder4.AddAttribute(96, "class", "d-flex align-items-center");
                                 __builder4.AddAttribute(97, "b-dtgbk1zmgo");
                                 __builder4.OpenComponent<global::ZenreZo.Client.Components.SearchControl>(98);
-                                __builder4.AddAttribute(99, "Value", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(searchTextValue));
+                                __builder4.AddAttribute(99, "Value", searchTextValue);
                                 __builder4.AddAttribute(100, "OnSearch", (Action<string>)OnSearch);
                                 __builder4.AddAttribute(101, "WrapperStyle", "max-width:220px");
                                 __builder4.CloseComponent();
@@ -231,18 +231,18 @@ namespace ZenreZo.Client.Pages.Drivers
                         __builder2.AddAttribute(103, "class", "between-space-table");
                         __builder2.AddAttribute(104, "b-dtgbk1zmgo");
                         __builder2.OpenComponent<global::AntDesign.Table<global::ZenreZo.Library.Models.ApiModels.Drivers.DriverInfoModel>>(105);
-                        __builder2.AddAttribute(106, "DataSource", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::System.Collections.Generic.IEnumerable<global::ZenreZo.Library.Models.ApiModels.Drivers.DriverInfoModel>>(items));
+                        __builder2.AddAttribute(106, "DataSource", items);
                         __builder2.AddAttribute(107, "Responsive", true);
-                        __builder2.AddAttribute(108, "Loading", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(_loading));
-                        __builder2.AddAttribute(109, "Size", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::AntDesign.TableSize>(TableSize.Small));
+                        __builder2.AddAttribute(108, "Loading", _loading);
+                        __builder2.AddAttribute(109, "Size", TableSize.Small);
                         // The table only renders the rows it is given, and Total drives the page
                         // count. Each page change reloads from the server.
-                        __builder2.AddAttribute(110, "Total", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<int>(_total));
-                        __builder2.AddAttribute(111, "PageSize", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<int>(_pageSize));
-                        __builder2.AddAttribute(112, "PageIndex", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<int>(_pageIndex));
+                        __builder2.AddAttribute(110, "Total", _total);
+                        __builder2.AddAttribute(111, "PageSize", _pageSize);
+                        __builder2.AddAttribute(112, "PageIndex", _pageIndex);
                         // Page index and page size changes go to the same handler.
-                        __builder2.AddAttribute(113, "OnPageIndexChange", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::Microsoft.AspNetCore.Components.EventCallback<global::AntDesign.PaginationEventArgs>>(global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::AntDesign.PaginationEventArgs>(this, PageIndexChanged)));
-                        __builder2.AddAttribute(114, "OnPageSizeChange", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::Microsoft.AspNetCore.Components.EventCallback<global::AntDesign.PaginationEventArgs>>(global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::AntDesign.PaginationEventArgs>(this, PageIndexChanged)));
+                        __builder2.AddAttribute(113, "OnPageIndexChange", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::AntDesign.PaginationEventArgs>(this, PageIndexChanged));
+                        __builder2.AddAttribute(114, "OnPageSizeChange", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::AntDesign.PaginationEventArgs>(this, PageIndexChanged));
                         __builder2.AddAttribute(115, "ChildContent", (global::Microsoft.AspNetCore.Components.RenderFragment<global::ZenreZo.Library.Models.ApiModels.Drivers.DriverInfoModel>)((context) => (__builder3) => {
                             __builder3.OpenComponent<PropertyColumn<DriverInfoModel, int>>(116);
                             __builder3.AddAttribute(117, "Property", (Expression<Func<DriverInfoModel, int>>)(c => c.Number));
@@ -274,14 +274,14 @@ namespace ZenreZo.Client.Pages.Drivers
                                     if (context.SelfEmployment == true)
                                     {
                                         __builder4.OpenComponent<global::AntDesign.Tooltip>(134);
-                                        __builder4.AddAttribute(135, "Placement", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::AntDesign.Placement>(AntDesign.Placement.Top));
+                                        __builder4.AddAttribute(135, "Placement", AntDesign.Placement.Top);
                                         __builder4.AddAttribute(136, "Title", "Самозанят");
                                         __builder4.AddAttribute(137, "ChildContent", (global::Microsoft.AspNetCore.Components.RenderFragment)((__builder5) => {
                                             __builder5.OpenElement(138, "div");
                                             __builder5.AddAttribute(139, "style", "margin-left:6px;");
                                             __builder5.AddAttribute(140, "b-dtgbk1zmgo");
                                             __builder5.OpenComponent<global::ZenreZo.Client.Components.Icons.IconSelfEmployment>(141);
-                                            __builder5.AddAttribute(142, "Driver", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::ZenreZo.Library.Models.ApiModels.Drivers.DriverInfoModel>(context));
+                                            __builder5.AddAttribute(142, "Driver", context);
                                             __builder5.CloseComponent();
                                             __builder5.CloseElement();
                                         }
@@ -293,7 +293,7 @@ namespace ZenreZo.Client.Pages.Drivers
                                         if (!string.IsNullOrEmpty(context.Pinfl))
                                         {
                                             __builder4.OpenComponent<global::AntDesign.Tooltip>(143);
-                                            __builder4.AddAttribute(144, "Placement", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::AntDesign.Placement>(AntDesign.Placement.Top));
+                                            __builder4.AddAttribute(144, "Placement", AntDesign.Placement.Top);
                                             __builder4.AddAttribute(145, "Title", "Не самозанят");
                                             __builder4.AddAttribute(146, "ChildContent", (global::Microsoft.AspNetCore.Components.RenderFragment)((__builder5) => {
                                                 __builder5.OpenElement(147, "div");
@@ -301,7 +301,7 @@ namespace ZenreZo.Client.Pages.Drivers
                                                 __builder5.AddAttribute(149, "b-dtgbk1zmgo");
                                                 __builder5.OpenComponent<global::ZenreZo.Client.Components.Icons.IconSelfEmployment>(150);
                                                 __builder5.AddAttribute(151, "FillColor", "#FF0000");
-                                                __builder5.AddAttribute(152, "Driver", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::ZenreZo.Library.Models.ApiModels.Drivers.DriverInfoModel>(context));
+                                                __builder5.AddAttribute(152, "Driver", context);
                                                 __builder5.CloseComponent();
                                                 __builder5.CloseElement();
                                             }
@@ -313,14 +313,14 @@ namespace ZenreZo.Client.Pages.Drivers
                                 if (context.IsCommitent)
                                 {
                                     __builder4.OpenComponent<global::AntDesign.Tooltip>(153);
-                                    __builder4.AddAttribute(154, "Placement", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::AntDesign.Placement>(AntDesign.Placement.Top));
+                                    __builder4.AddAttribute(154, "Placement", AntDesign.Placement.Top);
                                     __builder4.AddAttribute(155, "Title", "Комитент");
                                     __builder4.AddAttribute(156, "ChildContent", (global::Microsoft.AspNetCore.Components.RenderFragment)((__builder5) => {
                                         __builder5.OpenElement(157, "div");
                                         __builder5.AddAttribute(158, "style", "margin-left:6px;");
                                         __builder5.AddAttribute(159, "b-dtgbk1zmgo");
                                         __builder5.OpenComponent<global::ZenreZo.Client.Components.Icons.IconCommitent>(160);
-                                        __builder5.AddAttribute(161, "Driver", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::ZenreZo.Library.Models.ApiModels.Drivers.DriverInfoModel>(context));
+                                        __builder5.AddAttribute(161, "Driver", context);
                                         __builder5.CloseComponent();
                                         __builder5.CloseElement();
                                     }
@@ -474,11 +474,11 @@ namespace ZenreZo.Client.Pages.Drivers
                         // adds its own style class.
                         __builder2.AddAttribute(235, "PaginationTemplate", (global::Microsoft.AspNetCore.Components.RenderFragment<(int pageSize, int current, int total, string className, global::Microsoft.AspNetCore.Components.EventCallback<AntDesign.PaginationEventArgs> onChange)>)((context) => (__builder3) => {
                             __builder3.OpenComponent<global::AntDesign.Pagination>(236);
-                            __builder3.AddAttribute(237, "Class", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(context.className + " my-custom-pagination"));
-                            __builder3.AddAttribute(238, "Total", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<int>(context.total));
-                            __builder3.AddAttribute(239, "PageSize", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<int>(context.pageSize));
-                            __builder3.AddAttribute(240, "Current", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<int>(context.current));
-                            __builder3.AddAttribute(241, "OnChange", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::Microsoft.AspNetCore.Components.EventCallback<global::AntDesign.PaginationEventArgs>>(global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::AntDesign.PaginationEventArgs>(this, context.onChange)));
+                            __builder3.AddAttribute(237, "Class", context.className + " my-custom-pagination");
+                            __builder3.AddAttribute(238, "Total", context.total);
+                            __builder3.AddAttribute(239, "PageSize", context.pageSize);
+                            __builder3.AddAttribute(240, "Current", context.current);
+                            __builder3.AddAttribute(241, "OnChange", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::AntDesign.PaginationEventArgs>(this, context.onChange));
                             __builder3.CloseComponent();
                         }
                         ));
@@ -490,7 +490,7 @@ namespace ZenreZo.Client.Pages.Drivers
                         // The reference is kept so date changes can be pushed to the inactive list
                         // directly.
                         __builder2.OpenComponent<global::ZenreZo.Client.Pages.Drivers.InActiveDriversListPage>(242);
-                        __builder2.AddAttribute(243, "ActiveUntil", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::System.DateTime>(activeUntil));
+                        __builder2.AddAttribute(243, "ActiveUntil", activeUntil);
                         __builder2.AddComponentReferenceCapture(244, (__value) => {
                             inActiveDriversListPage = (global::ZenreZo.Client.Pages.Drivers.InActiveDriversListPage)__value;
                         }
