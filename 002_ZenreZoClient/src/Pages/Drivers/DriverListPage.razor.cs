@@ -54,7 +54,7 @@ namespace ZenreZo.Client.Pages.Drivers
         {
             __builder.OpenComponent<RoleDirector>(0);
             __builder.AddAttribute(1, "Role", RoleEnums.driver);
-            __builder.AddAttribute(2, "Page", (global::Microsoft.AspNetCore.Components.RenderFragment)((__builder2) => {
+            __builder.AddAttribute(2, "Page", (RenderFragment)((__builder2) => {
                 // Nothing inside the role wrapper renders until userData is available, because the
                 // columns and filters below read its settings.
                 if (userData != null)
@@ -62,24 +62,24 @@ namespace ZenreZo.Client.Pages.Drivers
                     __builder2.OpenElement(3, "div");
                     __builder2.AddAttribute(4, "class", "tab-wrapper");
                     __builder2.AddAttribute(5, "b-dtgbk1zmgo");
-                    __builder2.OpenComponent<global::ZenreZo.Client.Components.Tab.MyTab>(6);
+                    __builder2.OpenComponent<MyTab>(6);
                     __builder2.AddAttribute(7, "ActiveTab", activeTab);
-                    __builder2.AddAttribute(8, "ChangeTab", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<object>(this, ActiveteTab));
+                    __builder2.AddAttribute(8, "ChangeTab", EventCallback.Factory.Create<object>(this, ActiveteTab));
                     __builder2.AddAttribute(9, "Rectangular", true);
                     __builder2.AddAttribute(10, "WrapperClass", "my-custom-mobile-tab");
                     __builder2.AddAttribute(11, "Style", "width:100%;");
-                    __builder2.AddAttribute(12, "MyTabItemm", (global::Microsoft.AspNetCore.Components.RenderFragment)((__builder3) => {
-                        __builder3.OpenComponent<global::ZenreZo.Client.Components.Tab.MyTabItem>(13);
+                    __builder2.AddAttribute(12, "MyTabItemm", (RenderFragment)((__builder3) => {
+                        __builder3.OpenComponent<MyTabItem>(13);
                         __builder3.AddAttribute(14, "Tab", DriversTabs.BotDriver);
                         __builder3.AddAttribute(15, "Style", "font-size:14px;");
                         __builder3.CloseComponent();
                         __builder3.AddMarkupContent(16, "\r\n                         ");
-                        __builder3.OpenComponent<global::ZenreZo.Client.Components.Tab.MyTabItem>(17);
+                        __builder3.OpenComponent<MyTabItem>(17);
                         __builder3.AddAttribute(18, "Tab", DriversTabs.NoBot);
                         __builder3.AddAttribute(19, "Style", "font-size:14px;");
                         __builder3.CloseComponent();
                         __builder3.AddMarkupContent(20, "\r\n                         ");
-                        __builder3.OpenComponent<global::ZenreZo.Client.Components.Tab.MyTabItem>(21);
+                        __builder3.OpenComponent<MyTabItem>(21);
                         __builder3.AddAttribute(22, "Tab", DriversTabs.InActive);
                         __builder3.AddAttribute(23, "Style", "font-size:14px;");
                         __builder3.CloseComponent();
@@ -95,9 +95,9 @@ namespace ZenreZo.Client.Pages.Drivers
                         __builder2.AddAttribute(26, "style", "flex-direction:row; align-items:center;");
                         __builder2.AddAttribute(27, "b-dtgbk1zmgo");
                         __builder2.AddMarkupContent(28, "<div b-dtgbk1zmgo>Не активен до : </div>\r\n                        ");
-                        __builder2.OpenComponent<global::AntDesign.DatePicker<global::System.DateTime>>(29);
+                        __builder2.OpenComponent<DatePicker<DateTime>>(29);
                         __builder2.AddAttribute(30, "Value", activeUntil);
-                        __builder2.AddAttribute(31, "ValueChanged", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::System.DateTime>(this, ActiveDateChanged));
+                        __builder2.AddAttribute(31, "ValueChanged", EventCallback.Factory.Create<DateTime>(this, ActiveDateChanged));
                         __builder2.AddAttribute(32, "Style", "box-shadow: 0px 0px 10px 0px #0000001A; border-radius:10px; height:42px");
                         __builder2.AddAttribute(33, "AllowClear", false);
                         __builder2.CloseComponent();
@@ -113,12 +113,12 @@ namespace ZenreZo.Client.Pages.Drivers
                     // components with their own data loading.
                     if (activeTab == DriversTabs.BotDriver)
                     {
-                        __builder2.OpenComponent<global::AntDesign.Space>(39);
+                        __builder2.OpenComponent<Space>(39);
                         __builder2.AddAttribute(40, "Class", "main-space space-class");
                         __builder2.AddAttribute(41, "Style", "gap:10px;");
-                        __builder2.AddAttribute(42, "ChildContent", (global::Microsoft.AspNetCore.Components.RenderFragment)((__builder3) => {
-                            __builder3.OpenComponent<global::AntDesign.SpaceItem>(43);
-                            __builder3.AddAttribute(44, "ChildContent", (global::Microsoft.AspNetCore.Components.RenderFragment)((__builder4) => {
+                        __builder2.AddAttribute(42, "ChildContent", (RenderFragment)((__builder3) => {
+                            __builder3.OpenComponent<SpaceItem>(43);
+                            __builder3.AddAttribute(44, "ChildContent", (RenderFragment)((__builder4) => {
                                 // Shows the filtered total from the last load against the
                                 // fleet-wide count.
                                 __builder4.AddContent(45, _total);
@@ -128,10 +128,10 @@ namespace ZenreZo.Client.Pages.Drivers
                             ));
                             __builder3.CloseComponent();
                             __builder3.AddMarkupContent(48, "\r\n                        ");
-                            __builder3.OpenComponent<global::AntDesign.SpaceItem>(49);
+                            __builder3.OpenComponent<SpaceItem>(49);
                             __builder3.AddAttribute(50, "Class", "space-item-class");
                             __builder3.AddAttribute(51, "Style", "gap:20px; flex-flow:wrap;");
-                            __builder3.AddAttribute(52, "ChildContent", (global::Microsoft.AspNetCore.Components.RenderFragment)((__builder4) => {
+                            __builder3.AddAttribute(52, "ChildContent", (RenderFragment)((__builder4) => {
                                 // The three tax-status filters appear only when the user's
                                 // settings grant self-employment access. The search box is shown
                                 // either way.
@@ -140,18 +140,18 @@ namespace ZenreZo.Client.Pages.Drivers
                                     __builder4.OpenElement(53, "div");
                                     __builder4.AddAttribute(54, "class", "d-flex align-items-center");
                                     __builder4.AddAttribute(55, "style", "gap:4px;");
-                                    __builder4.AddAttribute(56, "onclick", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, () => {withoutSelfEmployment();}));
+                                    __builder4.AddAttribute(56, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => {withoutSelfEmployment();}));
                                     __builder4.AddAttribute(57, "b-dtgbk1zmgo");
                                     // The filled check shows only for an explicit false. Null
                                     // shows the empty check on both options.
                                     if (withEmployment != null && withEmployment == false)
                                     {
-                                        __builder4.OpenComponent<global::ZenreZo.Client.Components.Icons.IconCheckFilled>(58);
+                                        __builder4.OpenComponent<IconCheckFilled>(58);
                                         __builder4.CloseComponent();
                                     }
                                     else
                                     {
-                                        __builder4.OpenComponent<global::ZenreZo.Client.Components.Icons.IconCheck>(59);
+                                        __builder4.OpenComponent<IconCheck>(59);
                                         __builder4.CloseComponent();
                                     }
                                     __builder4.OpenElement(60, "div");
@@ -166,16 +166,16 @@ namespace ZenreZo.Client.Pages.Drivers
                                     __builder4.OpenElement(67, "div");
                                     __builder4.AddAttribute(68, "class", "d-flex align-items-center");
                                     __builder4.AddAttribute(69, "style", "gap:4px;");
-                                    __builder4.AddAttribute(70, "onclick", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, () => {withSelfEmployment();}));
+                                    __builder4.AddAttribute(70, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => {withSelfEmployment();}));
                                     __builder4.AddAttribute(71, "b-dtgbk1zmgo");
                                     if (withEmployment != null && withEmployment == true)
                                     {
-                                        __builder4.OpenComponent<global::ZenreZo.Client.Components.Icons.IconCheckFilled>(72);
+                                        __builder4.OpenComponent<IconCheckFilled>(72);
                                         __builder4.CloseComponent();
                                     }
                                     else
                                     {
-                                        __builder4.OpenComponent<global::ZenreZo.Client.Components.Icons.IconCheck>(73);
+                                        __builder4.OpenComponent<IconCheck>(73);
                                         __builder4.CloseComponent();
                                     }
                                     __builder4.OpenElement(74, "div");
@@ -190,16 +190,16 @@ namespace ZenreZo.Client.Pages.Drivers
                                     __builder4.OpenElement(81, "div");
                                     __builder4.AddAttribute(82, "class", "d-flex align-items-center");
                                     __builder4.AddAttribute(83, "style", "gap:4px;");
-                                    __builder4.AddAttribute(84, "onclick", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, () => {withSelfCommitment();}));
+                                    __builder4.AddAttribute(84, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => {withSelfCommitment();}));
                                     __builder4.AddAttribute(85, "b-dtgbk1zmgo");
                                     if (withCommitent)
                                     {
-                                        __builder4.OpenComponent<global::ZenreZo.Client.Components.Icons.IconCheckFilled>(86);
+                                        __builder4.OpenComponent<IconCheckFilled>(86);
                                         __builder4.CloseComponent();
                                     }
                                     else
                                     {
-                                        __builder4.OpenComponent<global::ZenreZo.Client.Components.Icons.IconCheck>(87);
+                                        __builder4.OpenComponent<IconCheck>(87);
                                         __builder4.CloseComponent();
                                     }
                                     __builder4.OpenElement(88, "div");
@@ -215,7 +215,7 @@ namespace ZenreZo.Client.Pages.Drivers
                                 __builder4.OpenElement(95, "div");
                                 __builder4.AddAttribute(96, "class", "d-flex align-items-center");
                                 __builder4.AddAttribute(97, "b-dtgbk1zmgo");
-                                __builder4.OpenComponent<global::ZenreZo.Client.Components.SearchControl>(98);
+                                __builder4.OpenComponent<SearchControl>(98);
                                 __builder4.AddAttribute(99, "Value", searchTextValue);
                                 __builder4.AddAttribute(100, "OnSearch", (Action<string>)OnSearch);
                                 __builder4.AddAttribute(101, "WrapperStyle", "max-width:220px");
@@ -230,7 +230,7 @@ namespace ZenreZo.Client.Pages.Drivers
                         __builder2.OpenElement(102, "div");
                         __builder2.AddAttribute(103, "class", "between-space-table");
                         __builder2.AddAttribute(104, "b-dtgbk1zmgo");
-                        __builder2.OpenComponent<global::AntDesign.Table<global::ZenreZo.Library.Models.ApiModels.Drivers.DriverInfoModel>>(105);
+                        __builder2.OpenComponent<Table<DriverInfoModel>>(105);
                         __builder2.AddAttribute(106, "DataSource", items);
                         __builder2.AddAttribute(107, "Responsive", true);
                         __builder2.AddAttribute(108, "Loading", _loading);
@@ -241,9 +241,9 @@ namespace ZenreZo.Client.Pages.Drivers
                         __builder2.AddAttribute(111, "PageSize", _pageSize);
                         __builder2.AddAttribute(112, "PageIndex", _pageIndex);
                         // Page index and page size changes go to the same handler.
-                        __builder2.AddAttribute(113, "OnPageIndexChange", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::AntDesign.PaginationEventArgs>(this, PageIndexChanged));
-                        __builder2.AddAttribute(114, "OnPageSizeChange", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::AntDesign.PaginationEventArgs>(this, PageIndexChanged));
-                        __builder2.AddAttribute(115, "ChildContent", (global::Microsoft.AspNetCore.Components.RenderFragment<global::ZenreZo.Library.Models.ApiModels.Drivers.DriverInfoModel>)((context) => (__builder3) => {
+                        __builder2.AddAttribute(113, "OnPageIndexChange", EventCallback.Factory.Create<PaginationEventArgs>(this, PageIndexChanged));
+                        __builder2.AddAttribute(114, "OnPageSizeChange", EventCallback.Factory.Create<PaginationEventArgs>(this, PageIndexChanged));
+                        __builder2.AddAttribute(115, "ChildContent", (RenderFragment<DriverInfoModel>)((context) => (__builder3) => {
                             __builder3.OpenComponent<PropertyColumn<DriverInfoModel, int>>(116);
                             __builder3.AddAttribute(117, "Property", (Expression<Func<DriverInfoModel, int>>)(c => c.Number));
                             __builder3.AddAttribute(118, "Title", "№");
@@ -273,14 +273,14 @@ namespace ZenreZo.Client.Pages.Drivers
                                 {
                                     if (context.SelfEmployment == true)
                                     {
-                                        __builder4.OpenComponent<global::AntDesign.Tooltip>(134);
-                                        __builder4.AddAttribute(135, "Placement", AntDesign.Placement.Top);
+                                        __builder4.OpenComponent<Tooltip>(134);
+                                        __builder4.AddAttribute(135, "Placement", Placement.Top);
                                         __builder4.AddAttribute(136, "Title", "Самозанят");
-                                        __builder4.AddAttribute(137, "ChildContent", (global::Microsoft.AspNetCore.Components.RenderFragment)((__builder5) => {
+                                        __builder4.AddAttribute(137, "ChildContent", (RenderFragment)((__builder5) => {
                                             __builder5.OpenElement(138, "div");
                                             __builder5.AddAttribute(139, "style", "margin-left:6px;");
                                             __builder5.AddAttribute(140, "b-dtgbk1zmgo");
-                                            __builder5.OpenComponent<global::ZenreZo.Client.Components.Icons.IconSelfEmployment>(141);
+                                            __builder5.OpenComponent<IconSelfEmployment>(141);
                                             __builder5.AddAttribute(142, "Driver", context);
                                             __builder5.CloseComponent();
                                             __builder5.CloseElement();
@@ -292,14 +292,14 @@ namespace ZenreZo.Client.Pages.Drivers
                                     {
                                         if (!string.IsNullOrEmpty(context.Pinfl))
                                         {
-                                            __builder4.OpenComponent<global::AntDesign.Tooltip>(143);
-                                            __builder4.AddAttribute(144, "Placement", AntDesign.Placement.Top);
+                                            __builder4.OpenComponent<Tooltip>(143);
+                                            __builder4.AddAttribute(144, "Placement", Placement.Top);
                                             __builder4.AddAttribute(145, "Title", "Не самозанят");
-                                            __builder4.AddAttribute(146, "ChildContent", (global::Microsoft.AspNetCore.Components.RenderFragment)((__builder5) => {
+                                            __builder4.AddAttribute(146, "ChildContent", (RenderFragment)((__builder5) => {
                                                 __builder5.OpenElement(147, "div");
                                                 __builder5.AddAttribute(148, "style", "margin-left:6px;");
                                                 __builder5.AddAttribute(149, "b-dtgbk1zmgo");
-                                                __builder5.OpenComponent<global::ZenreZo.Client.Components.Icons.IconSelfEmployment>(150);
+                                                __builder5.OpenComponent<IconSelfEmployment>(150);
                                                 __builder5.AddAttribute(151, "FillColor", "#FF0000");
                                                 __builder5.AddAttribute(152, "Driver", context);
                                                 __builder5.CloseComponent();
@@ -312,14 +312,14 @@ namespace ZenreZo.Client.Pages.Drivers
                                 }
                                 if (context.IsCommitent)
                                 {
-                                    __builder4.OpenComponent<global::AntDesign.Tooltip>(153);
-                                    __builder4.AddAttribute(154, "Placement", AntDesign.Placement.Top);
+                                    __builder4.OpenComponent<Tooltip>(153);
+                                    __builder4.AddAttribute(154, "Placement", Placement.Top);
                                     __builder4.AddAttribute(155, "Title", "Комитент");
-                                    __builder4.AddAttribute(156, "ChildContent", (global::Microsoft.AspNetCore.Components.RenderFragment)((__builder5) => {
+                                    __builder4.AddAttribute(156, "ChildContent", (RenderFragment)((__builder5) => {
                                         __builder5.OpenElement(157, "div");
                                         __builder5.AddAttribute(158, "style", "margin-left:6px;");
                                         __builder5.AddAttribute(159, "b-dtgbk1zmgo");
-                                        __builder5.OpenComponent<global::ZenreZo.Client.Components.Icons.IconCommitent>(160);
+                                        __builder5.OpenComponent<IconCommitent>(160);
                                         __builder5.AddAttribute(161, "Driver", context);
                                         __builder5.CloseComponent();
                                         __builder5.CloseElement();
@@ -349,14 +349,14 @@ namespace ZenreZo.Client.Pages.Drivers
                                     // its Id.
                                     if (editDriverId == context.Id && editMode == EditMode.ApiId)
                                     {
-                                        __builder4.OpenComponent<AntDesign.Input<string>>(170);
+                                        __builder4.OpenComponent<Input<string>>(170);
                                         __builder4.AddAttribute(171, "Type", "text");
                                         __builder4.AddAttribute(172, "Style", "width:50px;");
-                                        __builder4.AddAttribute(173, "OnBlur", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::Microsoft.AspNetCore.Components.Web.FocusEventArgs>(this, stopEdit));
-                                        __builder4.AddAttribute(174, "OnPressEnter", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::Microsoft.AspNetCore.Components.Web.KeyboardEventArgs>(this, stopEdit));
+                                        __builder4.AddAttribute(173, "OnBlur", EventCallback.Factory.Create<FocusEventArgs>(this, stopEdit));
+                                        __builder4.AddAttribute(174, "OnPressEnter", EventCallback.Factory.Create<KeyboardEventArgs>(this, stopEdit));
                                         __builder4.AddAttribute(175, "AutoFocus", true);
                                         __builder4.AddAttribute(176, "Value", context.ApiId);
-                                        __builder4.AddAttribute(177, "ValueChanged", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::System.String>(this, global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => context.ApiId = __value, context.ApiId)));
+                                        __builder4.AddAttribute(177, "ValueChanged", EventCallback.Factory.Create<string>(this, Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => context.ApiId = __value, context.ApiId)));
                                         __builder4.AddAttribute(178, "ValueExpression", (Expression<Func<string>>)(() => context.ApiId));
                                         __builder4.CloseComponent();
                                     }
@@ -365,7 +365,7 @@ namespace ZenreZo.Client.Pages.Drivers
                                         __builder4.OpenElement(179, "div");
                                         __builder4.AddAttribute(180, "class", "editable-cell-value-wrap");
                                         __builder4.AddAttribute(181, "style", "padding-right:24px");
-                                        __builder4.AddAttribute(182, "onclick", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, () => {startEdit(context.Id, EditMode.ApiId);}));
+                                        __builder4.AddAttribute(182, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => {startEdit(context.Id, EditMode.ApiId);}));
                                         __builder4.AddAttribute(183, "b-dtgbk1zmgo");
                                         __builder4.AddContent(184, string.IsNullOrEmpty(context.ApiId) ? "---" : context.ApiId);
                                         __builder4.CloseElement();
@@ -393,14 +393,14 @@ namespace ZenreZo.Client.Pages.Drivers
                                 // range happens only in stopEdit.
                                 if (editDriverId == context.Id && editMode == EditMode.Fine)
                                 {
-                                    __builder4.OpenComponent<AntDesign.Input<int>>(196);
+                                    __builder4.OpenComponent<Input<int>>(196);
                                     __builder4.AddAttribute(197, "Type", "text");
                                     __builder4.AddAttribute(198, "Style", "width:50px;");
-                                    __builder4.AddAttribute(199, "OnBlur", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::Microsoft.AspNetCore.Components.Web.FocusEventArgs>(this, stopEdit));
-                                    __builder4.AddAttribute(200, "OnPressEnter", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::Microsoft.AspNetCore.Components.Web.KeyboardEventArgs>(this, stopEdit));
+                                    __builder4.AddAttribute(199, "OnBlur", EventCallback.Factory.Create<FocusEventArgs>(this, stopEdit));
+                                    __builder4.AddAttribute(200, "OnPressEnter", EventCallback.Factory.Create<KeyboardEventArgs>(this, stopEdit));
                                     __builder4.AddAttribute(201, "AutoFocus", true);
                                     __builder4.AddAttribute(202, "Value", context.FinePercent);
-                                    __builder4.AddAttribute(203, "ValueChanged", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::System.Int32>(this, global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => context.FinePercent = __value, context.FinePercent)));
+                                    __builder4.AddAttribute(203, "ValueChanged", EventCallback.Factory.Create<int>(this, Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => context.FinePercent = __value, context.FinePercent)));
                                     __builder4.AddAttribute(204, "ValueExpression", (Expression<Func<int>>)(() => context.FinePercent));
                                     __builder4.CloseComponent();
                                 }
@@ -409,7 +409,7 @@ namespace ZenreZo.Client.Pages.Drivers
                                     __builder4.OpenElement(205, "div");
                                     __builder4.AddAttribute(206, "class", "editable-cell-value-wrap");
                                     __builder4.AddAttribute(207, "style", "padding-right:24px");
-                                    __builder4.AddAttribute(208, "onclick", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, () => {startEdit(context.Id, EditMode.Fine);}));
+                                    __builder4.AddAttribute(208, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => {startEdit(context.Id, EditMode.Fine);}));
                                     __builder4.AddAttribute(209, "b-dtgbk1zmgo");
                                     __builder4.AddContent(210, context.FinePercent);
                                     __builder4.AddMarkupContent(211, " %\r\n                                        ");
@@ -435,16 +435,16 @@ namespace ZenreZo.Client.Pages.Drivers
                                 __builder3.AddAttribute(219, "Title", "Снять деньги");
                                 __builder3.AddAttribute(220, "ChildContent", (RenderFragment)((__builder4) => {
                                     __builder4.OpenElement(221, "div");
-                                    __builder4.AddAttribute(222, "onclick", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, () => {return lockUnlockClicked(context);}));
+                                    __builder4.AddAttribute(222, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => {return lockUnlockClicked(context);}));
                                     __builder4.AddAttribute(223, "b-dtgbk1zmgo");
                                     if (context.IsChargeLocked)
                                     {
-                                        __builder4.OpenComponent<global::ZenreZo.Client.Components.Icons.IconLock>(224);
+                                        __builder4.OpenComponent<IconLock>(224);
                                         __builder4.CloseComponent();
                                     }
                                     else
                                     {
-                                        __builder4.OpenComponent<global::ZenreZo.Client.Components.Icons.IconUnLock>(225);
+                                        __builder4.OpenComponent<IconUnLock>(225);
                                         __builder4.CloseComponent();
                                     }
                                     __builder4.CloseElement();
@@ -472,13 +472,13 @@ namespace ZenreZo.Client.Pages.Drivers
                         ));
                         // Uses a custom pagination that keeps the table's class and handler and
                         // adds its own style class.
-                        __builder2.AddAttribute(235, "PaginationTemplate", (global::Microsoft.AspNetCore.Components.RenderFragment<(int pageSize, int current, int total, string className, global::Microsoft.AspNetCore.Components.EventCallback<AntDesign.PaginationEventArgs> onChange)>)((context) => (__builder3) => {
-                            __builder3.OpenComponent<global::AntDesign.Pagination>(236);
+                        __builder2.AddAttribute(235, "PaginationTemplate", (RenderFragment<(int pageSize, int current, int total, string className, EventCallback<PaginationEventArgs> onChange)>)((context) => (__builder3) => {
+                            __builder3.OpenComponent<Pagination>(236);
                             __builder3.AddAttribute(237, "Class", context.className + " my-custom-pagination");
                             __builder3.AddAttribute(238, "Total", context.total);
                             __builder3.AddAttribute(239, "PageSize", context.pageSize);
                             __builder3.AddAttribute(240, "Current", context.current);
-                            __builder3.AddAttribute(241, "OnChange", global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::AntDesign.PaginationEventArgs>(this, context.onChange));
+                            __builder3.AddAttribute(241, "OnChange", EventCallback.Factory.Create<PaginationEventArgs>(this, context.onChange));
                             __builder3.CloseComponent();
                         }
                         ));
@@ -489,17 +489,17 @@ namespace ZenreZo.Client.Pages.Drivers
                     {
                         // The reference is kept so date changes can be pushed to the inactive list
                         // directly.
-                        __builder2.OpenComponent<global::ZenreZo.Client.Pages.Drivers.InActiveDriversListPage>(242);
+                        __builder2.OpenComponent<InActiveDriversListPage>(242);
                         __builder2.AddAttribute(243, "ActiveUntil", activeUntil);
                         __builder2.AddComponentReferenceCapture(244, (__value) => {
-                            inActiveDriversListPage = (global::ZenreZo.Client.Pages.Drivers.InActiveDriversListPage)__value;
+                            inActiveDriversListPage = (InActiveDriversListPage)__value;
                         }
                         );
                         __builder2.CloseComponent();
                     }
                     else
                     {
-                        __builder2.OpenComponent<global::ZenreZo.Client.Pages.Drivers.NoBotDriversListPage>(245);
+                        __builder2.OpenComponent<NoBotDriversListPage>(245);
                         __builder2.CloseComponent();
                     }
                     __builder2.CloseElement();
