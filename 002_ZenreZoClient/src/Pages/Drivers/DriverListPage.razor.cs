@@ -50,222 +50,222 @@ namespace ZenreZo.Client.Pages.Drivers
         DriverEmploymentCount employmentCountResult = new DriverEmploymentCount();
         DriversTabs activeTab;
         InActiveDriversListPage inActiveDriversListPage;
-        protected override void BuildRenderTree(RenderTreeBuilder __builder)
+        protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
-            __builder.OpenComponent<RoleDirector>(0);
-            __builder.AddAttribute(1, "Role", RoleEnums.driver);
-            __builder.AddAttribute(2, "Page", (RenderFragment)((__builder2) => {
+            builder.OpenComponent<RoleDirector>(0);
+            builder.AddAttribute(1, "Role", RoleEnums.driver);
+            builder.AddAttribute(2, "Page", (RenderFragment)((page) => {
                 // Nothing inside the role wrapper renders until userData is available, because the
                 // columns and filters below read its settings.
                 if (userData != null)
                 {
-                    __builder2.OpenElement(3, "div");
-                    __builder2.AddAttribute(4, "class", "tab-wrapper");
-                    __builder2.AddAttribute(5, "b-dtgbk1zmgo");
-                    __builder2.OpenComponent<MyTab>(6);
-                    __builder2.AddAttribute(7, "ActiveTab", activeTab);
-                    __builder2.AddAttribute(8, "ChangeTab", EventCallback.Factory.Create<object>(this, ActiveteTab));
-                    __builder2.AddAttribute(9, "Rectangular", true);
-                    __builder2.AddAttribute(10, "WrapperClass", "my-custom-mobile-tab");
-                    __builder2.AddAttribute(11, "Style", "width:100%;");
-                    __builder2.AddAttribute(12, "MyTabItemm", (RenderFragment)((__builder3) => {
-                        __builder3.OpenComponent<MyTabItem>(13);
-                        __builder3.AddAttribute(14, "Tab", DriversTabs.BotDriver);
-                        __builder3.AddAttribute(15, "Style", "font-size:14px;");
-                        __builder3.CloseComponent();
-                        __builder3.AddMarkupContent(16, "\r\n                         ");
-                        __builder3.OpenComponent<MyTabItem>(17);
-                        __builder3.AddAttribute(18, "Tab", DriversTabs.NoBot);
-                        __builder3.AddAttribute(19, "Style", "font-size:14px;");
-                        __builder3.CloseComponent();
-                        __builder3.AddMarkupContent(20, "\r\n                         ");
-                        __builder3.OpenComponent<MyTabItem>(21);
-                        __builder3.AddAttribute(22, "Tab", DriversTabs.InActive);
-                        __builder3.AddAttribute(23, "Style", "font-size:14px;");
-                        __builder3.CloseComponent();
+                    page.OpenElement(3, "div");
+                    page.AddAttribute(4, "class", "tab-wrapper");
+                    page.AddAttribute(5, "b-dtgbk1zmgo");
+                    page.OpenComponent<MyTab>(6);
+                    page.AddAttribute(7, "ActiveTab", activeTab);
+                    page.AddAttribute(8, "ChangeTab", EventCallback.Factory.Create<object>(this, ActiveteTab));
+                    page.AddAttribute(9, "Rectangular", true);
+                    page.AddAttribute(10, "WrapperClass", "my-custom-mobile-tab");
+                    page.AddAttribute(11, "Style", "width:100%;");
+                    page.AddAttribute(12, "MyTabItemm", (RenderFragment)((tabs) => {
+                        tabs.OpenComponent<MyTabItem>(13);
+                        tabs.AddAttribute(14, "Tab", DriversTabs.BotDriver);
+                        tabs.AddAttribute(15, "Style", "font-size:14px;");
+                        tabs.CloseComponent();
+                        tabs.AddMarkupContent(16, "\r\n                         ");
+                        tabs.OpenComponent<MyTabItem>(17);
+                        tabs.AddAttribute(18, "Tab", DriversTabs.NoBot);
+                        tabs.AddAttribute(19, "Style", "font-size:14px;");
+                        tabs.CloseComponent();
+                        tabs.AddMarkupContent(20, "\r\n                         ");
+                        tabs.OpenComponent<MyTabItem>(21);
+                        tabs.AddAttribute(22, "Tab", DriversTabs.InActive);
+                        tabs.AddAttribute(23, "Style", "font-size:14px;");
+                        tabs.CloseComponent();
                     }
                     ));
-                    __builder2.CloseComponent();
+                    page.CloseComponent();
                     // The date picker sits in the tab bar and is shown only for the inactive tab.
                     // AllowClear is false so the value is never cleared to empty.
                     if (activeTab == DriversTabs.InActive)
                     {
-                        __builder2.OpenElement(24, "div");
-                        __builder2.AddAttribute(25, "class", "date-time-wrapper");
-                        __builder2.AddAttribute(26, "style", "flex-direction:row; align-items:center;");
-                        __builder2.AddAttribute(27, "b-dtgbk1zmgo");
-                        __builder2.AddMarkupContent(28, "<div b-dtgbk1zmgo>Не активен до : </div>\r\n                        ");
-                        __builder2.OpenComponent<DatePicker<DateTime>>(29);
-                        __builder2.AddAttribute(30, "Value", activeUntil);
-                        __builder2.AddAttribute(31, "ValueChanged", EventCallback.Factory.Create<DateTime>(this, ActiveDateChanged));
-                        __builder2.AddAttribute(32, "Style", "box-shadow: 0px 0px 10px 0px #0000001A; border-radius:10px; height:42px");
-                        __builder2.AddAttribute(33, "AllowClear", false);
-                        __builder2.CloseComponent();
-                        __builder2.CloseElement();
+                        page.OpenElement(24, "div");
+                        page.AddAttribute(25, "class", "date-time-wrapper");
+                        page.AddAttribute(26, "style", "flex-direction:row; align-items:center;");
+                        page.AddAttribute(27, "b-dtgbk1zmgo");
+                        page.AddMarkupContent(28, "<div b-dtgbk1zmgo>Не активен до : </div>\r\n                        ");
+                        page.OpenComponent<DatePicker<DateTime>>(29);
+                        page.AddAttribute(30, "Value", activeUntil);
+                        page.AddAttribute(31, "ValueChanged", EventCallback.Factory.Create<DateTime>(this, ActiveDateChanged));
+                        page.AddAttribute(32, "Style", "box-shadow: 0px 0px 10px 0px #0000001A; border-radius:10px; height:42px");
+                        page.AddAttribute(33, "AllowClear", false);
+                        page.CloseComponent();
+                        page.CloseElement();
                     }
-                    __builder2.CloseElement();
-                    __builder2.AddMarkupContent(34, "\r\n            ");
-                    __builder2.OpenElement(35, "div");
-                    __builder2.AddAttribute(36, "class", "o-card");
-                    __builder2.AddAttribute(37, "style", "padding-top:1px; height:55%;");
-                    __builder2.AddAttribute(38, "b-dtgbk1zmgo");
+                    page.CloseElement();
+                    page.AddMarkupContent(34, "\r\n            ");
+                    page.OpenElement(35, "div");
+                    page.AddAttribute(36, "class", "o-card");
+                    page.AddAttribute(37, "style", "padding-top:1px; height:55%;");
+                    page.AddAttribute(38, "b-dtgbk1zmgo");
                     // Only the bot-connected tab is rendered here. The other two tabs are separate
                     // components with their own data loading.
                     if (activeTab == DriversTabs.BotDriver)
                     {
-                        __builder2.OpenComponent<Space>(39);
-                        __builder2.AddAttribute(40, "Class", "main-space space-class");
-                        __builder2.AddAttribute(41, "Style", "gap:10px;");
-                        __builder2.AddAttribute(42, "ChildContent", (RenderFragment)((__builder3) => {
-                            __builder3.OpenComponent<SpaceItem>(43);
-                            __builder3.AddAttribute(44, "ChildContent", (RenderFragment)((__builder4) => {
+                        page.OpenComponent<Space>(39);
+                        page.AddAttribute(40, "Class", "main-space space-class");
+                        page.AddAttribute(41, "Style", "gap:10px;");
+                        page.AddAttribute(42, "ChildContent", (RenderFragment)((space) => {
+                            space.OpenComponent<SpaceItem>(43);
+                            space.AddAttribute(44, "ChildContent", (RenderFragment)((spaceItem) => {
                                 // Shows the filtered total from the last load against the
                                 // fleet-wide count.
-                                __builder4.AddContent(45, _total);
-                                __builder4.AddMarkupContent(46, " из ");
-                                __builder4.AddContent(47, allDriversCount);
+                                spaceItem.AddContent(45, _total);
+                                spaceItem.AddMarkupContent(46, " из ");
+                                spaceItem.AddContent(47, allDriversCount);
                             }
                             ));
-                            __builder3.CloseComponent();
-                            __builder3.AddMarkupContent(48, "\r\n                        ");
-                            __builder3.OpenComponent<SpaceItem>(49);
-                            __builder3.AddAttribute(50, "Class", "space-item-class");
-                            __builder3.AddAttribute(51, "Style", "gap:20px; flex-flow:wrap;");
-                            __builder3.AddAttribute(52, "ChildContent", (RenderFragment)((__builder4) => {
+                            space.CloseComponent();
+                            space.AddMarkupContent(48, "\r\n                        ");
+                            space.OpenComponent<SpaceItem>(49);
+                            space.AddAttribute(50, "Class", "space-item-class");
+                            space.AddAttribute(51, "Style", "gap:20px; flex-flow:wrap;");
+                            space.AddAttribute(52, "ChildContent", (RenderFragment)((spaceItem) => {
                                 // The three tax-status filters appear only when the user's
                                 // settings grant self-employment access. The search box is shown
                                 // either way.
                                 if (userData.Setting.SelfEmploymentAccess)
                                 {
-                                    __builder4.OpenElement(53, "div");
-                                    __builder4.AddAttribute(54, "class", "d-flex align-items-center");
-                                    __builder4.AddAttribute(55, "style", "gap:4px;");
-                                    __builder4.AddAttribute(56, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => {withoutSelfEmployment();}));
-                                    __builder4.AddAttribute(57, "b-dtgbk1zmgo");
+                                    spaceItem.OpenElement(53, "div");
+                                    spaceItem.AddAttribute(54, "class", "d-flex align-items-center");
+                                    spaceItem.AddAttribute(55, "style", "gap:4px;");
+                                    spaceItem.AddAttribute(56, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => {withoutSelfEmployment();}));
+                                    spaceItem.AddAttribute(57, "b-dtgbk1zmgo");
                                     // The filled check shows only for an explicit false. Null
                                     // shows the empty check on both options.
                                     if (withEmployment != null && withEmployment == false)
                                     {
-                                        __builder4.OpenComponent<IconCheckFilled>(58);
-                                        __builder4.CloseComponent();
+                                        spaceItem.OpenComponent<IconCheckFilled>(58);
+                                        spaceItem.CloseComponent();
                                     }
                                     else
                                     {
-                                        __builder4.OpenComponent<IconCheck>(59);
-                                        __builder4.CloseComponent();
+                                        spaceItem.OpenComponent<IconCheck>(59);
+                                        spaceItem.CloseComponent();
                                     }
-                                    __builder4.OpenElement(60, "div");
-                                    __builder4.AddAttribute(61, "class", "lbl-title-bold");
-                                    __builder4.AddAttribute(62, "style", "width:max-content");
-                                    __builder4.AddAttribute(63, "b-dtgbk1zmgo");
-                                    __builder4.AddMarkupContent(64, "\r\n                                        Только не самозанятый (");
-                                    __builder4.AddContent(65, employmentCountResult.NoEmploymentCount);
-                                    __builder4.AddMarkupContent(66, ")\r\n                                    ");
-                                    __builder4.CloseElement();
-                                    __builder4.CloseElement();
-                                    __builder4.OpenElement(67, "div");
-                                    __builder4.AddAttribute(68, "class", "d-flex align-items-center");
-                                    __builder4.AddAttribute(69, "style", "gap:4px;");
-                                    __builder4.AddAttribute(70, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => {withSelfEmployment();}));
-                                    __builder4.AddAttribute(71, "b-dtgbk1zmgo");
+                                    spaceItem.OpenElement(60, "div");
+                                    spaceItem.AddAttribute(61, "class", "lbl-title-bold");
+                                    spaceItem.AddAttribute(62, "style", "width:max-content");
+                                    spaceItem.AddAttribute(63, "b-dtgbk1zmgo");
+                                    spaceItem.AddMarkupContent(64, "\r\n                                        Только не самозанятый (");
+                                    spaceItem.AddContent(65, employmentCountResult.NoEmploymentCount);
+                                    spaceItem.AddMarkupContent(66, ")\r\n                                    ");
+                                    spaceItem.CloseElement();
+                                    spaceItem.CloseElement();
+                                    spaceItem.OpenElement(67, "div");
+                                    spaceItem.AddAttribute(68, "class", "d-flex align-items-center");
+                                    spaceItem.AddAttribute(69, "style", "gap:4px;");
+                                    spaceItem.AddAttribute(70, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => {withSelfEmployment();}));
+                                    spaceItem.AddAttribute(71, "b-dtgbk1zmgo");
                                     if (withEmployment != null && withEmployment == true)
                                     {
-                                        __builder4.OpenComponent<IconCheckFilled>(72);
-                                        __builder4.CloseComponent();
+                                        spaceItem.OpenComponent<IconCheckFilled>(72);
+                                        spaceItem.CloseComponent();
                                     }
                                     else
                                     {
-                                        __builder4.OpenComponent<IconCheck>(73);
-                                        __builder4.CloseComponent();
+                                        spaceItem.OpenComponent<IconCheck>(73);
+                                        spaceItem.CloseComponent();
                                     }
-                                    __builder4.OpenElement(74, "div");
-                                    __builder4.AddAttribute(75, "class", "lbl-title-bold");
-                                    __builder4.AddAttribute(76, "style", "width:max-content");
-                                    __builder4.AddAttribute(77, "b-dtgbk1zmgo");
-                                    __builder4.AddMarkupContent(78, "\r\n                                        Только самозанятый (");
-                                    __builder4.AddContent(79, employmentCountResult.EmploymentCount);
-                                    __builder4.AddMarkupContent(80, ")\r\n                                    ");
-                                    __builder4.CloseElement();
-                                    __builder4.CloseElement();
-                                    __builder4.OpenElement(81, "div");
-                                    __builder4.AddAttribute(82, "class", "d-flex align-items-center");
-                                    __builder4.AddAttribute(83, "style", "gap:4px;");
-                                    __builder4.AddAttribute(84, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => {withSelfCommitment();}));
-                                    __builder4.AddAttribute(85, "b-dtgbk1zmgo");
+                                    spaceItem.OpenElement(74, "div");
+                                    spaceItem.AddAttribute(75, "class", "lbl-title-bold");
+                                    spaceItem.AddAttribute(76, "style", "width:max-content");
+                                    spaceItem.AddAttribute(77, "b-dtgbk1zmgo");
+                                    spaceItem.AddMarkupContent(78, "\r\n                                        Только самозанятый (");
+                                    spaceItem.AddContent(79, employmentCountResult.EmploymentCount);
+                                    spaceItem.AddMarkupContent(80, ")\r\n                                    ");
+                                    spaceItem.CloseElement();
+                                    spaceItem.CloseElement();
+                                    spaceItem.OpenElement(81, "div");
+                                    spaceItem.AddAttribute(82, "class", "d-flex align-items-center");
+                                    spaceItem.AddAttribute(83, "style", "gap:4px;");
+                                    spaceItem.AddAttribute(84, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => {withSelfCommitment();}));
+                                    spaceItem.AddAttribute(85, "b-dtgbk1zmgo");
                                     if (withCommitent)
                                     {
-                                        __builder4.OpenComponent<IconCheckFilled>(86);
-                                        __builder4.CloseComponent();
+                                        spaceItem.OpenComponent<IconCheckFilled>(86);
+                                        spaceItem.CloseComponent();
                                     }
                                     else
                                     {
-                                        __builder4.OpenComponent<IconCheck>(87);
-                                        __builder4.CloseComponent();
+                                        spaceItem.OpenComponent<IconCheck>(87);
+                                        spaceItem.CloseComponent();
                                     }
-                                    __builder4.OpenElement(88, "div");
-                                    __builder4.AddAttribute(89, "class", "lbl-title-bold");
-                                    __builder4.AddAttribute(90, "style", "width:max-content");
-                                    __builder4.AddAttribute(91, "b-dtgbk1zmgo");
-                                    __builder4.AddMarkupContent(92, "\r\n                                        Только комитент (");
-                                    __builder4.AddContent(93, employmentCountResult.CommitentCount);
-                                    __builder4.AddMarkupContent(94, ")\r\n                                    ");
-                                    __builder4.CloseElement();
-                                    __builder4.CloseElement();
+                                    spaceItem.OpenElement(88, "div");
+                                    spaceItem.AddAttribute(89, "class", "lbl-title-bold");
+                                    spaceItem.AddAttribute(90, "style", "width:max-content");
+                                    spaceItem.AddAttribute(91, "b-dtgbk1zmgo");
+                                    spaceItem.AddMarkupContent(92, "\r\n                                        Только комитент (");
+                                    spaceItem.AddContent(93, employmentCountResult.CommitentCount);
+                                    spaceItem.AddMarkupContent(94, ")\r\n                                    ");
+                                    spaceItem.CloseElement();
+                                    spaceItem.CloseElement();
                                 }
-                                __builder4.OpenElement(95, "div");
-                                __builder4.AddAttribute(96, "class", "d-flex align-items-center");
-                                __builder4.AddAttribute(97, "b-dtgbk1zmgo");
-                                __builder4.OpenComponent<SearchControl>(98);
-                                __builder4.AddAttribute(99, "Value", searchTextValue);
-                                __builder4.AddAttribute(100, "OnSearch", (Action<string>)OnSearch);
-                                __builder4.AddAttribute(101, "WrapperStyle", "max-width:220px");
-                                __builder4.CloseComponent();
-                                __builder4.CloseElement();
+                                spaceItem.OpenElement(95, "div");
+                                spaceItem.AddAttribute(96, "class", "d-flex align-items-center");
+                                spaceItem.AddAttribute(97, "b-dtgbk1zmgo");
+                                spaceItem.OpenComponent<SearchControl>(98);
+                                spaceItem.AddAttribute(99, "Value", searchTextValue);
+                                spaceItem.AddAttribute(100, "OnSearch", (Action<string>)OnSearch);
+                                spaceItem.AddAttribute(101, "WrapperStyle", "max-width:220px");
+                                spaceItem.CloseComponent();
+                                spaceItem.CloseElement();
                             }
                             ));
-                            __builder3.CloseComponent();
+                            space.CloseComponent();
                         }
                         ));
-                        __builder2.CloseComponent();
-                        __builder2.OpenElement(102, "div");
-                        __builder2.AddAttribute(103, "class", "between-space-table");
-                        __builder2.AddAttribute(104, "b-dtgbk1zmgo");
-                        __builder2.OpenComponent<Table<DriverInfoModel>>(105);
-                        __builder2.AddAttribute(106, "DataSource", items);
-                        __builder2.AddAttribute(107, "Responsive", true);
-                        __builder2.AddAttribute(108, "Loading", _loading);
-                        __builder2.AddAttribute(109, "Size", TableSize.Small);
+                        page.CloseComponent();
+                        page.OpenElement(102, "div");
+                        page.AddAttribute(103, "class", "between-space-table");
+                        page.AddAttribute(104, "b-dtgbk1zmgo");
+                        page.OpenComponent<Table<DriverInfoModel>>(105);
+                        page.AddAttribute(106, "DataSource", items);
+                        page.AddAttribute(107, "Responsive", true);
+                        page.AddAttribute(108, "Loading", _loading);
+                        page.AddAttribute(109, "Size", TableSize.Small);
                         // The table only renders the rows it is given, and Total drives the page
                         // count. Each page change reloads from the server.
-                        __builder2.AddAttribute(110, "Total", _total);
-                        __builder2.AddAttribute(111, "PageSize", _pageSize);
-                        __builder2.AddAttribute(112, "PageIndex", _pageIndex);
+                        page.AddAttribute(110, "Total", _total);
+                        page.AddAttribute(111, "PageSize", _pageSize);
+                        page.AddAttribute(112, "PageIndex", _pageIndex);
                         // Page index and page size changes go to the same handler.
-                        __builder2.AddAttribute(113, "OnPageIndexChange", EventCallback.Factory.Create<PaginationEventArgs>(this, PageIndexChanged));
-                        __builder2.AddAttribute(114, "OnPageSizeChange", EventCallback.Factory.Create<PaginationEventArgs>(this, PageIndexChanged));
-                        __builder2.AddAttribute(115, "ChildContent", (RenderFragment<DriverInfoModel>)((context) => (__builder3) => {
-                            __builder3.OpenComponent<PropertyColumn<DriverInfoModel, int>>(116);
-                            __builder3.AddAttribute(117, "Property", (Expression<Func<DriverInfoModel, int>>)(c => c.Number));
-                            __builder3.AddAttribute(118, "Title", "№");
-                            __builder3.CloseComponent();
-                            __builder3.AddMarkupContent(119, "\r\n                                ");
-                            __builder3.OpenComponent<PropertyColumn<DriverInfoModel, string>>(120);
-                            __builder3.AddAttribute(121, "Property", (Expression<Func<DriverInfoModel, string>>)(c => c.Name));
-                            __builder3.AddAttribute(122, "Title", Strings.User);
-                            __builder3.AddAttribute(123, "ChildContent", (RenderFragment)((__builder4) => {
-                                __builder4.OpenElement(124, "div");
-                                __builder4.AddAttribute(125, "class", "d-flex align-items-center justify-content-between");
-                                __builder4.AddAttribute(126, "b-dtgbk1zmgo");
-                                __builder4.OpenElement(127, "a");
+                        page.AddAttribute(113, "OnPageIndexChange", EventCallback.Factory.Create<PaginationEventArgs>(this, PageIndexChanged));
+                        page.AddAttribute(114, "OnPageSizeChange", EventCallback.Factory.Create<PaginationEventArgs>(this, PageIndexChanged));
+                        page.AddAttribute(115, "ChildContent", (RenderFragment<DriverInfoModel>)((context) => (columns) => {
+                            columns.OpenComponent<PropertyColumn<DriverInfoModel, int>>(116);
+                            columns.AddAttribute(117, "Property", (Expression<Func<DriverInfoModel, int>>)(c => c.Number));
+                            columns.AddAttribute(118, "Title", "№");
+                            columns.CloseComponent();
+                            columns.AddMarkupContent(119, "\r\n                                ");
+                            columns.OpenComponent<PropertyColumn<DriverInfoModel, string>>(120);
+                            columns.AddAttribute(121, "Property", (Expression<Func<DriverInfoModel, string>>)(c => c.Name));
+                            columns.AddAttribute(122, "Title", Strings.User);
+                            columns.AddAttribute(123, "ChildContent", (RenderFragment)((cell) => {
+                                cell.OpenElement(124, "div");
+                                cell.AddAttribute(125, "class", "d-flex align-items-center justify-content-between");
+                                cell.AddAttribute(126, "b-dtgbk1zmgo");
+                                cell.OpenElement(127, "a");
                                 // Without the driverProfile role the name still renders as a link,
                                 // but with an empty href.
-                                __builder4.AddAttribute(128, "href", isHasRole("driverProfile") ? $"/driver/{context.Id}" : "");
-                                __builder4.AddAttribute(129, "b-dtgbk1zmgo");
-                                __builder4.AddContent(130, string.IsNullOrEmpty(context.Name) ? "---" : context.Name);
-                                __builder4.CloseElement();
-                                __builder4.AddMarkupContent(131, "\r\n\r\n                                        ");
-                                __builder4.OpenElement(132, "div");
-                                __builder4.AddAttribute(133, "b-dtgbk1zmgo");
+                                cell.AddAttribute(128, "href", isHasRole("driverProfile") ? $"/driver/{context.Id}" : "");
+                                cell.AddAttribute(129, "b-dtgbk1zmgo");
+                                cell.AddContent(130, string.IsNullOrEmpty(context.Name) ? "---" : context.Name);
+                                cell.CloseElement();
+                                cell.AddMarkupContent(131, "\r\n\r\n                                        ");
+                                cell.OpenElement(132, "div");
+                                cell.AddAttribute(133, "b-dtgbk1zmgo");
                                 // A null SelfEmployment shows no icon. True shows the
                                 // self-employed icon. False shows a red icon only when a Pinfl is
                                 // present.
@@ -273,240 +273,240 @@ namespace ZenreZo.Client.Pages.Drivers
                                 {
                                     if (context.SelfEmployment == true)
                                     {
-                                        __builder4.OpenComponent<Tooltip>(134);
-                                        __builder4.AddAttribute(135, "Placement", Placement.Top);
-                                        __builder4.AddAttribute(136, "Title", "Самозанят");
-                                        __builder4.AddAttribute(137, "ChildContent", (RenderFragment)((__builder5) => {
-                                            __builder5.OpenElement(138, "div");
-                                            __builder5.AddAttribute(139, "style", "margin-left:6px;");
-                                            __builder5.AddAttribute(140, "b-dtgbk1zmgo");
-                                            __builder5.OpenComponent<IconSelfEmployment>(141);
-                                            __builder5.AddAttribute(142, "Driver", context);
-                                            __builder5.CloseComponent();
-                                            __builder5.CloseElement();
+                                        cell.OpenComponent<Tooltip>(134);
+                                        cell.AddAttribute(135, "Placement", Placement.Top);
+                                        cell.AddAttribute(136, "Title", "Самозанят");
+                                        cell.AddAttribute(137, "ChildContent", (RenderFragment)((tooltip) => {
+                                            tooltip.OpenElement(138, "div");
+                                            tooltip.AddAttribute(139, "style", "margin-left:6px;");
+                                            tooltip.AddAttribute(140, "b-dtgbk1zmgo");
+                                            tooltip.OpenComponent<IconSelfEmployment>(141);
+                                            tooltip.AddAttribute(142, "Driver", context);
+                                            tooltip.CloseComponent();
+                                            tooltip.CloseElement();
                                         }
                                         ));
-                                        __builder4.CloseComponent();
+                                        cell.CloseComponent();
                                     }
                                     else
                                     {
                                         if (!string.IsNullOrEmpty(context.Pinfl))
                                         {
-                                            __builder4.OpenComponent<Tooltip>(143);
-                                            __builder4.AddAttribute(144, "Placement", Placement.Top);
-                                            __builder4.AddAttribute(145, "Title", "Не самозанят");
-                                            __builder4.AddAttribute(146, "ChildContent", (RenderFragment)((__builder5) => {
-                                                __builder5.OpenElement(147, "div");
-                                                __builder5.AddAttribute(148, "style", "margin-left:6px;");
-                                                __builder5.AddAttribute(149, "b-dtgbk1zmgo");
-                                                __builder5.OpenComponent<IconSelfEmployment>(150);
-                                                __builder5.AddAttribute(151, "FillColor", "#FF0000");
-                                                __builder5.AddAttribute(152, "Driver", context);
-                                                __builder5.CloseComponent();
-                                                __builder5.CloseElement();
+                                            cell.OpenComponent<Tooltip>(143);
+                                            cell.AddAttribute(144, "Placement", Placement.Top);
+                                            cell.AddAttribute(145, "Title", "Не самозанят");
+                                            cell.AddAttribute(146, "ChildContent", (RenderFragment)((tooltip) => {
+                                                tooltip.OpenElement(147, "div");
+                                                tooltip.AddAttribute(148, "style", "margin-left:6px;");
+                                                tooltip.AddAttribute(149, "b-dtgbk1zmgo");
+                                                tooltip.OpenComponent<IconSelfEmployment>(150);
+                                                tooltip.AddAttribute(151, "FillColor", "#FF0000");
+                                                tooltip.AddAttribute(152, "Driver", context);
+                                                tooltip.CloseComponent();
+                                                tooltip.CloseElement();
                                             }
                                             ));
-                                            __builder4.CloseComponent();
+                                            cell.CloseComponent();
                                         }
                                     }
                                 }
                                 if (context.IsCommitent)
                                 {
-                                    __builder4.OpenComponent<Tooltip>(153);
-                                    __builder4.AddAttribute(154, "Placement", Placement.Top);
-                                    __builder4.AddAttribute(155, "Title", "Комитент");
-                                    __builder4.AddAttribute(156, "ChildContent", (RenderFragment)((__builder5) => {
-                                        __builder5.OpenElement(157, "div");
-                                        __builder5.AddAttribute(158, "style", "margin-left:6px;");
-                                        __builder5.AddAttribute(159, "b-dtgbk1zmgo");
-                                        __builder5.OpenComponent<IconCommitent>(160);
-                                        __builder5.AddAttribute(161, "Driver", context);
-                                        __builder5.CloseComponent();
-                                        __builder5.CloseElement();
+                                    cell.OpenComponent<Tooltip>(153);
+                                    cell.AddAttribute(154, "Placement", Placement.Top);
+                                    cell.AddAttribute(155, "Title", "Комитент");
+                                    cell.AddAttribute(156, "ChildContent", (RenderFragment)((tooltip) => {
+                                        tooltip.OpenElement(157, "div");
+                                        tooltip.AddAttribute(158, "style", "margin-left:6px;");
+                                        tooltip.AddAttribute(159, "b-dtgbk1zmgo");
+                                        tooltip.OpenComponent<IconCommitent>(160);
+                                        tooltip.AddAttribute(161, "Driver", context);
+                                        tooltip.CloseComponent();
+                                        tooltip.CloseElement();
                                     }
                                     ));
-                                    __builder4.CloseComponent();
+                                    cell.CloseComponent();
                                 }
-                                __builder4.CloseElement();
-                                __builder4.CloseElement();
+                                cell.CloseElement();
+                                cell.CloseElement();
                             }));
-                            __builder3.CloseComponent();
-                            __builder3.AddMarkupContent(162, "\r\n                                ");
-                            __builder3.OpenComponent<PropertyColumn<DriverInfoModel, string>>(163);
-                            __builder3.AddAttribute(164, "Property", (Expression<Func<DriverInfoModel, string>>)(c => c.Phone));
-                            __builder3.AddAttribute(165, "Title", "Номер телефона");
-                            __builder3.CloseComponent();
+                            columns.CloseComponent();
+                            columns.AddMarkupContent(162, "\r\n                                ");
+                            columns.OpenComponent<PropertyColumn<DriverInfoModel, string>>(163);
+                            columns.AddAttribute(164, "Property", (Expression<Func<DriverInfoModel, string>>)(c => c.Phone));
+                            columns.AddAttribute(165, "Title", "Номер телефона");
+                            columns.CloseComponent();
                             // Accounts flagged ForEats get an editable ID column. All other
                             // accounts get car number and model columns instead.
                             if (userData.ForEats)
                             {
-                                __builder3.OpenComponent<PropertyColumn<DriverInfoModel, string>>(166);
-                                __builder3.AddAttribute(167, "Property", (Expression<Func<DriverInfoModel, string>>)(c => c.ApiId));
-                                __builder3.AddAttribute(168, "Title", "ID");
-                                __builder3.AddAttribute(169, "ChildContent", (RenderFragment)((__builder4) => {
+                                columns.OpenComponent<PropertyColumn<DriverInfoModel, string>>(166);
+                                columns.AddAttribute(167, "Property", (Expression<Func<DriverInfoModel, string>>)(c => c.ApiId));
+                                columns.AddAttribute(168, "Title", "ID");
+                                columns.AddAttribute(169, "ChildContent", (RenderFragment)((cell) => {
                                     // The cell writes straight into the row model as the user
                                     // types. stopEdit then reads the edited row back from items by
                                     // its Id.
                                     if (editDriverId == context.Id && editMode == EditMode.ApiId)
                                     {
-                                        __builder4.OpenComponent<Input<string>>(170);
-                                        __builder4.AddAttribute(171, "Type", "text");
-                                        __builder4.AddAttribute(172, "Style", "width:50px;");
-                                        __builder4.AddAttribute(173, "OnBlur", EventCallback.Factory.Create<FocusEventArgs>(this, stopEdit));
-                                        __builder4.AddAttribute(174, "OnPressEnter", EventCallback.Factory.Create<KeyboardEventArgs>(this, stopEdit));
-                                        __builder4.AddAttribute(175, "AutoFocus", true);
-                                        __builder4.AddAttribute(176, "Value", context.ApiId);
-                                        __builder4.AddAttribute(177, "ValueChanged", EventCallback.Factory.Create<string>(this, Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => context.ApiId = __value, context.ApiId)));
-                                        __builder4.AddAttribute(178, "ValueExpression", (Expression<Func<string>>)(() => context.ApiId));
-                                        __builder4.CloseComponent();
+                                        cell.OpenComponent<Input<string>>(170);
+                                        cell.AddAttribute(171, "Type", "text");
+                                        cell.AddAttribute(172, "Style", "width:50px;");
+                                        cell.AddAttribute(173, "OnBlur", EventCallback.Factory.Create<FocusEventArgs>(this, stopEdit));
+                                        cell.AddAttribute(174, "OnPressEnter", EventCallback.Factory.Create<KeyboardEventArgs>(this, stopEdit));
+                                        cell.AddAttribute(175, "AutoFocus", true);
+                                        cell.AddAttribute(176, "Value", context.ApiId);
+                                        cell.AddAttribute(177, "ValueChanged", EventCallback.Factory.Create<string>(this, Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, value => context.ApiId = value, context.ApiId)));
+                                        cell.AddAttribute(178, "ValueExpression", (Expression<Func<string>>)(() => context.ApiId));
+                                        cell.CloseComponent();
                                     }
                                     else
                                     {
-                                        __builder4.OpenElement(179, "div");
-                                        __builder4.AddAttribute(180, "class", "editable-cell-value-wrap");
-                                        __builder4.AddAttribute(181, "style", "padding-right:24px");
-                                        __builder4.AddAttribute(182, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => {startEdit(context.Id, EditMode.ApiId);}));
-                                        __builder4.AddAttribute(183, "b-dtgbk1zmgo");
-                                        __builder4.AddContent(184, string.IsNullOrEmpty(context.ApiId) ? "---" : context.ApiId);
-                                        __builder4.CloseElement();
+                                        cell.OpenElement(179, "div");
+                                        cell.AddAttribute(180, "class", "editable-cell-value-wrap");
+                                        cell.AddAttribute(181, "style", "padding-right:24px");
+                                        cell.AddAttribute(182, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => {startEdit(context.Id, EditMode.ApiId);}));
+                                        cell.AddAttribute(183, "b-dtgbk1zmgo");
+                                        cell.AddContent(184, string.IsNullOrEmpty(context.ApiId) ? "---" : context.ApiId);
+                                        cell.CloseElement();
                                     }
                                 }));
-                                __builder3.CloseComponent();
+                                columns.CloseComponent();
                             }
                             if (!userData.ForEats)
                             {
-                                __builder3.OpenComponent<PropertyColumn<DriverInfoModel, string>>(185);
-                                __builder3.AddAttribute(186, "Property", (Expression<Func<DriverInfoModel, string>>)(c => c.CarNumber));
-                                __builder3.AddAttribute(187, "Title", "Номер машины");
-                                __builder3.CloseComponent();
-                                __builder3.AddMarkupContent(188, "\r\n                                    ");
-                                __builder3.OpenComponent<PropertyColumn<DriverInfoModel, string>>(189);
-                                __builder3.AddAttribute(190, "Property", (Expression<Func<DriverInfoModel, string>>)(c => c.CarModel));
-                                __builder3.AddAttribute(191, "Title", "Модель машины");
-                                __builder3.CloseComponent();
+                                columns.OpenComponent<PropertyColumn<DriverInfoModel, string>>(185);
+                                columns.AddAttribute(186, "Property", (Expression<Func<DriverInfoModel, string>>)(c => c.CarNumber));
+                                columns.AddAttribute(187, "Title", "Номер машины");
+                                columns.CloseComponent();
+                                columns.AddMarkupContent(188, "\r\n                                    ");
+                                columns.OpenComponent<PropertyColumn<DriverInfoModel, string>>(189);
+                                columns.AddAttribute(190, "Property", (Expression<Func<DriverInfoModel, string>>)(c => c.CarModel));
+                                columns.AddAttribute(191, "Title", "Модель машины");
+                                columns.CloseComponent();
                             }
-                            __builder3.OpenComponent<PropertyColumn<DriverInfoModel, int>>(192);
-                            __builder3.AddAttribute(193, "Property", (Expression<Func<DriverInfoModel, int>>)(c => c.FinePercent));
-                            __builder3.AddAttribute(194, "Title", "Штраф");
-                            __builder3.AddAttribute(195, "ChildContent", (RenderFragment)((__builder4) => {
+                            columns.OpenComponent<PropertyColumn<DriverInfoModel, int>>(192);
+                            columns.AddAttribute(193, "Property", (Expression<Func<DriverInfoModel, int>>)(c => c.FinePercent));
+                            columns.AddAttribute(194, "Title", "Штраф");
+                            columns.AddAttribute(195, "ChildContent", (RenderFragment)((cell) => {
                                 // Same inline pattern as the ID column. Validation to the 0 to 100
                                 // range happens only in stopEdit.
                                 if (editDriverId == context.Id && editMode == EditMode.Fine)
                                 {
-                                    __builder4.OpenComponent<Input<int>>(196);
-                                    __builder4.AddAttribute(197, "Type", "text");
-                                    __builder4.AddAttribute(198, "Style", "width:50px;");
-                                    __builder4.AddAttribute(199, "OnBlur", EventCallback.Factory.Create<FocusEventArgs>(this, stopEdit));
-                                    __builder4.AddAttribute(200, "OnPressEnter", EventCallback.Factory.Create<KeyboardEventArgs>(this, stopEdit));
-                                    __builder4.AddAttribute(201, "AutoFocus", true);
-                                    __builder4.AddAttribute(202, "Value", context.FinePercent);
-                                    __builder4.AddAttribute(203, "ValueChanged", EventCallback.Factory.Create<int>(this, Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => context.FinePercent = __value, context.FinePercent)));
-                                    __builder4.AddAttribute(204, "ValueExpression", (Expression<Func<int>>)(() => context.FinePercent));
-                                    __builder4.CloseComponent();
+                                    cell.OpenComponent<Input<int>>(196);
+                                    cell.AddAttribute(197, "Type", "text");
+                                    cell.AddAttribute(198, "Style", "width:50px;");
+                                    cell.AddAttribute(199, "OnBlur", EventCallback.Factory.Create<FocusEventArgs>(this, stopEdit));
+                                    cell.AddAttribute(200, "OnPressEnter", EventCallback.Factory.Create<KeyboardEventArgs>(this, stopEdit));
+                                    cell.AddAttribute(201, "AutoFocus", true);
+                                    cell.AddAttribute(202, "Value", context.FinePercent);
+                                    cell.AddAttribute(203, "ValueChanged", EventCallback.Factory.Create<int>(this, Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, value => context.FinePercent = value, context.FinePercent)));
+                                    cell.AddAttribute(204, "ValueExpression", (Expression<Func<int>>)(() => context.FinePercent));
+                                    cell.CloseComponent();
                                 }
                                 else
                                 {
-                                    __builder4.OpenElement(205, "div");
-                                    __builder4.AddAttribute(206, "class", "editable-cell-value-wrap");
-                                    __builder4.AddAttribute(207, "style", "padding-right:24px");
-                                    __builder4.AddAttribute(208, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => {startEdit(context.Id, EditMode.Fine);}));
-                                    __builder4.AddAttribute(209, "b-dtgbk1zmgo");
-                                    __builder4.AddContent(210, context.FinePercent);
-                                    __builder4.AddMarkupContent(211, " %\r\n                                        ");
-                                    __builder4.CloseElement();
+                                    cell.OpenElement(205, "div");
+                                    cell.AddAttribute(206, "class", "editable-cell-value-wrap");
+                                    cell.AddAttribute(207, "style", "padding-right:24px");
+                                    cell.AddAttribute(208, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => {startEdit(context.Id, EditMode.Fine);}));
+                                    cell.AddAttribute(209, "b-dtgbk1zmgo");
+                                    cell.AddContent(210, context.FinePercent);
+                                    cell.AddMarkupContent(211, " %\r\n                                        ");
+                                    cell.CloseElement();
                                 }
                             }));
-                            __builder3.CloseComponent();
-                            __builder3.AddMarkupContent(212, "\r\n                                ");
-                            __builder3.OpenComponent<PropertyColumn<DriverInfoModel, decimal>>(213);
-                            __builder3.AddAttribute(214, "Property", (Expression<Func<DriverInfoModel, decimal>>)(c => c.Balance));
-                            __builder3.AddAttribute(215, "Title", "Баланс");
+                            columns.CloseComponent();
+                            columns.AddMarkupContent(212, "\r\n                                ");
+                            columns.OpenComponent<PropertyColumn<DriverInfoModel, decimal>>(213);
+                            columns.AddAttribute(214, "Property", (Expression<Func<DriverInfoModel, decimal>>)(c => c.Balance));
+                            columns.AddAttribute(215, "Title", "Баланс");
                             // Balance is shown as a whole number with group separators. For
                             // example 1234567.8 is shown as 1,234,568, with the separator taken
                             // from the current culture.
-                            __builder3.AddAttribute(216, "Format", "#,##0");
-                            __builder3.CloseComponent();
+                            columns.AddAttribute(216, "Format", "#,##0");
+                            columns.CloseComponent();
                             // The lock column appears only when the user's settings grant lock
                             // access.
                             if (userData.Setting.IsLockUserAccess)
                             {
-                                __builder3.OpenComponent<PropertyColumn<DriverInfoModel, bool>>(217);
-                                __builder3.AddAttribute(218, "Property", (Expression<Func<DriverInfoModel, bool>>)(c => c.IsChargeLocked));
-                                __builder3.AddAttribute(219, "Title", "Снять деньги");
-                                __builder3.AddAttribute(220, "ChildContent", (RenderFragment)((__builder4) => {
-                                    __builder4.OpenElement(221, "div");
-                                    __builder4.AddAttribute(222, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => {return lockUnlockClicked(context);}));
-                                    __builder4.AddAttribute(223, "b-dtgbk1zmgo");
+                                columns.OpenComponent<PropertyColumn<DriverInfoModel, bool>>(217);
+                                columns.AddAttribute(218, "Property", (Expression<Func<DriverInfoModel, bool>>)(c => c.IsChargeLocked));
+                                columns.AddAttribute(219, "Title", "Снять деньги");
+                                columns.AddAttribute(220, "ChildContent", (RenderFragment)((cell) => {
+                                    cell.OpenElement(221, "div");
+                                    cell.AddAttribute(222, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => {return lockUnlockClicked(context);}));
+                                    cell.AddAttribute(223, "b-dtgbk1zmgo");
                                     if (context.IsChargeLocked)
                                     {
-                                        __builder4.OpenComponent<IconLock>(224);
-                                        __builder4.CloseComponent();
+                                        cell.OpenComponent<IconLock>(224);
+                                        cell.CloseComponent();
                                     }
                                     else
                                     {
-                                        __builder4.OpenComponent<IconUnLock>(225);
-                                        __builder4.CloseComponent();
+                                        cell.OpenComponent<IconUnLock>(225);
+                                        cell.CloseComponent();
                                     }
-                                    __builder4.CloseElement();
+                                    cell.CloseElement();
                                 }));
-                                __builder3.CloseComponent();
+                                columns.CloseComponent();
                             }
                             // This column is bound to Balance only to fill the column's property.
                             // Its cell shows just a link.
-                            __builder3.OpenComponent<PropertyColumn<DriverInfoModel, decimal>>(226);
-                            __builder3.AddAttribute(227, "Property", (Expression<Func<DriverInfoModel, decimal>>)(c => c.Balance));
-                            __builder3.AddAttribute(228, "Title", "Yandex");
-                            __builder3.AddAttribute(229, "ChildContent", (RenderFragment)((__builder4) => {
+                            columns.OpenComponent<PropertyColumn<DriverInfoModel, decimal>>(226);
+                            columns.AddAttribute(227, "Property", (Expression<Func<DriverInfoModel, decimal>>)(c => c.Balance));
+                            columns.AddAttribute(228, "Title", "Yandex");
+                            columns.AddAttribute(229, "ChildContent", (RenderFragment)((cell) => {
                                 // The portal link uses the fleet-side DriverId and the park id of
                                 // the current user, not the local Id.
                                 string url = $"https://fleet.yandex.ru/drivers/{context.DriverId}/details?park_id={userData.ParkId}";
-                                __builder4.OpenElement(230, "a");
-                                __builder4.AddAttribute(231, "href", url);
-                                __builder4.AddAttribute(232, "target", "_blank");
-                                __builder4.AddAttribute(233, "b-dtgbk1zmgo");
-                                __builder4.AddMarkupContent(234, "Инфо");
-                                __builder4.CloseElement();
+                                cell.OpenElement(230, "a");
+                                cell.AddAttribute(231, "href", url);
+                                cell.AddAttribute(232, "target", "_blank");
+                                cell.AddAttribute(233, "b-dtgbk1zmgo");
+                                cell.AddMarkupContent(234, "Инфо");
+                                cell.CloseElement();
                             }));
-                            __builder3.CloseComponent();
+                            columns.CloseComponent();
                         }
                         ));
                         // Uses a custom pagination that keeps the table's class and handler and
                         // adds its own style class.
-                        __builder2.AddAttribute(235, "PaginationTemplate", (RenderFragment<(int pageSize, int current, int total, string className, EventCallback<PaginationEventArgs> onChange)>)((context) => (__builder3) => {
-                            __builder3.OpenComponent<Pagination>(236);
-                            __builder3.AddAttribute(237, "Class", context.className + " my-custom-pagination");
-                            __builder3.AddAttribute(238, "Total", context.total);
-                            __builder3.AddAttribute(239, "PageSize", context.pageSize);
-                            __builder3.AddAttribute(240, "Current", context.current);
-                            __builder3.AddAttribute(241, "OnChange", EventCallback.Factory.Create<PaginationEventArgs>(this, context.onChange));
-                            __builder3.CloseComponent();
+                        page.AddAttribute(235, "PaginationTemplate", (RenderFragment<(int pageSize, int current, int total, string className, EventCallback<PaginationEventArgs> onChange)>)((context) => (pager) => {
+                            pager.OpenComponent<Pagination>(236);
+                            pager.AddAttribute(237, "Class", context.className + " my-custom-pagination");
+                            pager.AddAttribute(238, "Total", context.total);
+                            pager.AddAttribute(239, "PageSize", context.pageSize);
+                            pager.AddAttribute(240, "Current", context.current);
+                            pager.AddAttribute(241, "OnChange", EventCallback.Factory.Create<PaginationEventArgs>(this, context.onChange));
+                            pager.CloseComponent();
                         }
                         ));
-                        __builder2.CloseComponent();
-                        __builder2.CloseElement();
+                        page.CloseComponent();
+                        page.CloseElement();
                     }
                     else if (activeTab == DriversTabs.InActive)
                     {
                         // The reference is kept so date changes can be pushed to the inactive list
                         // directly.
-                        __builder2.OpenComponent<InActiveDriversListPage>(242);
-                        __builder2.AddAttribute(243, "ActiveUntil", activeUntil);
-                        __builder2.AddComponentReferenceCapture(244, (__value) => {
-                            inActiveDriversListPage = (InActiveDriversListPage)__value;
+                        page.OpenComponent<InActiveDriversListPage>(242);
+                        page.AddAttribute(243, "ActiveUntil", activeUntil);
+                        page.AddComponentReferenceCapture(244, (value) => {
+                            inActiveDriversListPage = (InActiveDriversListPage)value;
                         }
                         );
-                        __builder2.CloseComponent();
+                        page.CloseComponent();
                     }
                     else
                     {
-                        __builder2.OpenComponent<NoBotDriversListPage>(245);
-                        __builder2.CloseComponent();
+                        page.OpenComponent<NoBotDriversListPage>(245);
+                        page.CloseComponent();
                     }
-                    __builder2.CloseElement();
+                    page.CloseElement();
                 }
             }
             ));
-            __builder.CloseComponent();
+            builder.CloseComponent();
         }
 
         /// <summary>
