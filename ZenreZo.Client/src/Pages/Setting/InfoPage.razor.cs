@@ -623,6 +623,10 @@ public class InfoPage : BaseRazorComponent
                                     })
                                 .ToList());
                         }
+
+                        // A driver already queued in this opening keeps its queued row, so an edit
+                        // after a page change or a search reaches the row that Update sends.
+                        exceptionalDrivers = exceptionalDrivers.Select(row => update_ExceptionalDrivers.FirstOrDefault(f => f.DriverId == row.DriverId) ?? row).ToList();
                     }
                     else
                     {
